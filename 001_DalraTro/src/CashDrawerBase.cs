@@ -23,6 +23,8 @@ namespace DalraTro
 		protected const Int32	PIDXCash_CapStatus           = 1501;
 		protected const Int32	PIDXCash_CapStatusMultiDrawerDetect = 1502;
 
+		protected override int PIDX_BASE { get { return PIDX_CASH; } }
+
 
 		protected override string NameOf( Int32 Pidx )
 		{

@@ -1070,6 +1070,7 @@ namespace DalraTro
 			if (InputDataQueue.Count > 0 && InputDataQueuePos >= InputDataQueue.Count)
 			{ ClearInput(); return; }
 			if (GetPropertyBool(PIDX_DataEventEnabled) == false || GetPropertyBool((int)PIDX_FreezeEvents)) return;
+			if (InputDataQueue.Count == 0) return;
 
 			CommonBase.InputData Data = (CommonBase.InputData)InputDataQueue[InputDataQueuePos];
 			// DataEventEnabled is turned off before the event is raised, so the application must
@@ -1080,7 +1081,7 @@ namespace DalraTro
 			{
 				// The derived RaiseInputDataEvent builds the event from the item, and its int
 				// result goes to the host as the data event status.
-				_comObj.SOData(RaiseInputDataEvent(Data));
+				SOData(RaiseInputDataEvent(Data));
 			}
 			catch (NotImplementedException)
 			{
@@ -1089,7 +1090,7 @@ namespace DalraTro
 
 			//Queue forwarding
 			InputDataQueuePos = InputDataQueuePos + 1;
-			if (InputDataQueuePos < InputDataQueue.Count) ClearInput();
+			if (InputDataQueuePos >= InputDataQueue.Count) ClearInput();
 		}
 		
 		//After making a Data fields(strings, etc), this might be called for Event store in SO

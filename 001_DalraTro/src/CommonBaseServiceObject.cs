@@ -1102,7 +1102,7 @@ namespace DalraTro
             // Last one from Odd Length
             if (u16Len % 2 == 1)
             {
-                bytes[i + 1] = (byte)(bcdbytes[i + 1] & 0x0f);
+                bytes[i] = (byte)(bcdbytes[i] & 0x0f);
             }
         }
 

@@ -431,7 +431,7 @@ namespace DalraTro
                     _messagestr += "\x1B" + "-" + (char)(CurrValue.UnderlineTickness);
                 }
             }
-            CurrValue = PrevValue;
+            PrevValue = CurrValue;
             return (0);
         }
     }

@@ -98,7 +98,7 @@ namespace DalraTro
         public static String SOPOSExNonNumericPropertyCalled = "CCO sıkıntılı, Numerik olmayan bir property için GetProperty Number çağırdı.";
         public static String SOPOSExNonStringPropertyCalled = "CCO sıkıntılı, String olmayan bir property için GetProperty String çağırdı.";
         public static String SOPOSExNonNumericPidx = "Pidx değeri nümerik alanda değil";
-        public static String SOPOSExNonStringPidx = "Pidx değeri nümerik alanda değil";
+        public static String SOPOSExNonStringPidx = "Pidx değeri string alanda değil";
         public static String SOPOSExInvalidParameter = "Parametre hatalı";
 
 

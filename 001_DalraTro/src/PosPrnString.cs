@@ -73,7 +73,7 @@ namespace DalraTro
 		private int LocalPrintText(string Message)
 		{
 			int result = 0;
-			string environmentNewLine = Environment.NewLine;
+			string environmentNewLine = "\r\n";
 			int start = 0;
 			int lineEnd;
 			while ((lineEnd = Message.IndexOf(environmentNewLine, start)) >= 0)
@@ -262,6 +262,7 @@ namespace DalraTro
 								}
 							}
 							Helper.PrintRuledLine(position, length, direction, width, style, color);
+							pos--;
 							break;
 						}
 						}

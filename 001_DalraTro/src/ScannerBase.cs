@@ -17,6 +17,8 @@ namespace DalraTro
 
 		protected const int PIDXScan_ScanDataLabel = 1010002;
 
+		protected override int PIDX_BASE { get { return PIDX_SCAN; } }
+
 		/// <summary>
 		/// The switch values must match the constants above; any other index falls through to the
 		/// CommonBase lookup.

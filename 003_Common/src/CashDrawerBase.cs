@@ -5,6 +5,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json;
+using DalraTro;
 
 namespace Common
 {
@@ -21,6 +22,8 @@ namespace Common
 		protected const int PIDXCash_DrawerOpened = 1001;
 		protected const int PIDXCash_CapStatus = 1501;
 		protected const int PIDXCash_CapStatusMultiDrawerDetect = 1502;
+
+		protected override int PIDX_BASE { get { return PIDX_CASH; } }
 
 		protected override string NameOf(int Pidx)
 		{
