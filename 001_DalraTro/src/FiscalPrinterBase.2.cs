@@ -62,9 +62,13 @@ namespace DalraTro
             // returns success, so a missing or malformed currency file never stops construction.
             LoadCurrencyTypes();
 
-            // Done last because PrnHelper is virtual and may return this object. A derived
-            // override runs here before the derived constructor body has executed.
+            // Done after the payment data because PrnHelper is virtual and may return this
+            // object. A derived override runs here before the derived constructor body has
+            // executed.
             prn.Helper = PrnHelper();
+
+            // The creation-time defaults, the base's and the driver's, are applied once.
+            ResetParameters(ResetLevels.RL_CREATE);
         }
 
         /// <summary>
@@ -350,6 +354,15 @@ namespace DalraTro
             DeviceSettings.UnitTypes.Add(new UnitType() { UnitName = "ADET", Description = "Adet", Decimally = false });
             DeviceSettings.UnitTypes.Add(new UnitType() { UnitName = "KG", Description = "Kilogram", Decimally = true });
             DeviceSettings.UnitTypes.Add(new UnitType() { UnitName = "GR", Description = "Gram", Decimally = false });
+            return OPOS_SUCCESS;
+        }
+
+        /// <summary>
+        /// Device hook that adds the device's own payment types. The types from the constructor,
+        /// the currency files and the definitions file are already there, so the base succeeds.
+        /// </summary>
+        protected virtual int LoadPaymentTypes(ref int _LoadState)
+        {
             return OPOS_SUCCESS;
         }
 
@@ -665,7 +678,7 @@ namespace DalraTro
                     }
                     break;
 
-                case PIDXOPOS_DeviceEnabled:
+                case PIDX_DeviceEnabled:
                     // The state check runs when the device is enabled for the first time.
                     // _StatesChecked is set only on success, so a failed check is tried again on
                     // the next enable and a passed check is not repeated here.
@@ -765,8 +778,8 @@ namespace DalraTro
                 WriteTrace("** Extended Error: 0x{0:X} ({0} = {1}) {2} ", AExtended, xName, _ErrorText);
                 // ResultCodeExtended is set before ResultCode, so the extended value is already in
                 // place when ResultCode changes.
-                __SetProperty(PIDXOPOS_ResultCodeExtended, AExtended);
-                __SetProperty(PIDXOPOS_ResultCode, AResultCode);
+                __SetProperty(PIDX_ResultCodeExtended, AExtended);
+                __SetProperty(PIDX_ResultCode, AResultCode);
                 // An extended error raised before the device is open marks the open attempt as
                 // failed.
                 if (bOpened == false)

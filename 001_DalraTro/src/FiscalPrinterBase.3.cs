@@ -10,6 +10,8 @@
  * new code.
  */
 using System;
+using OPOSConstantsError = DalraTro.CommonBase;
+using FiscalPrinterState = DalraTro.FiscalPrinterBase;
 
 
 namespace DalraTro
@@ -199,7 +201,7 @@ namespace DalraTro
                         if (IsNewRec)
                             TargetItem = new TEvrakSatir(AktifEvrak) { barcode = token.AsString };
                         else
-                            TargetItem = AktifEvrak.Items.Find(x => x.barcode.Equals(token.AsString, StringComparison.InvariantCultureIgnoreCase));
+                            TargetItem = AktifEvrak.Items.Find(x => string.Equals(x.barcode, token.AsString, StringComparison.InvariantCultureIgnoreCase));
                     }
                     else if (IsNewRec) TargetItem.barcode = token.AsString;
                 }
@@ -213,7 +215,7 @@ namespace DalraTro
                         if (IsNewRec)
                             TargetItem = new TEvrakSatir(AktifEvrak) { description = token.AsString };
                         else
-                            TargetItem = AktifEvrak.Items.Find(x => x.description.Equals(token.AsString, StringComparison.InvariantCultureIgnoreCase));
+                            TargetItem = AktifEvrak.Items.Find(x => string.Equals(x.description, token.AsString, StringComparison.InvariantCultureIgnoreCase));
                     }
                     else if (IsNewRec) TargetItem.description = token.AsString;
                 }
@@ -254,7 +256,7 @@ namespace DalraTro
                 }
                 else
                 {
-                    TargetItem = AktifEvrak.Items.Find(x => x.description.Equals(Description, StringComparison.InvariantCultureIgnoreCase));
+                    TargetItem = AktifEvrak.Items.Find(x => string.Equals(x.description, Description, StringComparison.InvariantCultureIgnoreCase));
                 }
             }
 
@@ -428,7 +430,7 @@ namespace DalraTro
             {
                 if (AdjustmentType == 4 || AdjustmentType == 2)
                 {
-                    SetResultCodeWithMsg((int)OPOSConstantsError.OPOS_E_ILLEGAL, 0, OPOSResources.SOPOS_EFPTR_CapPositiveAdjustment);
+                    return SetResultCodeWithMsg((int)OPOSConstantsError.OPOS_E_ILLEGAL, 0, OPOSResources.SOPOS_EFPTR_CapPositiveAdjustment);
                 }
             }
 
@@ -697,6 +699,21 @@ namespace DalraTro
         }
 
         /// <summary>
+        /// Runs the usual flush and requirement checks, then throws NotImplementedException.
+        /// </summary>
+        public virtual int PrintRecPackageAdjustVoid(int AdjustmentType, string VatAdjustment)
+        {
+            if (Failed(prn.Flush()))
+                return _LastReturnValue;
+
+            if (Failed(__RequirementCheck(true, true, true, 0)))
+                return _LastReturnValue;
+
+            // Desteklemiyor
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
         /// Like PrintRecItemFuel, but it sends the async buffer before flushing, and then throws
         /// NotImplementedException.
         /// </summary>
@@ -718,6 +735,38 @@ namespace DalraTro
 
 
             throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Device hook for item sales; PrintRecItem calls it with the parsed description.
+        /// </summary>
+        public virtual int PrintRecItem_(string Description, decimal Price, int Quantity, int VatInfo, decimal UnitPrice, string UnitName)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// A refund of one unit, as PrintRecItemRefund with no quantity.
+        /// </summary>
+        public virtual int PrintRecRefund(string Description, decimal Amount, int VatInfo)
+        {
+            return PrintRecItemRefund(Description, Amount, 0, VatInfo, 0m, "");
+        }
+
+        public virtual int PrintRecRefundVoid(string Description, decimal Amount, int VatInfo)
+        {
+            return PrintRecItemRefundVoid(Description, Amount, 0, VatInfo, 0m, "");
+        }
+
+        /// <summary>
+        /// Voids an item and its adjustment in one call: the adjustment void first, when there is
+        /// one, then the item void.
+        /// </summary>
+        public virtual int PrintRecVoidItem(string Description, decimal Amount, int Quantity, int AdjustmentType, decimal Adjustment, int VatInfo)
+        {
+            if (Adjustment != 0 && Failed(PrintRecItemAdjustmentVoid(AdjustmentType, Description, Adjustment, VatInfo)))
+                return _LastReturnValue;
+            return PrintRecItemVoid(Description, Amount, Quantity, VatInfo, 0m, "");
         }
 
         /// <summary>
@@ -997,6 +1046,36 @@ namespace DalraTro
                 }
                 return SetResultCode((int)OPOSConstantsError.OPOS_SUCCESS, 0);
             }
+        }
+
+        /// <summary>
+        /// Prints text in non-fiscal mode. Without a PrintNormal_ hook of the device the text goes
+        /// to prn.Print, as PrintRecMessage does.
+        /// </summary>
+        public virtual int PrintNormal(int Station, string Data)
+        {
+            if (Failed(__RequirementCheck(true, true, true, PIDXFptr_CapNonFiscalMode)))
+                return _LastReturnValue;
+
+            if (__GetPropertyInt(PIDXFptr_PrinterState) != FPTR_PS_NONFISCAL)
+                return SetResultCode((int)OPOSConstantsError.OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE);
+
+            try
+            {
+                if (Failed(InvokeOPOSMethod("PrintNormal_", Station, Data)))
+                    return _LastReturnValue;
+            }
+            catch (NotImplementedException)
+            {
+                if (prn.Print(Data, false) != 0)
+                    return SetResultCodeWithMsg((int)OPOSConstantsError.OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION, Data);
+            }
+            return SetResultCode((int)OPOSConstantsError.OPOS_SUCCESS, 0);
+        }
+
+        public virtual int PrintNormal_(int Station, string Data)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -26,6 +26,13 @@ namespace DalraTro
         #region "FiscalPrinterBase Overridables"
 
         /// <summary>
+        /// Device hooks of the subtotal and its adjustments.
+        /// </summary>
+        public virtual int PrintRecSubtotal_(decimal Amount) { throw new NotImplementedException(); }
+        public virtual int PrintRecSubtotalAdjustment_(int AdjustmentType, string Description, decimal Amount) { throw new NotImplementedException(); }
+        public virtual int PrintRecSubtotalAdjustVoid_(int AdjustmentType, decimal Amount) { throw new NotImplementedException(); }
+
+        /// <summary>
         /// Sends the async buffer before flushing so that queued output goes out first; the
         /// subtotal is printed between the pre-line and post-line hooks.
         /// </summary>
@@ -43,7 +50,7 @@ namespace DalraTro
             // Only printer state 2 is accepted; any other state gives OPOS_E_EXTENDED with
             // OPOS_EFPTR_WRONG_STATE and nothing is printed.
             if (__GetPropertyInt(PIDXFptr_PrinterState) != 2)
-                return SetResultCode(OPOSErrorCodeExtended: OPOS_EFPTR_WRONG_STATE, Rc: OPOS_E_EXTENDED);
+                return SetResultCode(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE);
 
             if (Failed(PrintPreLine()))
                 return _LastReturnValue;
@@ -60,7 +67,7 @@ namespace DalraTro
                 return _LastReturnValue;
 
             WriteTrace("PrintRecSubtotal({0}) ok.", Amount);
-            return SetResultCode(Rc: 0);
+            return SetResultCode(OPOS_SUCCESS);
         }
 
         #region "FiscalPrinter: Ara Toplam Overrided"
@@ -78,7 +85,7 @@ namespace DalraTro
                 return _LastReturnValue;
 
             if (__GetPropertyInt(PIDXFptr_PrinterState) != 2)
-                return SetResultCode(OPOSErrorCodeExtended: OPOS_EFPTR_WRONG_STATE, Rc: OPOS_E_EXTENDED);
+                return SetResultCode(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE);
 
             // The description length check runs before the type checks, so a bad description is
             // reported even when the type is also invalid.
@@ -158,7 +165,7 @@ namespace DalraTro
                 return _LastReturnValue;
             }
 
-            return SetResultCode(Rc: OPOS_SUCCESS);
+            return SetResultCode(OPOS_SUCCESS);
         }
         #endregion
 
@@ -176,7 +183,7 @@ namespace DalraTro
                 return _LastReturnValue;
 
             if (__GetPropertyInt(PIDXFptr_PrinterState) != 2)
-                return SetResultCode(OPOSErrorCodeExtended: OPOS_EFPTR_WRONG_STATE, Rc: OPOS_E_EXTENDED);
+                return SetResultCode(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE);
 
             AktifEvrak.Items.FindLast(x =>
                 x.Type == TEvrakSatirType.SubtotalAdjustment &&
@@ -190,7 +197,7 @@ namespace DalraTro
                 return _LastReturnValue;
             }
 
-            return SetResultCode(Rc: OPOS_SUCCESS);
+            return SetResultCode(OPOS_SUCCESS);
         }
         #endregion
 
@@ -317,7 +324,7 @@ namespace DalraTro
                                 switch (AktifEvrak.ClientInfo.TaxIDType)
                                 {
                                     case FiscalTaxIDType.FPTR_TIT_TCKIMLIKNO:
-                                        if (AktifEvrak.ClientInfo.VergiDairesi == "")
+                                        if (string.IsNullOrEmpty(AktifEvrak.ClientInfo.VergiDairesi))
                                         {
                                             AktifEvrak.ClientInfo.VergiDairesi = value;
                                         }
@@ -327,7 +334,7 @@ namespace DalraTro
                                         }
                                         break;
                                     case FiscalTaxIDType.FPTR_TIT_VERGI_KIMLIK:
-                                        if (AktifEvrak.ClientInfo.VergiDairesi == "")
+                                        if (string.IsNullOrEmpty(AktifEvrak.ClientInfo.VergiDairesi))
                                         {
                                             AktifEvrak.ClientInfo.VergiDairesi = value;
                                         }
@@ -354,8 +361,8 @@ namespace DalraTro
 
             // Gives extended error 302 when none of TCKimlikNo, VergiKimlikNo or PassportID holds
             // a value. This check runs in every state, but its result is returned only in state 1.
-            if (AktifEvrak.ClientInfo.TCKimlikNo == "" && AktifEvrak.ClientInfo.VergiKimlikNo == ""
-                && AktifEvrak.ClientInfo.PassportID == "")
+            if (string.IsNullOrEmpty(AktifEvrak.ClientInfo.TCKimlikNo) && string.IsNullOrEmpty(AktifEvrak.ClientInfo.VergiKimlikNo)
+                && string.IsNullOrEmpty(AktifEvrak.ClientInfo.PassportID))
                 f = SetResultCodeWithMsg(OPOS_E_EXTENDED,
                     302,
                     OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
@@ -367,8 +374,8 @@ namespace DalraTro
                 return f;
 
             if (__GetPropertyInt(PIDXFptr_PrinterState) != 4)
-                return SetResultCodeWithMsg(ResultCode: OPOS_E_EXTENDED, ErrorCode: OPOS_EFPTR_WRONG_STATE,
-                    ErrorString: $"{OPOSResources.SOPOS_EFPTR_WRONG_STATE}\n PrintRecTaxID");
+                return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE,
+                    $"{OPOSResources.SOPOS_EFPTR_WRONG_STATE}\n PrintRecTaxID");
 
             return PrintRecTaxID_(TaxID);
         }

@@ -116,7 +116,7 @@ namespace DalraTro
                 if (o != null)
                     pType = o.PredefinedIndex;
                 else
-                    return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL, "Belirtilen ödeme bulunamadı.");
+                    return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, "Belirtilen ödeme bulunamadı.");
             }
 
             // In the main loop t holds the token that starts the next key. Each handled key moves
@@ -125,6 +125,7 @@ namespace DalraTro
             {
                 do
                 {
+                    Token keyStart = t;
                     switch (t.Kind)
                     {
                         case TokenKind.Word:
@@ -270,6 +271,8 @@ namespace DalraTro
                                                     t = st.NextToken();
                                                     while (true)
                                                     {
+                                                        if (t.Kind == TokenKind.EOF)
+                                                            st.Error("} expected");
                                                         pCardList.Append(t.AsString);
                                                         t = st.NextToken();
                                                         if (t.TokenIs(TokenKind.Symbol, "}"))
@@ -538,8 +541,8 @@ namespace DalraTro
                                                             string[] names = Enum.GetNames(typeof(MahsupEvrakType));
                                                             for (int k = 0; k < names.Length; k++)
                                                             {
-                                                                if (names[k].Equals(t.Value, StringComparison.InvariantCultureIgnoreCase) ||
-                                                                    names[k].Substring("FPTR_MET_".Length).Equals(t.Value, StringComparison.InvariantCultureIgnoreCase))
+                                                                if (names[k].Equals(st.TokenString(), StringComparison.InvariantCultureIgnoreCase) ||
+                                                                    names[k].Substring("FPTR_MET_".Length).Equals(st.TokenString(), StringComparison.InvariantCultureIgnoreCase))
                                                                 {
                                                                     // GetNames and GetValues list the members in the
                                                                     // same order, so index k from the name array selects
@@ -609,8 +612,8 @@ namespace DalraTro
                                                             string[] names = Enum.GetNames(typeof(DegerliKagitType));
                                                             for (int k = 0; k < names.Length; k++)
                                                             {
-                                                                if (names[k].Equals(t.Value, StringComparison.InvariantCultureIgnoreCase) ||
-                                                                    names[k].Substring("FPTR_DKT_".Length).Equals(t.Value, StringComparison.InvariantCultureIgnoreCase))
+                                                                if (names[k].Equals(st.TokenString(), StringComparison.InvariantCultureIgnoreCase) ||
+                                                                    names[k].Substring("FPTR_DKT_".Length).Equals(st.TokenString(), StringComparison.InvariantCultureIgnoreCase))
                                                                 {
                                                                     Array values = Enum.GetValues(typeof(DegerliKagitType));
                                                                     pDegEvrTip = (DegerliKagitType)values.GetValue(k);
@@ -661,7 +664,7 @@ namespace DalraTro
                                 // An unknown key ends the method at once with an error, before
                                 // AktifOdeme is looked up or created.
                                 default:
-                                    return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL, "Ödeme ayrıntısı \"{0}\" tanımlanmamış");
+                                    return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, "Ödeme ayrıntısı \"{0}\" tanımlanmamış", attName);
                             }
                             break;
                     }
@@ -669,6 +672,10 @@ namespace DalraTro
                     // Commas between pairs are optional, so one pair may be followed directly by
                     // the next key.
                     if (t.TokenIs(TokenKind.Symbol, ","))
+                        t = st.NextToken();
+                    // A key that no handler consumed, being invalid for the type or not a key at
+                    // all, is passed over.
+                    if (ReferenceEquals(t, keyStart))
                         t = st.NextToken();
                 }
                 while (t.Kind != TokenKind.EOF);
@@ -681,7 +688,7 @@ namespace DalraTro
                 if (o != null)
                     pType = o.PredefinedIndex;
                 else
-                    return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL, "Belirtilen ödeme bulunamadı.");
+                    return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, "Belirtilen ödeme bulunamadı.");
             }
             // A negative amount is a void request. It needs a pid that names an existing payment,
             // sets that payment's Void flag, and returns without touching amounts or details.
@@ -692,13 +699,13 @@ namespace DalraTro
                 {
                     AktifOdeme = AktifEvrak.Payments.Find(x => x.OutputID == pID);
                     if (AktifOdeme == null)
-                        return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                        return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                             "Ödemenin iptali yapılamaz. {0} numaralı ödeme yok.", pID);
                     // AktifOdeme is left pointing at the voided payment.
                     AktifOdeme.Void = true;
                 }
                 else
-                    return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                    return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                         "Ödeme iptalinde açıklama alanına OutputID değeri verilmelidir.");
 
                 return 0;
@@ -709,7 +716,7 @@ namespace DalraTro
             {
                 AktifOdeme = AktifEvrak.Payments.Find(x => x.OutputID == pID);
                 if (AktifOdeme == null)
-                    return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                    return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                         "{0} numaralı ödeme yok.", pID);
             }
             else
@@ -734,17 +741,19 @@ namespace DalraTro
                     if (pCurrencyCode != "")
                     {
                         AktifOdeme.Sub = (PaymentNakit)AktifOdeme.Type.Details.Find(x => (x as PaymentNakit).Code == pCurrencyCode);
+                        if (AktifOdeme.Sub == null)
+                            return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, OPOSResources.SFPTR_CurrencyUndefined, pCurrencyCode, _CODeviceName);
                         if (!(AktifOdeme.Sub as PaymentNakit).Default)
                         {
                             if (!DeviceSettings.DeviceInfo.CapForeignCurrency)
-                                return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                                return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                                     "{0} dövizli ödemeyi desteklemiyor.");
 
                             // A rate other than 1 is refused unless the device can override rates.
                             // With that capability the given rate is always used, or 1 if r= was
                             // absent.
                             if (pRate != 1 && !DeviceSettings.DeviceInfo.CapOverrideCurrencyRate)
-                                return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                                return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                                     "{0} satış anında döviz kurunu değiştiremez.");
 
                             // Without override, the rate comes from the currency detail by
@@ -836,7 +845,7 @@ namespace DalraTro
                                 if (bi.SelectOnPos)
                                     AktifOdeme.SelectOnPos.Add((AktifOdeme.Sub as PaymentBankaKarti).BonusList);
                                 else
-                                    return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                                    return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                                                    "{0} için tanımlı olmayan bonus ile ödeme belirtilmiş.", AktifOdeme.Sub.Name);
                         }
                     }
@@ -876,7 +885,7 @@ namespace DalraTro
                                 if (di.SelectOnPos)
                                 AktifOdeme.SelectOnPos.Add((AktifOdeme.Sub as PaymentBankaKarti).InstallmentList);
                             else
-                                return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                                return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                                     "{0} için tanımlı olmayan taksit ile ödeme belirtilmiş.", AktifOdeme.Sub.Name);
                         }
                     }
@@ -899,7 +908,7 @@ namespace DalraTro
                                     AktifOdeme.SelectOnPos.Add(kp);
                             }
                             else
-                                return SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                                return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                                     "{0} için kampanya kodları bulunamadı.", AktifOdeme.Sub.Name);
                         }
                     }
@@ -910,7 +919,7 @@ namespace DalraTro
                     AktifOdeme.Sub = AktifOdeme.Type.Details.Find(x => x.Available && (x as PaymentMahsupFisi).EvrakTipi == pMahEvrTip);
                     if (AktifOdeme.Sub == null)
                     {
-                        SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                        SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                             "{0} mahsup evrak tipi tanımlı değil.",
                             typeof(MahsupEvrakType).GetEnumName(pMahEvrTip));
                     }
@@ -945,7 +954,7 @@ namespace DalraTro
                     // ReferansNo and desc becomes Description when they are not blank.
                     AktifOdeme.Sub = AktifOdeme.Type.Details.Find(x => x.Available && (x as PaymentDegerliKagit).BelgeTipi == pDegEvrTip && (x as PaymentDegerliKagit).NameIs(pName));
                     if (AktifOdeme.Sub == null)
-                        SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                        SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                             "Değerli kağıt {0} tanımlı değil.",
                             typeof(DegerliKagitType).GetEnumName(pDegEvrTip));
                     if (!string.IsNullOrWhiteSpace(pSeriNo))
@@ -959,13 +968,13 @@ namespace DalraTro
                     // details.
                     AktifOdeme.Sub = AktifOdeme.Type.Details.Find(x => x.Available && (x as PaymentPuan).NameIs(pName));
                     if (AktifOdeme.Sub == null)
-                        SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                        SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                            "Puan tipi {0} tanımlı değil.", pName);
                     break;
                 case 'v':
                     AktifOdeme.Sub = AktifOdeme.Type.Details.Find(x => x.Available && (x as PaymentCariHesap).NameIs(pName));
                     if (AktifOdeme.Sub == null)
-                        SetResultCodeWithMsg((int)ErrorCode.CodeIsNotValid, (int)ResultCode.E_FISCAL,
+                        SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                             "Cari hareket tipi {0} tanımlı değil.", pName);
 
                     break;

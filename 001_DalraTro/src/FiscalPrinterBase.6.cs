@@ -14,6 +14,7 @@ namespace DalraTro
     using System.Collections.Generic;
     using System.Linq;
     using System.Timers;
+    using Consts = DalraTro.FiscalPrinterBase;
 
     public abstract partial class FiscalPrinterBase : CommonBase
     {
@@ -55,7 +56,7 @@ namespace DalraTro
             // voids the receipt.
             if (this.__GetPropertyBool(PIDXFptr_CapCheckTotal) && this.__GetPropertyInt(PIDXFptr_PrinterState) == 2)
             {
-                var totallyAmount = this.AktifEvrak.Items.Sum(x => x.total);
+                var totallyAmount = this.AktifEvrak.Items.Sum(x => x.SignedCalculated);
                 totallyAmount = Math.Round(totallyAmount, this.__GetPropertyInt(PIDXFptr_AmountDecimalPlaces));
                 var threadTotal = Math.Round(Total, this.__GetPropertyInt(PIDXFptr_AmountDecimalPlaces));
 
@@ -187,7 +188,7 @@ namespace DalraTro
                 {
                     WriteTrace("PrintRecTotal failed.");
 
-                    if (this._LastReturnValue == Consts.OPOS_E_EXTENDED && this.__GetPropertyInt(Consts.OPOS_PIDX_ResultCodeExtended) == 310 && this.AktifOdeme.Void)
+                    if (this._LastReturnValue == Consts.OPOS_E_EXTENDED && this.__GetPropertyInt(Consts.PIDX_ResultCodeExtended) == 310 && this.AktifOdeme.Void)
                     {
                         AktifEvrak.Payments.Remove(AktifOdeme);
                         AktifOdeme = null;
@@ -419,6 +420,70 @@ namespace DalraTro
 
             return result;
         }
+
+        /// <summary>
+        /// The checks of the reports other than Z: buffered lines are printed, the requirements
+        /// met and the printer in FPTR_PS_MONITOR.
+        /// </summary>
+        private int ReportRequirementCheck(int CapabilityPIDX)
+        {
+            if (Failed(this.prn.Flush()))
+                return this._LastReturnValue;
+            if (Failed(this.__RequirementCheck(true, true, true, CapabilityPIDX)))
+                return this._LastReturnValue;
+            if (this.__GetPropertyInt(PIDXFptr_PrinterState) != Consts.FPTR_PS_MONITOR)
+                return this.SetResultCodeWithMsg(Consts.OPOS_E_EXTENDED, Consts.OPOS_EFPTR_WRONG_STATE, OPOSResources.SOPOS_EFPTR_WRONG_STATE);
+            return Consts.OPOS_SUCCESS;
+        }
+
+        /// <summary>
+        /// Runs the X report through PrintXReport_. Unlike the Z report it leaves the day open.
+        /// </summary>
+        public virtual int PrintXReport()
+        {
+            if (Failed(this.ReportRequirementCheck(PIDXFptr_CapXReport)))
+                return this._LastReturnValue;
+            return this.PrintXReport_();
+        }
+
+        /// <summary>
+        /// Prints the fiscal memory report between two Z numbers (FPTR_RT_ORDINAL,
+        /// FPTR_RT_EOD_ORDINAL) or two dates (FPTR_RT_DATE); any other type is illegal.
+        /// </summary>
+        public virtual int PrintReport(int ReportType, string StartNum, string EndNum)
+        {
+            if (Failed(this.ReportRequirementCheck(0)))
+                return this._LastReturnValue;
+            if (ReportType != FPTR_RT_ORDINAL && ReportType != FPTR_RT_DATE && ReportType != FPTR_RT_EOD_ORDINAL)
+                return this.SetResultCodeWithMsg(Consts.OPOS_E_ILLEGAL, 0, OPOSResources.SOPOS_E_ILLEGAL_PARAM, "PrintReport");
+            return this.PrintReport_(ReportType, StartNum, EndNum);
+        }
+
+        /// <summary>
+        /// The dates are ddMMyyyy[HHmm] texts, as SetDate takes; a bad one gives OPOS_EFPTR_BAD_DATE.
+        /// </summary>
+        public virtual int PrintPeriodicTotalsReport(string Date1, string Date2)
+        {
+            if (Failed(this.ReportRequirementCheck(0)))
+                return this._LastReturnValue;
+            try
+            {
+                this.DateTimeParam(Date1);
+                this.DateTimeParam(Date2);
+            }
+            catch (FormatException _FE)
+            {
+                return this.SetResultCodeWithMsg(Consts.OPOS_E_EXTENDED, OPOS_EFPTR_BAD_DATE, _FE.Message);
+            }
+            return this.PrintPeriodicTotalsReport_(Date1, Date2);
+        }
+
+        public virtual int PrintPowerLossReport()
+        {
+            if (Failed(this.ReportRequirementCheck(PIDXFptr_CapPowerLossReport)))
+                return this._LastReturnValue;
+            return this.PrintPowerLossReport_();
+        }
         #endregion
 
 
@@ -464,7 +529,7 @@ namespace DalraTro
                 if (tok.ValueIs(PropValue))
                     return this.SetResultCodeWithMsg(Consts.OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION, OPOSResources.SOPOS_EFPTR_BAD_ITEM_DESCRIPTION_RESWORD);
 
-                tokenizer.NextToken();
+                tok = tokenizer.NextToken();
             }
 
             return Consts.OPOS_SUCCESS;
@@ -499,9 +564,9 @@ namespace DalraTro
             if (state == Consts.OPOS_ER_RETRY)
             {
                 if (this.__GetPropertyBool(FPTR_CAP_REPRINT_AT_NEWPAPER))
-                    state = Consts.OPOS_ER_CONTINUEINPUT;
+                    state = Consts.OPOS_ER_CONTINUE;
             }
-            else if (state == Consts.OPOS_ER_CONTINUEINPUT)
+            else if (state == Consts.OPOS_ER_CONTINUE)
             {
                 if (!this.__GetPropertyBool(FPTR_CAP_REPRINT_AT_NEWPAPER))
                     state = Consts.OPOS_ER_RETRY;
@@ -673,6 +738,20 @@ namespace DalraTro
         }
 
         /// <summary>
+        /// Device hooks called by name. Where the device has none, the NotImplementedException
+        /// below makes the caller use the matching Std* method.
+        /// </summary>
+        public virtual int PrintRecTotal_(decimal Total, decimal Payment, string Description) { throw new NotImplementedException(); }
+        public virtual int PrintRecTotalComplete() { throw new NotImplementedException(); }
+        public virtual int PrintChangeDue_(decimal Change, string FormatedDescription) { throw new NotImplementedException(); }
+        public virtual int PrintRecVoid_(string Description) { throw new NotImplementedException(); }
+        public virtual int PrintRecVoidDescription(string Description) { throw new NotImplementedException(); }
+        public virtual int PrintRecHeaderLines(FiscalReceiptType ReceiptType, FiscalDocumentType? DocumentType, FiscalTransactionType? Transaction) { throw new NotImplementedException(); }
+        public virtual int PrintAdditionalHeaderLines() { throw new NotImplementedException(); }
+        public virtual int PrintPreLine_() { throw new NotImplementedException(); }
+        public virtual int PrintPostLine_() { throw new NotImplementedException(); }
+
+        /// <summary>
         /// The default header and trailer print nothing and succeed, so only device-specific
         /// methods put text there.
         /// </summary>
@@ -774,8 +853,8 @@ namespace DalraTro
         {
             this._ErrorText = "";
 
-            this.__SetProperty(Consts.OPOS_PIDX_ResultCode, 0, true);
-            this.__SetProperty(Consts.OPOS_PIDX_ResultCodeExtended, 0, true);
+            this.__SetProperty(Consts.PIDX_ResultCode, 0, true);
+            this.__SetProperty(Consts.PIDX_ResultCodeExtended, 0, true);
             this.__SetProperty(PIDXFptr_ErrorString, "", true);
             this.__SetProperty(PIDXFptr_ErrorLevel, Consts.FPTR_EL_NONE, true);
             this.__SetProperty(PIDXFptr_ErrorState, 0, true);

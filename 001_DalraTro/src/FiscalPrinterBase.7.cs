@@ -9,7 +9,6 @@
  * supply the real work.
  */
 using Microsoft.Win32;
-using RalveRel.OPOSCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -246,7 +245,7 @@ namespace DalraTro
                     if (pData == -1)
                     {
                         pData = DeviceSettings.UnitTypes.Count();
-                        return OPOS_ERC_Success;
+                        return OPOS_SUCCESS;
                     }
                     else
                     {
@@ -383,14 +382,14 @@ namespace DalraTro
                     if (pData == -1)
                     {
                         pData = DeviceSettings.Cashiers.Count;
-                        return OPOS_ERC_Success;
+                        return OPOS_SUCCESS;
                     }
                     else if (pData < DeviceSettings.Cashiers.Count)
                     {
                         TCashierInfo tcio = DeviceSettings.Cashiers[pData];
                         pString =
-                            (tcio.ID ?? "") + "," + (tcio.Name ?? "") + "," + (tcio.Permissions.ToString() ?? "0");
-                        return OPOS_ERC_Success;
+                            (tcio.ID ?? "") + "," + (tcio.Name ?? "") + "," + (((int)tcio.Permissions).ToString() ?? "0");
+                        return OPOS_SUCCESS;
                     }
                     else
                         return OPOS_E_ILLEGAL;
@@ -401,13 +400,13 @@ namespace DalraTro
                     if (DeviceSettings.FiscalInfo.ActiveCashier != null)
                     {
                         pString =
-                        (DeviceSettings.FiscalInfo.ActiveCashier.ID ?? "") + "," + (DeviceSettings.FiscalInfo.ActiveCashier.Name ?? "") + "," + (DeviceSettings.FiscalInfo.ActiveCashier.Permissions.ToString() ?? "0");
+                        (DeviceSettings.FiscalInfo.ActiveCashier.ID ?? "") + "," + (DeviceSettings.FiscalInfo.ActiveCashier.Name ?? "") + "," + (((int)DeviceSettings.FiscalInfo.ActiveCashier.Permissions).ToString() ?? "0");
                     }
                     else
                     {
                         pString = "";
                     }
-                    return OPOS_ERC_Success;
+                    return OPOS_SUCCESS;
                 case 330:
                     if (AktifEvrak != null)
                     {
@@ -417,7 +416,7 @@ namespace DalraTro
                     {
                         pString = "";
                     }
-                    return OPOS_ERC_Success;
+                    return OPOS_SUCCESS;
                 // Joins the UUID of every non-null document in Evraklar. Because the join starts
                 // from the empty string, the result has a leading comma: two documents A and B
                 // give ",A,B".
@@ -430,7 +429,7 @@ namespace DalraTro
                             pString = String.Join(",", pString, Evraklar[i].FaturaUUID);
                         }
                     }
-                    return OPOS_ERC_Success;
+                    return OPOS_SUCCESS;
 
                 case 333:
                     // pData is cast to CardReaderType and the reading itself is left to the
@@ -440,7 +439,7 @@ namespace DalraTro
                     return base.DirectIO(lCommand, ref pData, ref pString);
             }
 
-            return OPOS_ERC_Success;
+            return OPOS_SUCCESS;
         }
         /// <summary>
         /// Query counterpart of DirectIO for numbered data items, with the same deferred-open step.
@@ -457,7 +456,7 @@ namespace DalraTro
             {
                 case 9:
                     Data = DeviceSettings.DeviceInfo.FiscalPrinterID;
-                    return OPOS_ERC_Success;
+                    return OPOS_SUCCESS;
 
                 // Maps a payment type code, passed as a character code in OptArgs, to its display
                 // name. It only works when the device both supports predefined payment lines and
@@ -471,7 +470,7 @@ namespace DalraTro
                         if (pt != null)
                         {
                             Data = pt.TypeName;
-                            return SetResultCode(OPOS_ERC_Success, 0);
+                            return SetResultCode(OPOS_SUCCESS, 0);
                         }
                         else
                             return SetResultCode(OPOS_E_ILLEGAL, 0);
@@ -482,8 +481,8 @@ namespace DalraTro
                 case FPTR_GD_CURRENT_TOTAL:
                     if (AktifEvrak != null) // loaded receipt
                     {
-                        Data = AktifEvrak.Items.Sum(x => x.total).ToString();
-                        return OPOS_ERC_Success;
+                        Data = AktifEvrak.Items.Sum(x => x.SignedCalculated).ToString();
+                        return OPOS_SUCCESS;
                     }
                     else
                     {
@@ -540,7 +539,7 @@ namespace DalraTro
             if (tt != null)
             {
                 VatRate = tt.taxRate;
-                return SetResultCode(OPOS_ERC_Success, 0);
+                return SetResultCode(OPOS_SUCCESS, 0);
 
             }
             else
@@ -570,8 +569,9 @@ namespace DalraTro
                 TEvrak _aktif = (TEvrak)XMLToObject(_schanged, Evrak);
                 if (_aktif != null)
                 {
+                    _aktif.Init(Evraklar, this, true);
                     Evrak = _aktif;
-                    return OPOS_ERC_Success;
+                    return OPOS_SUCCESS;
                 }
             }
 
@@ -735,7 +735,7 @@ namespace DalraTro
                 default:
                     break;
             }
-            return SetResultCode(OPOS_ERC_Success, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
@@ -754,6 +754,10 @@ namespace DalraTro
         {
             throw new NotImplementedException();
         }
+        public virtual int PrintXReport_() { throw new NotImplementedException(); }
+        public virtual int PrintReport_(int ReportType, string StartNum, string EndNum) { throw new NotImplementedException(); }
+        public virtual int PrintPeriodicTotalsReport_(string Date1, string Date2) { throw new NotImplementedException(); }
+        public virtual int PrintPowerLossReport_() { throw new NotImplementedException(); }
         /// <summary>
         /// Runs the device reset through InvokeOPOSMethod, then clears driver-side state only if
         /// that reset succeeded. After a failed reset the header flag, printer state and documents
@@ -767,9 +771,9 @@ namespace DalraTro
                 _HeaderPrinted = false;
                 // Returns the printer state to monitor and drops every pending document, so the
                 // next receipt starts from a clean state.
-                __SetProperty(PIDXFptr_PrinterState, OPOS_FPTR_PS_MONITOR, false);
+                __SetProperty(PIDXFptr_PrinterState, FPTR_PS_MONITOR, false);
                 Evraklar.Clear();
-                return SetResultCode(OPOS_ERC_Success, 0);
+                return SetResultCode(OPOS_SUCCESS, 0);
             }
             else
                 return _LastReturnValue;
@@ -804,7 +808,7 @@ namespace DalraTro
             catch (NotImplementedException)
             {
                 WriteTrace("SetDate(Date) not implemented");
-                return OPOS_ERC_Success;
+                return OPOS_SUCCESS;
             }
         }
         /// <summary>
@@ -852,7 +856,7 @@ namespace DalraTro
                 if (CashierID == "")
                 {
                     DeviceSettings.FiscalInfo.ActiveCashier = null;
-                    return SetResultCode(OPOS_ERC_Success, 0);
+                    return SetResultCode(OPOS_SUCCESS, 0);
                 }
             }
             String _Password;
@@ -884,7 +888,7 @@ namespace DalraTro
                     if (DeviceSettings.FiscalInfo.ActiveCashier != null)
                     {
                         WriteTrace("SetPOSID aynı kasiyerle çalıştırılıyor. işlem yapmaya gerek yok.");
-                        return OPOS_ERC_Success;
+                        return OPOS_SUCCESS;
                     }
                 }
             }
@@ -932,7 +936,7 @@ namespace DalraTro
                         if (DeviceSettings.FiscalInfo.ActiveCashier.Password.Equals(_Password))
                         {
                             WriteTrace("SetPOSID ( POSID : {0} Cashier : {1}, CashierLogin not implemented, login required, compare on Cashiers list and continue ", POSID, CashierID);
-                            return SetResultCode(OPOS_ERC_Success, 0);
+                            return SetResultCode(OPOS_SUCCESS, 0);
                         }
                         else
                         {
@@ -946,13 +950,20 @@ namespace DalraTro
                 else
                 {
                     WriteTrace("SetPOSID ( POSID : {0} Cashier : {1}, CashierLogin not implemented, login not required, continue ", POSID, CashierID);
-                    return SetResultCode(OPOS_ERC_Success, 0);
+                    return SetResultCode(OPOS_SUCCESS, 0);
                 }
             }           
             WriteTrace("SetPOSID ( POSID : {0} Cashier : {1} complete", POSID, CashierID);
-            return SetResultCode(OPOS_ERC_Success, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
         protected virtual int CashierLogin(string Name, string Password)
+        {
+            throw new NotImplementedException();
+        }
+        /// <summary>
+        /// Device hook that fills DeviceSettings.Cashiers from the device.
+        /// </summary>
+        protected virtual int LoadCashierList()
         {
             throw new NotImplementedException();
         }
@@ -964,7 +975,7 @@ namespace DalraTro
         {
             DeviceSettings.FiscalInfo.ActiveCashier = null;
             WriteTrace("CashierLogout complete");
-            return OPOS_ERC_Success;
+            return OPOS_SUCCESS;
         }
         protected virtual int ReadBankCardInfo(CardReaderType ReadType, ref string Info)
         {
@@ -996,7 +1007,7 @@ namespace DalraTro
         /// </summary>
         public virtual int PrintRecTaxID_(string TaxID)
         {
-            return OPOS_ERC_Success;
+            return OPOS_SUCCESS;
         }
         /// <summary>
         /// Checks that the device is ready, supports currency changes and has an open day. Passing

@@ -277,7 +277,7 @@ namespace DalraTro
 						DecimalSeparator = ".",
 						ThousandSeparator = ",",
 						Available = true,
-						AcceptFor = FiscalTransactionType.FPTR_TT_SALE | FiscalTransactionType.FPTR_TT_REFUND,
+						AcceptFor = FiscalTransactionType.FPTR_TT_SALE | FiscalTransactionType.FPTR_TT_REFUND | SaleOrRefund,
 						Default = true
 					});
 				}
@@ -850,6 +850,7 @@ namespace DalraTro
 				get { return Type.Type; }
 			}
 			public List<TEvrakOdemeBonus> BonusList = new List<TEvrakOdemeBonus>();
+			[XmlIgnore]
 			public List<object> SelectOnPos = new List<object>();
 
 			public TEvrakOdeme()
@@ -1026,7 +1027,7 @@ namespace DalraTro
 					_DeviceObj.__SetProperty(5, _outputID, false);
 
 					PaymentType nPaymentType = _DeviceObj.DeviceSettings.PaymentTypes.Find(x => x.Type == 'n');
-					EvrakDovizi = nPaymentType.DefaultCash(TransactionType);
+					EvrakDovizi = nPaymentType.DefaultCash(TransactionType == 0 ? FiscalTransactionType.FPTR_TT_SALE : TransactionType);
 				}
 			}
 			~TEvrak()

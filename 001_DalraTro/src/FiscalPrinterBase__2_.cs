@@ -14,6 +14,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Newtonsoft.Json;
 using Microsoft.Win32;
+using PrinterStates = DalraTro.FiscalPrinterBase;
+using FptrErrorCodeExtended = DalraTro.FiscalPrinterBase;
+using CommonProps = DalraTro.CommonBase;
 
 
 namespace DalraTro
@@ -38,7 +41,7 @@ namespace DalraTro
             // A parsed value of 0 or 1 marks the day as opened; for example "2" sets `DayOpened`
             // to false.
             if (Succeeded(_GetData(20, state, ref result)) && int.TryParse(result, out state))
-                __SetProperty((int)DeviceSettings.Prop.PIDXFptr_DayOpened, state <= 1, false );
+                __SetProperty((int)PIDXFptr_DayOpened, state <= 1, false );
 
             return 0;
         }
@@ -172,17 +175,17 @@ namespace DalraTro
 			// Every `GetValue` defaults to the current field value, so a missing key keeps
 			// whatever `DeviceInfo` already holds.
 			DeviceSettings.DeviceInfo.CapDocumentTypes = (FiscalDocumentType)(int)rk.GetValue("CapDocumentTypes", (int)DeviceSettings.DeviceInfo.CapDocumentTypes);
-			DeviceSettings.DeviceInfo.CapEscPos = (bool)rk.GetValue("EscPosCompatible", DeviceSettings.DeviceInfo.CapEscPos);
-			DeviceSettings.DeviceInfo.CapForeignCurrency = (bool)rk.GetValue("CapForeignCurrency", DeviceSettings.DeviceInfo.CapForeignCurrency);
-			DeviceSettings.DeviceInfo.CapOverrideCurrencyRate = (bool)rk.GetValue("CapOverrideCurrencyRate", DeviceSettings.DeviceInfo.CapOverrideCurrencyRate);
-			DeviceSettings.DeviceInfo.CapMultiBankCardPayment = (bool)rk.GetValue("CapMultiBankCardPayment", DeviceSettings.DeviceInfo.CapMultiBankCardPayment);
-			DeviceSettings.DeviceInfo.CapBankAppSelectOnPos = (bool)rk.GetValue("CapBankAppSelectOnPos", DeviceSettings.DeviceInfo.CapBankAppSelectOnPos);
-			DeviceSettings.DeviceInfo.CapBankAppBonusOnPos = (bool)rk.GetValue("CapBankAppBonusOnPos", DeviceSettings.DeviceInfo.CapBankAppBonusOnPos);
-			DeviceSettings.DeviceInfo.CapBankCardInfo = (bool)rk.GetValue("CapBankCardInfo", DeviceSettings.DeviceInfo.CapBankCardInfo);
-			DeviceSettings.DeviceInfo.CapBankAppList = (bool)rk.GetValue("CapBankAppList", DeviceSettings.DeviceInfo.CapBankAppList);
-			DeviceSettings.DeviceInfo.CapUnitType = (bool)rk.GetValue("CapUnitType", DeviceSettings.DeviceInfo.CapUnitType);
-			DeviceSettings.DeviceInfo.ReqSelectBankApp = (bool)rk.GetValue("SelectBankAppFirst", DeviceSettings.DeviceInfo.ReqSelectBankApp);
-			DeviceSettings.DeviceInfo.ReqSelectCashier = (bool)rk.GetValue("RequireSelectCashier", DeviceSettings.DeviceInfo.ReqSelectCashier);
+			DeviceSettings.DeviceInfo.CapEscPos = Convert.ToBoolean(rk.GetValue("EscPosCompatible", DeviceSettings.DeviceInfo.CapEscPos));
+			DeviceSettings.DeviceInfo.CapForeignCurrency = Convert.ToBoolean(rk.GetValue("CapForeignCurrency", DeviceSettings.DeviceInfo.CapForeignCurrency));
+			DeviceSettings.DeviceInfo.CapOverrideCurrencyRate = Convert.ToBoolean(rk.GetValue("CapOverrideCurrencyRate", DeviceSettings.DeviceInfo.CapOverrideCurrencyRate));
+			DeviceSettings.DeviceInfo.CapMultiBankCardPayment = Convert.ToBoolean(rk.GetValue("CapMultiBankCardPayment", DeviceSettings.DeviceInfo.CapMultiBankCardPayment));
+			DeviceSettings.DeviceInfo.CapBankAppSelectOnPos = Convert.ToBoolean(rk.GetValue("CapBankAppSelectOnPos", DeviceSettings.DeviceInfo.CapBankAppSelectOnPos));
+			DeviceSettings.DeviceInfo.CapBankAppBonusOnPos = Convert.ToBoolean(rk.GetValue("CapBankAppBonusOnPos", DeviceSettings.DeviceInfo.CapBankAppBonusOnPos));
+			DeviceSettings.DeviceInfo.CapBankCardInfo = Convert.ToBoolean(rk.GetValue("CapBankCardInfo", DeviceSettings.DeviceInfo.CapBankCardInfo));
+			DeviceSettings.DeviceInfo.CapBankAppList = Convert.ToBoolean(rk.GetValue("CapBankAppList", DeviceSettings.DeviceInfo.CapBankAppList));
+			DeviceSettings.DeviceInfo.CapUnitType = Convert.ToBoolean(rk.GetValue("CapUnitType", DeviceSettings.DeviceInfo.CapUnitType));
+			DeviceSettings.DeviceInfo.ReqSelectBankApp = Convert.ToBoolean(rk.GetValue("SelectBankAppFirst", DeviceSettings.DeviceInfo.ReqSelectBankApp));
+			DeviceSettings.DeviceInfo.ReqSelectCashier = Convert.ToBoolean(rk.GetValue("RequireSelectCashier", DeviceSettings.DeviceInfo.ReqSelectCashier));
 
 			// *****************************************
 		}
@@ -236,15 +239,15 @@ namespace DalraTro
 					DeviceSettings.DeviceInfo.Clear();
                     goto case ResetLevels.RL_OPENDEVICE1;
 				case ResetLevels.RL_OPENDEVICE1:
-					__SetProperty((int)DeviceSettings.Prop.PIDXFptr_DayOpened, false, false );
-					__SetProperty((int)DeviceSettings.Prop.PIDXFptr_ChangeDue, OPOSResources.SFPTR_ChangeDue, false );
-					__SetProperty((int)DeviceSettings.Prop.PIDXFptr_CapPercentAdjustment, true, true);
-					__SetProperty((int)DeviceSettings.Prop.PIDXFptr_CapSubPercentAdjustment, true, true);
-					__SetProperty((int)DeviceSettings.Prop.PIDXFptr_CapAmountAdjustment, true, true);
-					__SetProperty((int)DeviceSettings.Prop.PIDXFptr_CapSubAmountAdjustment, true, true);
+					__SetProperty((int)PIDXFptr_DayOpened, false, false );
+					__SetProperty((int)PIDXFptr_ChangeDue, OPOSResources.SFPTR_ChangeDue, false );
+					__SetProperty((int)PIDXFptr_CapPercentAdjustment, true, true);
+					__SetProperty((int)PIDXFptr_CapSubPercentAdjustment, true, true);
+					__SetProperty((int)PIDXFptr_CapAmountAdjustment, true, true);
+					__SetProperty((int)PIDXFptr_CapSubAmountAdjustment, true, true);
                     goto case ResetLevels.RL_OPENDEVICE2;
 				case ResetLevels.RL_OPENDEVICE2:
-					__SetProperty((int)DeviceSettings.Prop.PIDXFptr_DuplicateReceipt, false, false );
+					__SetProperty((int)PIDXFptr_DuplicateReceipt, false, false );
 					// Every level that reaches `OPENDEVICE2` resets `_StatesChecked` and the
 					// duplicate-receipt flag.
 					_StatesChecked = false;
@@ -265,13 +268,13 @@ namespace DalraTro
                     prn.Helper.ClearBuffer();
                     prn.Helper.Reset();
 
-                    _QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)DeviceSettings.Prop.PIDXFptr_QuantityLength));
+                    _QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityLength));
                     // A zero place value falls back to 9 before the adjustment below.
                     if (_QuantityMax == 0)
                         _QuantityMax = 9;
                     _QuantityMax = (1 - 1 / _QuantityMax) * _QuantityMax;
 
-                    _QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)DeviceSettings.Prop.PIDXFptr_QuantityDecimalPlaces));
+                    _QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityDecimalPlaces));
                     // Non-positive dividers fall back to 1, so the divisions that follow never
                     // divide by zero.
                     if (_QuantityDecimalDivider <= 0)
@@ -279,7 +282,7 @@ namespace DalraTro
                     // The quantity ceiling is scaled down by the quantity decimal divider.
                     _QuantityMax /= _QuantityDecimalDivider;
 
-                    _AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)DeviceSettings.Prop.PIDXFptr_AmountDecimalPlaces));
+                    _AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_AmountDecimalPlaces));
                     if (_AmountDecimalDivider <= 0)
                         _AmountDecimalDivider = 1;
 
@@ -291,7 +294,7 @@ namespace DalraTro
                     // `NumVatRates` is updated only when tax types were loaded; otherwise it keeps
                     // its previous value.
                     if (DeviceSettings.TaxTypes.Count > 0)
-                        __SetProperty((int)DeviceSettings.Prop.PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
+                        __SetProperty((int)PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
 
                     break;
 			}
@@ -431,17 +434,17 @@ namespace DalraTro
 						prn.Helper.ClearBuffer();
 						prn.Helper.Reset();
 
-						_QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)DeviceSettings.Prop.PIDXFptr_QuantityLength));
+						_QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityLength));
 						if (_QuantityMax == 0)
 							_QuantityMax = 9;
 						_QuantityMax = (1 - 1 / _QuantityMax) * _QuantityMax;
 
-						_QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)DeviceSettings.Prop.PIDXFptr_QuantityDecimalPlaces));
+						_QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityDecimalPlaces));
 						if (_QuantityDecimalDivider <= 0)
 							_QuantityDecimalDivider = 1;
 						_QuantityMax /= _QuantityDecimalDivider;
 
-						_AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)DeviceSettings.Prop.PIDXFptr_AmountDecimalPlaces));
+						_AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_AmountDecimalPlaces));
 						if (_AmountDecimalDivider <= 0)
 							_AmountDecimalDivider = 1;
 
@@ -449,7 +452,7 @@ namespace DalraTro
 							_DuzeltmeDegeri = 1.0M / _AmountDecimalDivider;
 
 						if (DeviceSettings.TaxTypes.Count > 0)
-							__SetProperty((int)DeviceSettings.Prop.PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
+							__SetProperty((int)PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
 
 						ResetParameters(ResetLevels.RL_OPENDEVICE2);
 						stageState++;
@@ -516,11 +519,34 @@ namespace DalraTro
 		}
 		#endregion Staged OpenService
 
+		#region Device hooks
+		// Each is called by name through InvokeOPOSMethod (LoadTaxInfos directly) and is written
+		// by the device driver. The NotImplementedException below reaches the caller, which skips
+		// the step, falls back to its Std* method or fails the call.
+		protected virtual int LoadTaxInfos(ref int _LoadState) { throw new NotImplementedException(); }
+		public virtual int BeginFiscalDocument_(int DocumentAmount) { throw new NotImplementedException(); }
+		public virtual int EndFiscalDocument_() { throw new NotImplementedException(); }
+		public virtual int BeginFiscalReceipt_(bool PrintHeader) { throw new NotImplementedException(); }
+		public virtual int EndFiscalReceipt_(bool PrintHeader) { throw new NotImplementedException(); }
+		public virtual int PrintRecTrailerLines() { throw new NotImplementedException(); }
+		public virtual int PrintAdditionalTrailerLines() { throw new NotImplementedException(); }
+		public virtual int BeginFixedOutput_(int Station, int DocumentType) { throw new NotImplementedException(); }
+		public virtual int EndFixedOutput_() { throw new NotImplementedException(); }
+		public virtual int BeginItemList_(int VatID) { throw new NotImplementedException(); }
+		public virtual int EndItemList_() { throw new NotImplementedException(); }
+		public virtual int BeginNonFiscal_() { throw new NotImplementedException(); }
+		public virtual int EndNonFiscal_() { throw new NotImplementedException(); }
+		public virtual int BeginTraining_() { throw new NotImplementedException(); }
+		public virtual int EndTraining_() { throw new NotImplementedException(); }
+		public virtual int PrintFiscalDocumentLine_(string DocumentLine) { throw new NotImplementedException(); }
+		public virtual int PrintFixedOutput_(int DocumentType, int LineNumber, string Data) { throw new NotImplementedException(); }
+		#endregion Device hooks
+
 	    public int BeginFiscalDocument(int DocumentAmount)
 	    {
 	        // Requires the slip fiscal document capability. The result is returned unchanged,
 	        // without `SetResultCode`.
-	        if (Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapSlpFiscalDocument)))
+	        if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpFiscalDocument)))
 	            return _LastReturnValue;
 
 	        int ret = InvokeOPOSMethod("BeginFiscalDocument_", new object[] {DocumentAmount});
@@ -528,8 +554,8 @@ namespace DalraTro
 	        if (ret == 0)
 	        {
 	            // Only a zero return moves the state to fixed output and marks the day opened.
-	            __SetProperty((int) DeviceSettings.Prop.PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
-				__SetProperty((int)DeviceSettings.Prop.PIDXFptr_DayOpened, true, false);
+	            __SetProperty((int) PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
+				__SetProperty((int)PIDXFptr_DayOpened, true, false);
 	        }
 
 	        return ret;
@@ -546,14 +572,14 @@ namespace DalraTro
                 return _LastReturnValue;
 
 			// StationSelection parameter validation, and disabling with capabilities.
-			if ( !__GetPropertyBool( (int)DeviceSettings.Prop.PIDXFptr_CapFiscalReceiptStation ) )
-				__SetProperty((int)DeviceSettings.Prop.PIDXFptr_FiscalReceiptStation, (int)DeviceSettings.FptrStation.FPTR_S_JOURNAL, true);
+			if ( !__GetPropertyBool( (int)PIDXFptr_CapFiscalReceiptStation ) )
+				__SetProperty((int)PIDXFptr_FiscalReceiptStation, (int)FPTR_S_JOURNAL, true);
 
 			// The monitor-state check runs when training is unsupported or active. A device that
 			// supports training but has it inactive skips it.
-			if ( __GetPropertyBool( (int)DeviceSettings.Prop.PIDXFptr_CapTrainingMode ) == false || __GetPropertyBool( (int)DeviceSettings.Prop.PIDXFptr_TrainingModeActive ))
+			if ( __GetPropertyBool( (int)PIDXFptr_CapTrainingMode ) == false || __GetPropertyBool( (int)PIDXFptr_TrainingModeActive ))
 			{
-				if (__GetPropertyInt((int) DeviceSettings.Prop.PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+				if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 					return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
 			}
 
@@ -563,8 +589,8 @@ namespace DalraTro
             AktifEvrak = new TEvrak(Evraklar, this);
 
             // Yeni Fiş Ayarlarının Oluşturulması
-            if (__GetPropertyBool((int)DeviceSettings.Prop.PIDXFptr_CapFiscalReceiptType))
-                AktifEvrak.ReceiptType = (FiscalReceiptType)__GetPropertyInt((int)DeviceSettings.Prop.PIDXFptr_FiscalReceiptType);
+            if (__GetPropertyBool((int)PIDXFptr_CapFiscalReceiptType))
+                AktifEvrak.ReceiptType = (FiscalReceiptType)__GetPropertyInt((int)PIDXFptr_FiscalReceiptType);
             else
                 AktifEvrak.ReceiptType = FiscalReceiptType.FPTR_RT_GENERIC;
 
@@ -579,16 +605,16 @@ namespace DalraTro
 
 	        if (ret == 0 )
 	        {
-	            __SetProperty((int) DeviceSettings.Prop.PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FISCAL_RECEIPT, false);
-				__SetProperty((int)DeviceSettings.Prop.PIDXFptr_DayOpened, true, false);
+	            __SetProperty((int) PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FISCAL_RECEIPT, false);
+				__SetProperty((int)PIDXFptr_DayOpened, true, false);
 
 
                 // The header is printed separately only when requested and `CapIndependentHeader`
                 // is set. If it fails, the state is already `FISCAL_RECEIPT`.
-                if ( PrintHeader && __GetPropertyBool((int)DeviceSettings.Prop.PIDXFptr_CapIndependentHeader)  && Failed(PrintRecHeader() ))
+                if ( PrintHeader && __GetPropertyBool((int)PIDXFptr_CapIndependentHeader)  && Failed(PrintRecHeader() ))
 					return _LastReturnValue;
 
-	            return SetResultCode();
+	            return SetResultCode(OPOS_SUCCESS);
 	        }
 
 
@@ -597,14 +623,14 @@ namespace DalraTro
 
 		public int BeginFixedOutput(int Station, int DocumentType)
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapFixedOutput)))
+            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapFixedOutput)))
                 return _LastReturnValue;
 
 			// The monitor-state check applies only when `Station` equals the fiscal receipt
 			// station and that capability exists.
-			if ( __GetPropertyBool((int)DeviceSettings.Prop.PIDXFptr_CapFiscalReceiptStation) && __GetPropertyInt( (int)DeviceSettings.Prop.PIDXFptr_FiscalReceiptStation ) == Station)
+			if ( __GetPropertyBool((int)PIDXFptr_CapFiscalReceiptStation) && __GetPropertyInt( (int)PIDXFptr_FiscalReceiptStation ) == Station)
 			{
-				if (__GetPropertyInt((int) DeviceSettings.Prop.PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+				if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 					return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, OPOSResources.SOPOS_EFPTR_WRONG_STATE + "\n BeginFixedOutput");
 			}
 
@@ -612,25 +638,25 @@ namespace DalraTro
 
             // `Station` is a bitmask, and each selected station needs its presence capability. For
             // example, receipt|slip checks both `CapRecPresent` and `CapSlpPresent`.
-            if (((Station & (int)DeviceSettings.FptrStation.FPTR_S_RECEIPT) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapRecPresent)) != 0))
+            if (((Station & (int)FPTR_S_RECEIPT) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)PIDXFptr_CapRecPresent)) != 0))
                 return nResult;
 
 
-            if (((Station & (int)DeviceSettings.FptrStation.FPTR_S_SLIP) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapSlpPresent)) != 0))
+            if (((Station & (int)FPTR_S_SLIP) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)PIDXFptr_CapSlpPresent)) != 0))
                 return nResult;
 
 
-            if (((Station & (int)DeviceSettings.FptrStation.FPTR_S_JOURNAL) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapJrnPresent)) != 0))
+            if (((Station & (int)FPTR_S_JOURNAL) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)PIDXFptr_CapJrnPresent)) != 0))
                 return nResult;
 
 			// Slip istasyonu sorgulanıyorsa ve slip yok ise hata dönüyoruz.
-			if ( ((Station & (int)DeviceSettings.FptrStation.FPTR_S_SLIP) != 0) && __GetPropertyBool((int)DeviceSettings.Prop.PIDXFptr_SlpEmpty))
+			if ( ((Station & (int)FPTR_S_SLIP) != 0) && __GetPropertyBool((int)PIDXFptr_SlpEmpty))
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_SLP_EMPTY, OPOSResources.SOPOS_EFPTR_SLP_EMPTY);
 
             if (Failed(InvokeOPOSMethod("BeginFixedOutput_", new object[] {Station, DocumentType})))
                 return _LastReturnValue;
 
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
 
             return OPOS_SUCCESS;
 		}
@@ -638,57 +664,93 @@ namespace DalraTro
         public virtual int BeginInsertion(int Timeout)
         {
             // Only the slip-present capability is checked; the result is returned directly.
-            return __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapSlpPresent);
+            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
+        }
+
+        public virtual int EndInsertion()
+        {
+            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
+        }
+
+        public virtual int BeginRemoval(int Timeout)
+        {
+            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
+        }
+
+        public virtual int EndRemoval()
+        {
+            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
         }
 
 		public int BeginItemList(int VatID)
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapItemList)))
+            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapItemList)))
                 return _LastReturnValue;
 
             // The second check uses the single-argument overload with `CapHasVatTable`.
-            if (Failed( __RequirementCheck( (int)DeviceSettings.Prop.PIDXFptr_CapHasVatTable)))
+            if (Failed( __RequirementCheck( (int)PIDXFptr_CapHasVatTable)))
                 return _LastReturnValue;
 
             if (Failed(InvokeOPOSMethod("BeginItemList_", new object[] {VatID})))
                 return _LastReturnValue;
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_ITEMLIST, false);
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_ITEM_LIST, false);
             return OPOS_SUCCESS;
 		}
 
 		public int BeginNonFiscal()
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapNonFiscalMode)))
+            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapNonFiscalMode)))
                 return _LastReturnValue;
 
 			// Non-fiscal mode can start only from the monitor state.
-			if (__GetPropertyInt((int) DeviceSettings.Prop.PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int)FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
             if (Failed(InvokeOPOSMethod("BeginNonFiscal_", new object[] {})))
                 return _LastReturnValue;
 
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_NONFISCAL, false);
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_NONFISCAL, false);
 
 			return OPOS_SUCCESS;
 		}
 
 		public int BeginTraining()
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapTrainingMode)))
+            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapTrainingMode)))
                 return _LastReturnValue;
 
 			// Training starts only from the monitor state and sets only `TrainingModeActive`;
 			// `PrinterState` is not changed.
-			if (__GetPropertyInt((int) DeviceSettings.Prop.PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
             if (Failed(InvokeOPOSMethod("BeginTraining_", new object[] {})))
                 return _LastReturnValue;
 
-			__SetProperty((int) DeviceSettings.Prop.PIDXFptr_TrainingModeActive, true, false);
+			__SetProperty((int) PIDXFptr_TrainingModeActive, true, false);
             return OPOS_SUCCESS;
 		}
+
+        /// <summary>
+        /// Prints one line of the fiscal document that BeginFiscalDocument opened, which is the
+        /// fixed output state.
+        /// </summary>
+        public int PrintFiscalDocumentLine(string DocumentLine)
+        {
+            if (Failed(prn.Flush()))
+                return _LastReturnValue;
+
+            if ( Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpFiscalDocument)))
+                return _LastReturnValue;
+
+            if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_FIXED_OUTPUT)
+                return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
+
+            if (Failed(InvokeOPOSMethod("PrintFiscalDocumentLine_", new object[] {DocumentLine})))
+                return _LastReturnValue;
+
+            return SetResultCode(OPOS_SUCCESS);
+        }
 
         public int EndFiscalDocument()
         {
@@ -696,14 +758,14 @@ namespace DalraTro
             if (Failed(prn.Flush()))
                 return _LastReturnValue;
 
-            if ( Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapSlpFiscalDocument)))
+            if ( Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpFiscalDocument)))
                 return _LastReturnValue;
 
             if (Failed(InvokeOPOSMethod("EndFiscalDocument_", new object[] {})))
                 return _LastReturnValue;
 
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
-            return SetResultCode();
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            return SetResultCode(OPOS_SUCCESS);
         }
 
 		/// <summary>
@@ -739,13 +801,13 @@ namespace DalraTro
                 || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_SIMPLE_INVOICE
                 || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_GENERIC)
             {
-                // A receipt with no items is voided with that text instead of closed, and the
-                // void's result is returned.
-                if (AktifEvrak.Items.Count == 0)
-                    return PrintRecVoid("*** Satışsız ***");
+                // A receipt with no items is voided with that text instead of closed; the void
+                // leaves FISCAL_RECEIPT_ENDING, so the receipt then ends as any other.
+                if (AktifEvrak.Items.Count == 0 && Failed(PrintRecVoid("*** Satışsız ***")))
+                    return _LastReturnValue;
 
                 // A receipt with items can close only from `FISCAL_RECEIPT_ENDING`.
-                if ((PrinterStates) __GetPropertyInt((int) DeviceSettings.Prop.PIDXFptr_PrinterState)
+                if (__GetPropertyInt((int) PIDXFptr_PrinterState)
                     != PrinterStates.FPTR_PS_FISCAL_RECEIPT_ENDING)
                     return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
             }
@@ -784,8 +846,8 @@ namespace DalraTro
             {
                 // Short-circuit evaluation invokes the additional trailer only when the capability
                 // is set and the text is non-empty.
-                if (__GetPropertyBool((int)DeviceSettings.Prop.PIDXFptr_CapAdditionalTrailer)
-                    && __GetPropertyStr((int)DeviceSettings.Prop.PIDXFptr_AdditionalTrailer) != ""
+                if (__GetPropertyBool((int)PIDXFptr_CapAdditionalTrailer)
+                    && __GetPropertyStr((int)PIDXFptr_AdditionalTrailer) != ""
                     && Failed(InvokeOPOSMethod("PrintAdditionalTrailerLines", new object[] { })))
                     return _LastReturnValue;
             }
@@ -829,7 +891,7 @@ namespace DalraTro
             _HeaderPrinted = false;
             // Only after every step succeeded are the header flag cleared and the state returned
             // to monitor.
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
 
             WriteTrace("EndFiscalReceipt complete.");
 
@@ -849,36 +911,50 @@ namespace DalraTro
             if (Failed(prn.Flush()))
                 return _LastReturnValue;
 
-            if (Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapFixedOutput)))
+            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapFixedOutput)))
                 return _LastReturnValue;
 
             if (Failed(InvokeOPOSMethod("EndFixedOutput_", new object[] {})))
                 return _LastReturnValue;
 
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+
+            return OPOS_SUCCESS;
+		}
+
+		public virtual int PrintFixedOutput(int DocumentType, int LineNumber, string Data)
+		{
+            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapFixedOutput)))
+                return _LastReturnValue;
+
+			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_FIXED_OUTPUT)
+				return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
+
+            if (Failed(InvokeOPOSMethod("PrintFixedOutput_", new object[] {DocumentType, LineNumber, Data})))
+                return _LastReturnValue;
 
             return OPOS_SUCCESS;
 		}
 
 		public virtual int EndItemList()
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapItemList)))
+            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapItemList)))
                 return _LastReturnValue;
-            if ( Failed( __RequirementCheck( (int)DeviceSettings.Prop.PIDXFptr_CapHasVatTable)))
+            if ( Failed( __RequirementCheck( (int)PIDXFptr_CapHasVatTable)))
                 return _LastReturnValue;
 			// Ending requires the item-list state.
-			if (__GetPropertyInt((int) DeviceSettings.Prop.PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_ITEMLIST)
+			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_ITEM_LIST)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
             if (Failed(InvokeOPOSMethod("EndItemList_", new object[] {})))
                 return _LastReturnValue;
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_ITEMLIST, false);
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
             return OPOS_SUCCESS;
 		}
 
 		public int EndNonFiscal()
 		{
-            if (Failed(__RequirementCheck(true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapNonFiscalMode)))
+            if (Failed(__RequirementCheck(true, true, true, (int)PIDXFptr_CapNonFiscalMode)))
                 return _LastReturnValue;
 
             // No printer-state check runs before the end call, unlike `BeginNonFiscal`.
@@ -886,24 +962,24 @@ namespace DalraTro
                 return _LastReturnValue;
 
 
-            __SetProperty((int)DeviceSettings.Prop.PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
 			
             return OPOS_SUCCESS;
 		}
 
 		public virtual int EndTraining()
 		{
-            if (Failed(__RequirementCheck(true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapTrainingMode)))
+            if (Failed(__RequirementCheck(true, true, true, (int)PIDXFptr_CapTrainingMode)))
                 return _LastReturnValue;
 			
             // Ending training requires the active flag; success clears it.
-            if ( __GetPropertyBool((int)DeviceSettings.Prop.PIDXFptr_TrainingModeActive) == false)
+            if ( __GetPropertyBool((int)PIDXFptr_TrainingModeActive) == false)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
 			if (Failed(InvokeOPOSMethod("EndTraining_", new object[] {})))
 				return _LastReturnValue;
 
-			__SetProperty((int)DeviceSettings.Prop.PIDXFptr_TrainingModeActive, false, false);
+			__SetProperty((int)PIDXFptr_TrainingModeActive, false, false);
 
             return OPOS_SUCCESS;
 		}
@@ -915,13 +991,13 @@ namespace DalraTro
             if (Failed(prn.Flush() ))
                 return _LastReturnValue;
 
-            if ( Failed(__RequirementCheck(true, true, true, (int)DeviceSettings.Prop.PIDXFptr_CapDuplicateReceipt)))
+            if ( Failed(__RequirementCheck(true, true, true, (int)PIDXFptr_CapDuplicateReceipt)))
                 return _LastReturnValue;
 
-            if ( __GetPropertyBool((int)DeviceSettings.Prop.PIDXFptr_DuplicateReceipt) == false )
+            if ( __GetPropertyBool((int)PIDXFptr_DuplicateReceipt) == false )
                 return SetResultCodeWithMsg( OPOS_E_ILLEGAL, 0, "DuplicateReceipt değeri false olduğundan fiş kaydedilmemiş.");
 
-            if (__GetPropertyInt((int) DeviceSettings.Prop.PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+            if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
                 return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
 
 			return OPOS_SUCCESS;

@@ -218,7 +218,7 @@ namespace DalraTro
         /// A receipt label (change due) rather than an error. The next message says the document
         /// was cancelled because the main program's total and the driver's total did not match.
         /// </summary>
-        public static String SFPTR_ChangeDue = "Para üstü";
+        public static String SFPTR_ChangeDue = "Para üstü     {0}";
         public static String SFPTR_CheckTotalVoidStd = "Ana programdan gelen toplam ile cihazın OPOS sürücüsünün hesapladığı değerler tutmadığından iptal edildi.";
 
         /// <summary>
