@@ -45,8 +45,8 @@ namespace PelroRo
         /// </summary>
         private int _LogLevel;
         /// <summary>
-        /// Set to true after a successful PrintSubtotal. Reset to false at every ResetParameters
-        /// level, including each new receipt.
+        /// Set to true after a successful PrintSubtotal. Reset to false at the create, open and
+        /// claim levels of ResetParameters.
         /// </summary>
         private bool _SubtotalPrinted;
         /// <summary>
@@ -476,13 +476,13 @@ namespace PelroRo
 
         /// <summary>
         /// Levels are cumulative. Create sets everything. Open skips the capability defaults. Claim
-        /// sets only the formatting values and the tax count. Receipt only resets _SubtotalPrinted.
+        /// sets only the formatting values and the tax count. All three reset _SubtotalPrinted.
         /// </summary>
         protected override void ResetParameters(CommonBase.ResetLevels Level)
         {
             base.ResetParameters(Level);
 
-            if (Level == CommonBase.ResetLevels.Create)
+            if (Level == CommonBase.ResetLevels.RL_CREATE)
             {
                 // These capability defaults run only at Create, and LoadPOSInfo assigns the same
                 // values again after loading.
@@ -499,7 +499,7 @@ namespace PelroRo
                 DeviceSettings.DeviceInfo.ReqSelectCashier = false;
             }
 
-            if (Level == CommonBase.ResetLevels.Create || Level == CommonBase.ResetLevels.Open)
+            if (Level == CommonBase.ResetLevels.RL_CREATE || Level == CommonBase.ResetLevels.RL_OPENDEVICE1)
             {
                 __SetProperty(9, 1, false);
                 __SetProperty(8, 1014001, false);
@@ -513,7 +513,7 @@ namespace PelroRo
                 __SetProperty(16016, int.MaxValue, false);
             }
 
-            if (Level == CommonBase.ResetLevels.Create || Level == CommonBase.ResetLevels.Open || Level == CommonBase.ResetLevels.Claim)
+            if (Level == CommonBase.ResetLevels.RL_CREATE || Level == CommonBase.ResetLevels.RL_OPENDEVICE1 || Level == CommonBase.ResetLevels.RL_CLAIMDEVICE)
             {
                 // The digit count 3 stored in 16021 is also what PrintRecItem_ and
                 // PrintRecItemVoid_ round quantities to.
@@ -525,7 +525,7 @@ namespace PelroRo
                 __SetProperty(16019, DeviceSettings.TaxTypes.Count, false);
             }
 
-            if (Level == CommonBase.ResetLevels.Create || Level == CommonBase.ResetLevels.Open || Level == CommonBase.ResetLevels.Claim || Level == CommonBase.ResetLevels.Receipt)
+            if (Level == CommonBase.ResetLevels.RL_CREATE || Level == CommonBase.ResetLevels.RL_OPENDEVICE1 || Level == CommonBase.ResetLevels.RL_CLAIMDEVICE)
             {
                 _SubtotalPrinted = false;
             }
@@ -567,14 +567,15 @@ namespace PelroRo
                 // The password is sent as given. A rejected sign-in returns the result HandleError
                 // stored.
                 CPResponse response = new CPResponse(Printer.SignInCashier(cashierNo, Password));
-                if (HandleError(response) != 0)
+                if (Failed(HandleError(response)))
                     return _LastReturnValue;
 
-                // A cashier unknown locally but accepted by the printer is added, named from the
-                // reply.
+                // The reply names the cashier. A cashier unknown locally but accepted by the
+                // printer is added under that name.
+                string name = response.GetNextParam();
                 if (cashier == null)
                 {
-                    cashier = new TCashierInfo() { ID = cashierNo.ToString(), Name = response.GetNextParam() };
+                    cashier = new TCashierInfo() { ID = cashierNo.ToString(), Name = name };
                     DeviceSettings.Cashiers.Add(cashier);
                 }
 
@@ -828,7 +829,7 @@ namespace PelroRo
             CPResponse response = null;
             switch (ReceiptType)
             {
-                case FiscalReceiptType.Sales:
+                case FiscalReceiptType.FPTR_RT_SALES:
                     if (__GetPropertyBool(PIDX_ASYNC))
                         break;
 
@@ -842,17 +843,17 @@ namespace PelroRo
                         DeviceSettings.FiscalInfo.FisNo = AktifEvrak.FiscalID.ReceiptNo;
                     break;
 
-                case FiscalReceiptType.Document:
+                case FiscalReceiptType.FPTR_RT_SIMPLE_INVOICE:
                     {
                         string taxId = "";
                         // TaxNumber uses the tax number, None leaves the ID empty, and every other
                         // ID type uses the personal ID number.
                         switch (AktifEvrak.ClientInfo.TaxIDType)
                         {
-                            case FiscalTaxIDType.TaxNumber:
+                            case FiscalTaxIDType.FPTR_TIT_VERGI_KIMLIK:
                                 taxId = AktifEvrak.ClientInfo.VergiKimlikNo;
                                 break;
-                            case FiscalTaxIDType.None:
+                            case FiscalTaxIDType.FPTR_TIT_UNDEFINED:
                                 break;
                             default:
                                 taxId = AktifEvrak.ClientInfo.TCKimlikNo;
@@ -865,10 +866,10 @@ namespace PelroRo
                             {
                                 switch (DocumentType.Value)
                                 {
-                                    case FiscalDocumentType.Receipt:
+                                    case FiscalDocumentType.FPTR_DOC_RECEIPT:
                                         response = new CPResponse(printer.PrintDocumentHeader());
                                         break;
-                                    case FiscalDocumentType.Invoice:
+                                    case FiscalDocumentType.FPTR_DOC_INVOICE:
                                         // Invoices, e-invoices and e-archive documents need an ID
                                         // number. They pass type 1, 2 or 3 to the header together
                                         // with the document ID and date.
@@ -876,20 +877,20 @@ namespace PelroRo
                                             return this.SetResultCodeWithMsg(114, 302, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
                                         response = new CPResponse(printer.PrintDocumentHeader(1, taxId, AktifEvrak.EvrakID.ToString(), AktifEvrak.EvrakTarihi));
                                         break;
-                                    case FiscalDocumentType.EInvoice:
+                                    case FiscalDocumentType.FPTR_DOC_E_INVOICE:
                                         if (taxId == "")
                                             return this.SetResultCodeWithMsg(114, 302, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
                                         response = new CPResponse(printer.PrintDocumentHeader(2, taxId, AktifEvrak.EvrakID.ToString(), AktifEvrak.EvrakTarihi));
                                         break;
-                                    case FiscalDocumentType.EArchive:
+                                    case FiscalDocumentType.FPTR_DOC_E_ARCHIVE_INVOICE:
                                         if (taxId == "")
                                             return this.SetResultCodeWithMsg(114, 302, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
                                         response = new CPResponse(printer.PrintDocumentHeader(3, taxId, AktifEvrak.EvrakID.ToString(), AktifEvrak.EvrakTarihi));
                                         break;
-                                    case FiscalDocumentType.FoodVoucher:
+                                    case FiscalDocumentType.FPTR_DOC_FOOD:
                                         response = new CPResponse(Printer.PrintFoodDocumentHeader());
                                         break;
-                                    case FiscalDocumentType.CurrentAccountCollection:
+                                    case FiscalDocumentType.FPTR_DOC_CURRENT_ACCOUNT_COLLECTION:
                                         response = new CPResponse(printer.PrintCurrentAccountCollectionDocumentHeader(taxId, AktifEvrak.ClientInfo.FullName, AktifEvrak.EvrakID.ToString(), AktifEvrak.EvrakTarihi, Convert.ToDecimal(AktifEvrak.Amount)));
                                         break;
                                 }
@@ -951,7 +952,7 @@ namespace PelroRo
         /// as the department. Quantity is an integer scaled by the quantity divisor and turned into
         /// a decimal according to the unit type.
         /// </summary>
-        public virtual int PrintRecItem_(string Description, decimal Price, int Quantity, int VatInfo, decimal UnitPrice, string UnitName)
+        public override int PrintRecItem_(string Description, decimal Price, int Quantity, int VatInfo, decimal UnitPrice, string UnitName)
         {
             int itemId = 0;
             int UnitType = 0;
@@ -961,8 +962,10 @@ namespace PelroRo
 
             int itemStatus = 0;
 
+            // The base passes the parsed description, which is null for a PLU number, so the PLU
+            // comes from the active line then.
             if (!Int32.TryParse(Description, out itemId))
-                itemId = 0;
+                itemId = AktifSatir.plu;
 
             // ADET, GR and KG select unit types 1, 2 and 3. An empty UnitName means 1, and any
             // other name uses the default rounding below.
@@ -1110,7 +1113,7 @@ namespace PelroRo
                     JSONItem item = new JSONItem()
                     {
                         Id = itemId,
-                        DeptId = VatInfo,
+                        DeptId = VatGroup,
                         Quantity = quantity,
                         Price = amount,
                         Name = Description,
@@ -1214,10 +1217,10 @@ namespace PelroRo
                     AsyncBuffer = new JSONDocument();
 
                 // Takes the active line's quantity off buffered items with the same description. A
-                // larger item is reduced; otherwise the whole item is removed and its rounded
-                // quantity is subtracted from what remains. Example: voiding 3 against buffered
-                // lines of 2 and 5 removes the 2 and leaves 4.
-                decimal remaining = (decimal)(AktifSatir.quantity / quantityDecimals);
+                // larger item is reduced; otherwise the whole item is removed and its quantity is
+                // subtracted from what remains. Example: voiding 3 against buffered lines of 2 and
+                // 5 removes the 2 and leaves 4.
+                decimal remaining = (decimal)AktifSatir.quantity / quantityDecimals;
                 while (remaining > 0)
                 {
                     JSONItem item = AsyncBuffer.FiscalItems.Find(x => x.Name.Equals(AktifSatir.description));
@@ -1228,7 +1231,7 @@ namespace PelroRo
                     }
                     else
                     {
-                        remaining -= (int)Math.Round(item.Quantity);
+                        remaining -= item.Quantity;
                         AsyncBuffer.FiscalItems.Remove(item);
                     }
                 }
@@ -1259,7 +1262,7 @@ namespace PelroRo
         /// Prints the subtotal without using the Amount argument. Success sets _SubtotalPrinted,
         /// and any failure or exception gives result 212 with the message.
         /// </summary>
-        public virtual int PrintRecSubtotal_(decimal Amount)
+        public override int PrintRecSubtotal_(decimal Amount)
         {
             try
             {
@@ -1284,7 +1287,7 @@ namespace PelroRo
         public override int PrintRecTotal_(decimal Total, decimal Payment, string Description)
         {
             CPResponse response;
-            if (AktifEvrak.ReceiptType == FiscalReceiptType.CashIn || AktifEvrak.ReceiptType == FiscalReceiptType.CashOut)
+            if (AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_CASH_IN || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_CASH_OUT)
                 return SetResultCode(0, 0);
 
             switch (AktifOdeme.Type.Type)
@@ -1430,10 +1433,10 @@ namespace PelroRo
             CPResponse response = null;
             switch (AktifEvrak.ReceiptType)
             {
-                case FiscalReceiptType.CashIn:
+                case FiscalReceiptType.FPTR_RT_CASH_IN:
                     response = new CPResponse(Printer.CashIn(Amount));
                     break;
-                case FiscalReceiptType.CashOut:
+                case FiscalReceiptType.FPTR_RT_CASH_OUT:
                     response = new CPResponse(Printer.CashOut(Amount));
                     break;
                 default:
@@ -1448,15 +1451,15 @@ namespace PelroRo
             // phase 4, else 114/207. Collection documents then return 0 without closing. Other
             // receipt types return 0 directly.
             if (AktifEvrak == null
-                || AktifEvrak.ReceiptType == FiscalReceiptType.Sales
-                || AktifEvrak.ReceiptType == FiscalReceiptType.Service
-                || AktifEvrak.ReceiptType == FiscalReceiptType.Document
-                || AktifEvrak.ReceiptType == FiscalReceiptType.Refund)
+                || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_SALES
+                || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_SERVICE
+                || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_SIMPLE_INVOICE
+                || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_REFUND)
             {
                 if (__GetPropertyInt(16020) != 4)
                     return this.SetResultCodeWithMsg(114, 207, "");
 
-                if (AktifEvrak.TransactionType == FiscalTransactionType.Collection)
+                if (AktifEvrak != null && AktifEvrak.TransactionType == FiscalTransactionType.FPTR_TT_COLLECTION)
                     return SetResultCode(0, 0);
 
                 // Passes false here, while ResetPrinter_ passes true when both a void and a normal
@@ -1521,21 +1524,21 @@ namespace PelroRo
         {
             if (Connection == null)
             {
-                if (ConnectionData.Type == CommonBase.ConnectionTypes.Serial && (ConnectionData.ComPort == "" || ConnectionData.BaudRate == 0)
-                    || ConnectionData.Type == CommonBase.ConnectionTypes.TCP && (ConnectionData.IP == "" || ConnectionData.TCPPort == 0))
+                if (ConnectionData.Type == CommonBase.ConnectionTypes.ctCOM && (ConnectionData.ComPort == "" || ConnectionData.BaudRate == 0)
+                    || ConnectionData.Type == CommonBase.ConnectionTypes.ctTCPIP && (ConnectionData.IP == "" || ConnectionData.TCPPort == 0))
                     return SetResultCode(403, 0);
 
                 switch (ConnectionData.Type)
                 {
-                    case CommonBase.ConnectionTypes.None:
+                    case CommonBase.ConnectionTypes.ctUnknown:
                         return SetResultCode(402, 0);
-                    case CommonBase.ConnectionTypes.Serial:
+                    case CommonBase.ConnectionTypes.ctCOM:
                         conn = new SerialConnection(ConnectionData.ComPort, ConnectionData.BaudRate);
                         break;
-                    case CommonBase.ConnectionTypes.TCP:
+                    case CommonBase.ConnectionTypes.ctTCPIP:
                         conn = new TCPConnection(ConnectionData.IP, ConnectionData.TCPPort);
                         break;
-                    case CommonBase.ConnectionTypes.USB:
+                    case CommonBase.ConnectionTypes.ctUSB:
                         return SetResultCode(402, 0);
                     default:
                         return this.SetResultCodeWithMsg(304, 0, "Invalid Connection Type");
@@ -1559,6 +1562,15 @@ namespace PelroRo
             if (!Connection.IsOpen)
                 return SetResultCode(401, 0);
 
+            return 0;
+        }
+
+        /// <summary>
+        /// The link is static and outlives this instance, so the next OpenConnection reuses it; it
+        /// stays open.
+        /// </summary>
+        protected override int CloseConnection()
+        {
             return 0;
         }
 
@@ -1769,7 +1781,7 @@ namespace PelroRo
                     {
                         // A printer without the currency command keeps only the default cash
                         // entry, and foreign currency is turned off.
-                        cash = paymentType.DefaultCash(FiscalTransactionType.Sale);
+                        cash = paymentType.DefaultCash(FiscalTransactionType.FPTR_TT_SALE);
                         ((PaymentBase)cash).Available = true;
                         DeviceSettings.DeviceInfo.CapForeignCurrency = false;
                         break;
@@ -1785,7 +1797,7 @@ namespace PelroRo
                 {
                     // Each bank list entry is a 4-character BKM ID followed by the bank name.
                     // Entries with a known ID are enabled again, and new ones are added with that
-                    // ID as AppId.
+                    // ID as BKMId and AppId.
                     response = new CPResponse(Printer.GetBankListOnEFT());
                     if (response.ErrorCode == 0)
                     {
@@ -1795,7 +1807,7 @@ namespace PelroRo
                             bankCard = (PaymentBankaKarti)paymentType.Details.Find(x => (x as PaymentBankaKarti).BKMId.Equals(bankInfo.Substring(0, 4)));
                             if (bankCard == null)
                             {
-                                bankCard = new PaymentBankaKarti() { AppId = bankInfo.Substring(0, 4) };
+                                bankCard = new PaymentBankaKarti() { AppId = bankInfo.Substring(0, 4), BKMId = bankInfo.Substring(0, 4) };
                                 ((PaymentBase)bankCard).Name = bankInfo.Substring(4);
                                 paymentType.Details.Add(bankCard);
                             }

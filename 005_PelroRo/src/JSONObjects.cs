@@ -7,6 +7,13 @@ using System.Collections.Generic;
 
 namespace PelroRo
 {
+    enum AdjustmentType { DISCOUNT }
+
+    /// <summary>
+    /// Payment kinds as the printer's PrintPayment numbers them: 0 cash, 1 card.
+    /// </summary>
+    enum PaymentType { CASH = 0, CREDIT_CARD = 1 }
+
     class Adjustment
     {
         /// <summary>

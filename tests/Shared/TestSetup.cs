@@ -17,18 +17,15 @@ namespace Tests
 	{
 		public static readonly string TracePath = Path.Combine(Path.GetTempPath(), "opos-tests-trace");
 
-		static TestSetup()
+		/// <summary>
+		/// Writes HKLM\Software\OLEForRetail\ServiceOPOS\class\device afresh with the given values,
+		/// and a trace folder for the service objects.
+		/// </summary>
+		public static void DeviceKey(string deviceClass, string device, params (string Name, object Value)[] values)
 		{
 			Directory.CreateDirectory(TracePath);
 			using (var rk = Registry.LocalMachine.CreateSubKey(@"Software\OLEForRetail\ServiceOPOS"))
 				rk.SetValue("TracePath", TracePath);
-		}
-
-		/// <summary>
-		/// Writes HKLM\Software\OLEForRetail\ServiceOPOS\class\device afresh with the given values.
-		/// </summary>
-		public static void DeviceKey(string deviceClass, string device, params (string Name, object Value)[] values)
-		{
 			string key = @"Software\OLEForRetail\ServiceOPOS\" + deviceClass + "\\" + device;
 			Registry.LocalMachine.DeleteSubKeyTree(key, false);
 			using (var rk = Registry.LocalMachine.CreateSubKey(key))
@@ -36,9 +33,15 @@ namespace Tests
 					rk.SetValue(v.Name, v.Value);
 		}
 
+		/// <summary>
+		/// The trace of a device, in the folder the registry names now.
+		/// </summary>
 		public static string ReadLog(string baseName)
 		{
-			string path = Path.Combine(TracePath, "OposSO_" + baseName + DateTime.Now.ToString("yyyyMMdd") + ".log");
+			string folder;
+			using (var rk = Registry.LocalMachine.OpenSubKey(@"Software\OLEForRetail\ServiceOPOS"))
+				folder = (string)rk.GetValue("TracePath");
+			string path = Path.Combine(folder, "OposSO_" + baseName + DateTime.Now.ToString("yyyyMMdd") + ".log");
 			using (var s = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 				return new StreamReader(s).ReadToEnd();
 		}
