@@ -76,5 +76,100 @@ namespace PelroRo.Tests
 			Assert.Equal(2, device.ZNo);
 			Assert.Equal(0, so.PrintRecCash(10m));
 		}
+
+		[Fact]
+		public void PaymentDescriptionsAreCheckedBeforeThePrinter()
+		{
+			Open();
+			Begin();
+			so.PrintRecItem("SUT", 100m, 1000, 1, 0, "");
+			Assert.Equal(114, so.PrintRecTotal(100m, 10m, "b,x=1"));
+			Assert.Equal(314, ResultCodeExtended);
+			Assert.Contains("\"x\"", so.GetPropertyString(1016001));
+			Assert.Equal(114, so.PrintRecTotal(100m, 10m, "n,c=999"));
+			Assert.Contains("'999(", so.GetPropertyString(1016001));
+			Assert.Throws<ParserException>(() => so.PrintRecTotal(100m, 10m, "b,c={1,2"));
+			// A key that does not apply to the type has no effect.
+			Assert.Equal(0, so.PrintRecTotal(100m, 10m, "n,a=1"));
+			Assert.Equal(0, so.PrintRecTotal(90m, 2m, "n,c=840,r=32.5"));
+			Assert.Equal(new[] { "NAKİT 10.00", "NAKİT 65.00" }, device.Paper.Skip(2));
+		}
+
+		[Fact]
+		public void AnEmptyReceiptIsVoidedAndEnds()
+		{
+			Open();
+			so.SetPropertyNumber(16547, 1);
+			Begin();
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+			Assert.Equal(1, so.GetPropertyNumber(16020));
+			Assert.Equal("FİŞ İPTAL EDİLDİ", device.Paper.Last());
+			Begin();
+		}
+
+		[Fact]
+		public void NewReceiptsKeepTheCurrencyList()
+		{
+			Open();
+			int[] counts = new int[2];
+			string text = "";
+			for (int i = 0; i < 2; i++)
+			{
+				Begin();
+				so.PrintRecItem("SUT", 10m, 1000, 1, 0, "");
+				so.PrintRecVoid("");
+				so.EndFiscalReceipt(false);
+				counts[i] = -1;
+				so.DirectIO(309, ref counts[i], ref text);
+			}
+			Assert.Equal(counts[0], counts[1]);
+		}
+
+		[Fact]
+		public void FlagsStoredByTheSetupAreRead()
+		{
+			Create(("CapBankCardInfo", "True"));
+			Assert.Equal(0, so.OpenService("FiscalPrinter", "HuginFP300", sink));
+			int data = 16114;
+			string text = "";
+			Assert.Equal(0, so.DirectIO(306, ref data, ref text));
+			Assert.Equal("True", text);
+		}
+
+		[Fact]
+		public void ItemTextsAreCheckedAndLooked()
+		{
+			Open();
+			Begin();
+			so.PrintRecItem("12", 15m, 1000, 2, 0, "");
+			// The PLU line has no description to compare with.
+			Assert.Equal(114, so.PrintRecItemVoid("Desc:Cola;", 15m, 1000, 2, 0, ""));
+			Assert.Equal(215, ResultCodeExtended);
+			so.SetPropertyNumber(16526, 1);
+			so.SetPropertyString(1016003, "IPTAL");
+			Assert.Equal(0, so.PrintRecItem("SUT", 10m, 1000, 1, 0, ""));
+			Assert.Equal(114, so.PrintRecItem("SUT IPTAL", 10m, 1000, 1, 0, ""));
+			Assert.Equal(215, ResultCodeExtended);
+			so.PrintRecTotal(25m, 25m, "n");
+			so.EndFiscalReceipt(false);
+			Assert.Equal(114, so.PrintRecTaxID("abc"));
+			Assert.Equal(302, ResultCodeExtended);
+		}
+
+		[Fact]
+		public void TheDocumentGoesToTheHostAsXml()
+		{
+			Open();
+			sink.DirectIOAnswer = (e, d, s) => e == 207 ? s.Replace("<Amount>0</Amount>", "<Amount>5</Amount>") : s;
+			Begin();
+			Assert.Equal(0, so.PrintRecItem("SUT", 30m, 1000, 1, 0, ""));
+			Assert.Equal(0, so.PrintRecTotal(30m, 30m, "b,b=\"998\",s=pos"));
+			int data = 2;
+			string xml = "";
+			Assert.Equal(0, so.DirectIO(207, ref data, ref xml));
+			Assert.Contains("<Amount>5</Amount>", xml);
+			Assert.Contains("EFT KREDİ KARTI 30.00", device.Paper);
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+		}
 	}
 }
