@@ -10,7 +10,9 @@
  *   Create <ProgId|class name>  creates the service object
  *   ErrorResponse <n>           the answer to SOError (default 12, OPOS_ER_CLEAR)
  *   Answer <event> <text>       the pString answer to an SODirectIO request
- *   <Method> <args...>          calls the method; an object parameter gets this sink
+ *   <Method> <args...>          calls the method; an object parameter gets this sink, a Type
+ *                               parameter the service object's class
+ *   <Interface>.<Method> ...    calls it through that interface (e.g. IOPOSSOSettings)
  */
 using System;
 using System.Collections.Generic;
@@ -138,9 +140,18 @@ namespace Host
 			throw new TypeLoadException("No class " + name);
 		}
 
+		/// <summary>
+		/// Interface.Method calls the method through that interface of the service object.
+		/// </summary>
 		private void Call(string name, string[] args)
 		{
-			foreach (MethodInfo method in so.GetType().GetMethods().Where(x => x.Name == name))
+			IEnumerable<MethodInfo> methods = so.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+			if (name.Contains("."))
+			{
+				methods = so.GetType().GetInterface(name.Substring(0, name.IndexOf('.'))).GetMethods();
+				name = name.Substring(name.IndexOf('.') + 1);
+			}
+			foreach (MethodInfo method in methods.Where(x => x.Name == name))
 			{
 				ParameterInfo[] parameters = method.GetParameters();
 				object[] values = new object[parameters.Length];
@@ -151,6 +162,8 @@ namespace Host
 					Type type = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
 					if (type == typeof(object))
 						values[i] = this;
+					else if (type == typeof(Type))
+						values[i] = so.GetType();
 					else if (parameters[i].IsOut)
 						values[i] = null;
 					else if (given < args.Length && TryConvert(args[given], type, out values[i]))

@@ -13,7 +13,7 @@ namespace BrireTix
     [global::System.Runtime.InteropServices.ProgIdAttribute("BrireTix.IXE280.11")]
     [global::System.Runtime.InteropServices.ComDefaultInterfaceAttribute(typeof(global::CaltaFen.IOPOSFiscalPrinterSO_1_14))]
     [global::System.Runtime.InteropServices.ClassInterface(global::System.Runtime.InteropServices.ClassInterfaceType.None)]
-    [global::DalraTro.CommonBase.VersionIndependentProgIDAttribute("BrireTix.IXE280")]
+    [global::DalraTro.CommonBase.VersionIndependentProgID("BrireTix.IXE280")]
     [global::System.Runtime.InteropServices.ComVisibleAttribute(true)]
     public class IXE280 : global::BrireTix.IngenicoBasic, global::CaltaFen.IOPOSSOSettings
     {
