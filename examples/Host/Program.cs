@@ -101,7 +101,7 @@ namespace Host
 					return;
 				case "Create":
 					so = Create(args[0]);
-					Console.WriteLine("= " + so.GetType().FullName);
+					Console.WriteLine("= " + so.GetType().FullName + " (" + so.GetType().Assembly.GetName().Name + ")");
 					return;
 				case "ErrorResponse":
 					errorResponse = int.Parse(args[0]);

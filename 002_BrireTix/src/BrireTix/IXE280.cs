@@ -8,7 +8,7 @@
  * class.
  */
 using Microsoft.Win32;
-using DalraTro.CommonBase;
+using static DalraTro.CommonBase;
 using CaltaFen;
 using System;
 using System.IO;
@@ -95,10 +95,10 @@ namespace BrireTix
             string sectionName = "CONNECTION";
 
             // Each run rewrites the CONNECTION keys for the current type; for a type other than
-            // Serial or Socket the section is left as it was.
+            // serial or TCP/IP the section is left as it was.
             switch (ConnectionData.Type)
             {
-                case ConnectionTypes.Serial:
+                case ConnectionTypes.ctCOM:
                     iniFile.WriteInteger(sectionName, "IsTcpConnection", 0);
                     // The \\.\ prefix names the port in the Win32 device namespace, so COM10 and
                     // above open the same way as COM1.
@@ -109,7 +109,7 @@ namespace BrireTix
                     iniFile.WriteInteger(sectionName, "Parity", ConnectionData.ParityBitstoInt());
                     iniFile.WriteInteger(sectionName, "StopBit", ConnectionData.StopBitsToInt());
                     break;
-                case ConnectionTypes.Socket:
+                case ConnectionTypes.ctTCPIP:
                     iniFile.WriteInteger(sectionName, "IsTcpConnection", 1);
                     iniFile.WriteString(sectionName, "IP", ConnectionData.IP);
                     iniFile.WriteInteger(sectionName, "Port", ConnectionData.TCPPort);
@@ -151,7 +151,7 @@ namespace BrireTix
                 DeviceSettings.DeviceInfo.ReqSelectCashier = true;
             }
 
-            return SetResultCode(SEC.OPOS_SUCCESS, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         #region "IOPOSSOSettings Methods"
