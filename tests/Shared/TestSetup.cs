@@ -15,7 +15,10 @@ namespace Tests
 {
 	public static class TestSetup
 	{
-		public static readonly string TracePath = Path.Combine(Path.GetTempPath(), "opos-tests-trace");
+		/// <summary>
+		/// The trace folder the example .reg files name too (%TEMP%\opos-trace).
+		/// </summary>
+		public static readonly string TracePath = Path.Combine(Path.GetTempPath(), "opos-trace");
 
 		/// <summary>
 		/// Writes HKLM\Software\OLEForRetail\ServiceOPOS\class\device afresh with the given values,
@@ -33,15 +36,9 @@ namespace Tests
 					rk.SetValue(v.Name, v.Value);
 		}
 
-		/// <summary>
-		/// The trace of a device, in the folder the registry names now.
-		/// </summary>
 		public static string ReadLog(string baseName)
 		{
-			string folder;
-			using (var rk = Registry.LocalMachine.OpenSubKey(@"Software\OLEForRetail\ServiceOPOS"))
-				folder = (string)rk.GetValue("TracePath");
-			string path = Path.Combine(folder, "OposSO_" + baseName + DateTime.Now.ToString("yyyyMMdd") + ".log");
+			string path = Path.Combine(TracePath, "OposSO_" + baseName + DateTime.Now.ToString("yyyyMMdd") + ".log");
 			using (var s = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 				return new StreamReader(s).ReadToEnd();
 		}
