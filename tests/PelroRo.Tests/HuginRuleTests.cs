@@ -145,6 +145,8 @@ namespace PelroRo.Tests
 			// The PLU line has no description to compare with.
 			Assert.Equal(114, so.PrintRecItemVoid("Desc:Cola;", 15m, 1000, 2, 0, ""));
 			Assert.Equal(215, ResultCodeExtended);
+			// A surcharge needs CapPositiveAdjustment, which the Hugin lacks.
+			Assert.Equal(106, so.PrintRecItemAdjustment(2, "Zam", 5m, 1));
 			so.SetPropertyNumber(16526, 1);
 			so.SetPropertyString(1016003, "IPTAL");
 			Assert.Equal(0, so.PrintRecItem("SUT", 10m, 1000, 1, 0, ""));
@@ -170,6 +172,24 @@ namespace PelroRo.Tests
 			Assert.Contains("<Amount>5</Amount>", xml);
 			Assert.Contains("EFT KREDİ KARTI 30.00", device.Paper);
 			Assert.Equal(0, so.EndFiscalReceipt(false));
+		}
+
+		[Fact]
+		public void ReportsAndModesTheHuginLacksAreRefused()
+		{
+			Open();
+			Assert.Equal(106, so.PrintXReport());
+			Assert.Equal(106, so.PrintPowerLossReport());
+			Assert.Equal(106, so.PrintReport(9, "1", "2"));
+			Assert.Equal(114, so.PrintPeriodicTotalsReport("01012026", "2026"));
+			Assert.Equal(219, ResultCodeExtended);
+			Assert.Equal(106, so.PrintNormal(2, "Bilgi"));
+			Assert.Equal(106, so.PrintFixedOutput(1, 1, "x"));
+			Assert.Equal(106, so.PrintFiscalDocumentLine("x"));
+			Assert.Equal(106, so.BeginRemoval(1000));
+			Begin();
+			Assert.Equal(114, so.PrintZReport());
+			Assert.Equal(207, ResultCodeExtended);
 		}
 	}
 }
