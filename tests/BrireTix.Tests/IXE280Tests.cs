@@ -30,7 +30,6 @@ namespace BrireTix.Tests
 		public void SetupInterfaceRegistersAndRemovesTheDevice()
 		{
 			TestSetup.DeviceKey("FiscalPrinter", "IXE280S");
-			Registry.LocalMachine.DeleteSubKeyTree(Key + "IXE280S");
 			IOPOSSOSettings setup = (IOPOSSOSettings)(object)new IXE280();
 			setup.CreateRegistry("IXE280S", "ide281", 11000000);
 			Assert.Equal("ide281", Read("IXE280S", "Model"));

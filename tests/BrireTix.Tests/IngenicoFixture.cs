@@ -39,7 +39,6 @@ namespace BrireTix.Tests
 		protected void Register(FiscalPrinterBase service, string device, string model = "IWE280", int version = 11000000, string fiscalId = "JI20000001")
 		{
 			TestSetup.DeviceKey("FiscalPrinter", device);
-			Registry.LocalMachine.DeleteSubKeyTree(Key + device);
 			service.CreateRegistry(device, model, version);
 			using (var rk = Registry.LocalMachine.OpenSubKey(Key + device, true))
 			{

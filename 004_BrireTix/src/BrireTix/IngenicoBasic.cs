@@ -174,8 +174,7 @@ namespace BrireTix
         /// </summary>
         public override int PrintRecItem_(string Description, decimal Price, int Quantity, int VatInfo, decimal UnitPrice, string UnitName)
         {
-            decimal quantity = (decimal)Quantity / PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
-            return TerminalError(terminal.TicketItem(GMP_Tools.GetBytesFromString(Description ?? AktifSatir.plu.ToString()), Price, quantity, VatInfo, GMP_Tools.GetBytesFromString(UnitName ?? "")));
+            return TerminalError(terminal.TicketItem(GMP_Tools.GetBytesFromString(Description ?? AktifSatir.plu.ToString()), Price, (decimal)Quantity / _QuantityDecimalDivider, VatInfo, GMP_Tools.GetBytesFromString(UnitName ?? "")));
         }
 
         /// <summary>
