@@ -376,9 +376,9 @@ namespace DalraTro
 
 			OpenLogFile("Base", FileShare.ReadWrite);
 
-			// This is the host executable, because the process main module is the host and not
-			// this driver's assembly.
-			string MainModuleName = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+			// This is the host executable: the entry assembly when there is one (under Mono the
+			// main module is the runtime), else the process main module, not this driver's assembly.
+			string MainModuleName = Assembly.GetEntryAssembly()?.Location ?? System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
 			WriteTrace("Main module : {0} ", MainModuleName);
 			WriteTrace("{0} construction complete (Common)", GetType().Name);
 		}
@@ -1195,8 +1195,9 @@ namespace DalraTro
 				case OPOS_IO_EXEHASHSHA256: 
 					{
 						HashAlgorithm hash;
-						// The main module is the host executable, not this driver's assembly.
-						string ModuleFile = Process.GetCurrentProcess().MainModule.FileName;
+						// The host executable, not this driver's assembly: the entry assembly when
+						// there is one (under Mono the main module is the runtime), else the main module.
+						string ModuleFile = Assembly.GetEntryAssembly()?.Location ?? Process.GetCurrentProcess().MainModule.FileName;
 
 						if (lCommand == OPOS_IO_EXEHASHMD5)
 							hash = MD5.Create();
@@ -1365,7 +1366,7 @@ namespace DalraTro
 		/// Turning this on creates the timer, started at once if TimerEnabled is true and paused
 		/// otherwise; turning it off disposes the timer.
 		/// </summary>
-		protected bool WithTimer { get { return bWithTimer; } set { if (bWithTimer != value) { if (value) { if (_timer == null) { if (TimerEnabled) _timer = new Timer(DoTimerEventBlock, this, 0, TimerInterval); else _timer = new Timer(DoTimerEventBlock, this, -1, TimerInterval); } } else { if (_timer != null) _timer.Dispose(); _timer = null; } } } }
+		protected bool WithTimer { get { return bWithTimer; } set { if (bWithTimer != value) { bWithTimer = value; if (value) { if (_timer == null) { if (TimerEnabled) _timer = new Timer(DoTimerEventBlock, this, 0, TimerInterval); else _timer = new Timer(DoTimerEventBlock, this, -1, TimerInterval); } } else { if (_timer != null) _timer.Dispose(); _timer = null; } } } }
 		/// <summary>
 		/// Pause-counter view: false adds one pause and true removes one, and the timer runs only
 		/// at zero. Example: two false sets give 2; one true gives 1 and the timer stays paused; a

@@ -261,8 +261,8 @@ namespace DalraTro
 				if (res == null)
 				{
 					// When no cash detail accepts the transaction type, a lira detail that accepts
-					// both sale and refund is appended and returned. Later calls then find this
-					// detail instead of adding another.
+					// sale, refund and that type is appended and returned. Later calls then find
+					// this detail instead of adding another.
 					Details.Add(res = new PaymentNakit()
 					{
 						Code = "949",

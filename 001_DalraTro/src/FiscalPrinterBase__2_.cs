@@ -806,7 +806,7 @@ namespace DalraTro
                 if (AktifEvrak.Items.Count == 0 && Failed(PrintRecVoid("*** Satışsız ***")))
                     return _LastReturnValue;
 
-                // A receipt with items can close only from `FISCAL_RECEIPT_ENDING`.
+                // A receipt, paid or voided, can close only from `FISCAL_RECEIPT_ENDING`.
                 if (__GetPropertyInt((int) PIDXFptr_PrinterState)
                     != PrinterStates.FPTR_PS_FISCAL_RECEIPT_ENDING)
                     return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);

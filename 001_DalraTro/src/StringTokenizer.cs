@@ -44,11 +44,6 @@ namespace DalraTro
 			}
 		}
 
-		/// <summary>
-		/// Text of the last Error call.
-		/// </summary>
-		public string ErrorMessage { get; private set; }
-
 		public Token Next()
 		{
 			return NextToken();
@@ -175,11 +170,10 @@ namespace DalraTro
 		}
 
 		/// <summary>
-		/// Keeps the message with the position of the current token and throws ParserException.
+		/// Throws ParserException; the message tells the reader what was expected.
 		/// </summary>
 		public void Error(string message)
 		{
-			ErrorMessage = string.Format("{0} ({1}-{2})", message, token.Line, token.Column);
 			throw new ParserException();
 		}
 	}

@@ -217,9 +217,8 @@ namespace GmpTerminal
 		/// <summary>
 		/// 'n' pays cash, 'b' by card; a card may not pay more than is left.
 		/// </summary>
-		public int TicketPayment(char type, decimal amount, out decimal remaining)
+		public int TicketPayment(char type, decimal amount)
 		{
-			remaining = 0;
 			int result = Check(TicketState.TicketOpen, TicketState.Payment);
 			if (result != TerminalCodes.Ok)
 				return result;
@@ -232,7 +231,6 @@ namespace GmpTerminal
 			device.Paid += amount;
 			device.State = TicketState.Payment;
 			device.Printed.Add(string.Format("{0} {1:0.00}", type == 'n' ? "NAKİT" : "KART", amount));
-			remaining = Math.Max(0, device.Total - device.Paid);
 			return TerminalCodes.Ok;
 		}
 

@@ -561,8 +561,8 @@ namespace Hugin.POS.CompactPrinter.FP300
 		}
 
 		/// <summary>
-		/// Sells the document's items by department, takes its payments, prints its footer notes and
-		/// closes the receipt when asked to.
+		/// Sells the document's items by department and closes the receipt when asked to; the
+		/// payments come through PrintPayment.
 		/// </summary>
 		public string PrintJSONDocumentDeptOnly(string json)
 		{
@@ -573,14 +573,6 @@ namespace Hugin.POS.CompactPrinter.FP300
 				if (!reply.StartsWith("0|"))
 					return reply;
 			}
-			foreach (JToken payment in document["Payments"])
-			{
-				ErrorCode error = Pay((decimal)payment["PaidTotal"], (int)payment["Type"] == 0, "ÖDEME");
-				if (error != ErrorCode.ERR_SUCCESS)
-					return Reply("PrintJSONDocumentDeptOnly", error);
-			}
-			foreach (JToken note in document["FooterNotes"])
-				D.Paper.Add((string)note);
 			if ((bool)document["EndOfReceiptInfo"]["CloseReceiptFlag"])
 				return CloseReceipt(false);
 			return Reply("PrintJSONDocumentDeptOnly", ErrorCode.ERR_SUCCESS);

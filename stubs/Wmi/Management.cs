@@ -1,8 +1,8 @@
 /*
  * Stand-in for the three System.Management (WMI) classes the Hugin driver uses to read the
- * motherboard serial. Mono's WMI is not implemented. A Win32_BaseBoard query returns the one board
- * whose serial the Linux kernel reports (/sys/class/dmi/id/board_serial) when that file can be
- * read, and no board otherwise; other queries return nothing.
+ * motherboard serial. Mono's WMI is not implemented. Its one query (Win32_BaseBoard) returns the
+ * one board whose serial the Linux kernel reports (/sys/class/dmi/id/board_serial) when that file
+ * can be read, and no board otherwise.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -37,18 +37,13 @@ namespace System.Management
 
 	public class ManagementObjectSearcher
 	{
-		private readonly string query;
-
 		public ManagementObjectSearcher(string queryString)
 		{
-			query = queryString;
 		}
 
 		public ManagementObjectCollection Get()
 		{
 			ManagementObjectCollection result = new ManagementObjectCollection();
-			if (query.IndexOf("Win32_BaseBoard", StringComparison.OrdinalIgnoreCase) < 0)
-				return result;
 			try
 			{
 				ManagementObject board = new ManagementObject();

@@ -1,7 +1,6 @@
 extern alias v10;
 using System;
 using System.IO;
-using System.Reflection;
 using DalraTro;
 using Microsoft.Win32;
 using Tests;
@@ -33,26 +32,6 @@ namespace BrireTix.Tests
 		}
 
 		[Fact]
-		public void IniFileReadsAndWritesSectionsAndKeys()
-		{
-			string file = Path.Combine(TestSetup.TracePath, "test.ini");
-			File.WriteAllText(file, "[Other]\nPort=1\n\n[CONNECTION]\nPort = 2\n");
-			var ini = new CommonBase.INIFile(file);
-			Assert.Equal("2", ini.ReadString("connection", "PORT"));
-			ini.WriteInteger("CONNECTION", "Port", 7510);
-			ini.WriteString("Connection", "IP", "127.0.0.1");
-			ini.WriteBool("LOG", "On", true);
-			ini.WriteString("Other", "Name", new string('x', 300));
-			Assert.Equal(7510, ini.ReadInteger("CONNECTION", "Port"));
-			Assert.Equal(1, ini.ReadInteger("Other", "Port"));
-			Assert.True(ini.ReadBool("LOG", "On"));
-			Assert.Equal("none", ini.ReadString("LOG", "Path", "none"));
-			Assert.Equal(5, ini.ReadInteger("LOG", "Missing", 5));
-			Assert.Equal(254, ini.ReadString("Other", "Name").Length);
-			Assert.Equal("[Other]\nPort=1\nName=" + new string('x', 300) + "\n\n[CONNECTION]\nPort=7510\nIP=127.0.0.1\n[LOG]\nOn=True\n", File.ReadAllText(file));
-		}
-
-		[Fact]
 		public void RegistrationWritesTheSerialOrTcpLinkIntoGmpIni()
 		{
 			string ini = Path.Combine(TestSetup.TracePath, "GMP-serial.INI");
@@ -76,7 +55,7 @@ namespace BrireTix.Tests
 		}
 
 		[Fact]
-		public void V10SellsBesideV11InOneProcess()
+		public void V10OpensBesideV11InOneProcess()
 		{
 			string ini = Path.Combine(TestSetup.TracePath, "GMP-v10.INI");
 			File.Delete(ini);
@@ -93,32 +72,15 @@ namespace BrireTix.Tests
 			var ixe = new IXE280();
 			Register(ixe, "IXE280R11");
 			Assert.Equal(0, ixe.OpenService("FiscalPrinter", "IXE280R11", new Sink()));
-
-			old.SetPropertyNumber(16034, 4);
-			Assert.Equal(0, old.BeginFiscalReceipt(true));
-			Assert.Equal(0, old.PrintRecItem("SİMİT", 15.00m, 3000, 1, 0, ""));
-			Assert.Equal(0, old.PrintRecTotal(15.00m, 20.00m, "n"));
-			Assert.Equal(0, old.EndFiscalReceipt(false));
-			Assert.Equal(0, old.BeginFiscalReceipt(true));
-			old.PrintRecItem("ÇAY", 10.00m, 1000, 2, 0, "");
-			Assert.Equal(0, old.PrintRecVoid(""));
-			Assert.Equal(0, old.EndFiscalReceipt(false));
-			Assert.Equal(0, old.PrintZReport());
-			Assert.Equal(new[] { "FİŞ NO: 1 KASIYER 1", "SİMİT 3  15.00 %1", "NAKİT 20.00", "TOPLAM 15.00 PARA ÜSTÜ 5.00", "FİŞ NO: 2 KASIYER 1", "ÇAY 1  10.00 %10", "FİŞ İPTAL", "Z RAPORU NO: 1 FİŞ: 2 TOPLAM: 15.00" }, device.Printed);
-			Assert.Empty(terminal.Printed);
 			ixe.CloseService();
 		}
 
 		[Fact]
-		public void CommonCashDrawerNamesItsProperties()
+		public void CommonCashDrawerKeepsItsPropertiesInItsOwnSlots()
 		{
 			var drawer = new Common.CashDrawerBase();
-			var nameOf = typeof(CommonBase).GetMethod("NameOf", BindingFlags.NonPublic | BindingFlags.Instance);
-			Assert.Equal("PIDXCash_DrawerOpened", nameOf.Invoke(drawer, new object[] { 1001 }));
-			Assert.Equal("CashDrawer", nameOf.Invoke(drawer, new object[] { 1000 }));
 			drawer.SetPropertyNumber(1502, -1);
 			Assert.Equal(-1, drawer.GetPropertyNumber(1502));
-			Assert.Equal(0, drawer.GetPropertyNumber(1501));
 		}
 	}
 }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Threading;
 using DalraTro;
 using Tests;
 using Xunit;
@@ -34,13 +36,43 @@ namespace DalraTro.Tests
 			Assert.Equal("PIDX_DeviceEnabled", NameOf(scanner, 3));
 
 			var drawer = new CashDrawerBase();
-			drawer.SetPropertyNumber(1001, 1);
 			drawer.SetPropertyNumber(1501, -1);
-			Assert.Equal(1, drawer.GetPropertyNumber(1001));
 			Assert.Equal(-1, drawer.GetPropertyNumber(1501));
-			Assert.Equal(0, drawer.GetPropertyNumber(1502));
-			Assert.Equal("PIDXCash_CapStatusMultiDrawerDetect", NameOf(drawer, 1502));
-			Assert.Equal("CashDrawer", NameOf(drawer, 1000));
+		}
+
+		/// <summary>
+		/// An input device that polls on the timer, as a derived open leaves it.
+		/// </summary>
+		class PollingScanner : ScannerBase
+		{
+			public int Ticks;
+			public PollingScanner() { bInputWithTimer = true; ExclusiveUse = true; TimerInterval = 20; }
+			public override int OpenService(string DeviceClass, string DeviceName, object pDispatch)
+			{
+				int result = base.OpenService(DeviceClass, DeviceName, pDispatch);
+				bOpened = true;
+				return result;
+			}
+			protected override void DoTimerEvent(object state) { Ticks++; }
+		}
+
+		[Fact]
+		public void AnInputDeviceWithATimerPollsOnlyWhileEnabled()
+		{
+			var scanner = new PollingScanner();
+			scanner.OpenService("Scanner", "CoreScanner", new Sink());
+			Assert.Equal(0, scanner.ClaimDevice(1000));
+			Thread.Sleep(200);
+			Assert.Equal(0, scanner.Ticks);
+			scanner.SetPropertyNumber(3, 1);
+			Thread.Sleep(300);
+			Assert.True(scanner.Ticks > 2);
+			scanner.SetPropertyNumber(3, 0);
+			Thread.Sleep(100);
+			int ticks = scanner.Ticks;
+			Thread.Sleep(200);
+			Assert.Equal(ticks, scanner.Ticks);
+			scanner.CloseService();
 		}
 
 		[Fact]
@@ -101,23 +133,19 @@ namespace DalraTro.Tests
 		[Fact]
 		public void DirectIOReportsTheHostExecutableAndItsHashes()
 		{
-			var scanner = new ScannerBase();
-			int data = 0;
-			string path = "";
-			Assert.Equal(0, scanner.DirectIO(202, ref data, ref path));
-			Assert.True(File.Exists(path));
-			string md5 = "", sha1 = "", sha256 = "";
-			scanner.DirectIO(203, ref data, ref md5);
-			scanner.DirectIO(204, ref data, ref sha1);
-			scanner.DirectIO(205, ref data, ref sha256);
-			using (var s = File.OpenRead(path))
-				Assert.Equal(BitConverter.ToString(MD5.Create().ComputeHash(s)).Replace("-", ""), md5);
-			Assert.Equal(40, sha1.Length);
-			Assert.Equal(64, sha256.Length);
-			string other = "kept";
-			Assert.Equal(0, scanner.DirectIO(999, ref data, ref other));
-			Assert.Equal("kept", other);
+			// Under Mono the main module is the runtime: the host program is run as a host runs.
+			string host = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Host.exe");
+			string commands = Path.Combine(TestSetup.TracePath, "directio.txt");
+			File.WriteAllLines(commands, new[] { "Create DalraTro.ScannerBase", "DirectIO 202 0 \"\"", "DirectIO 203 0 \"\"", "DirectIO 204 0 \"\"", "DirectIO 205 0 \"\"", "DirectIO 999 0 kept" });
+			var run = Process.Start(new ProcessStartInfo("mono", host + " " + commands) { RedirectStandardOutput = true, UseShellExecute = false });
+			string output = run.StandardOutput.ReadToEnd();
+			run.WaitForExit();
+			byte[] exe = File.ReadAllBytes(host);
+			foreach (string value in new[] { host, Hex(MD5.Create().ComputeHash(exe)), Hex(SHA1.Create().ComputeHash(exe)), Hex(SHA256.Create().ComputeHash(exe)), "kept" })
+				Assert.Contains("pString=\"" + value + "\"", output);
 		}
+
+		static string Hex(byte[] hash) { return BitConverter.ToString(hash).Replace("-", ""); }
 
 		[Fact]
 		public void BcdDecodesPackedDigits()

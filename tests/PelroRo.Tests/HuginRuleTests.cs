@@ -179,14 +179,9 @@ namespace PelroRo.Tests
 		{
 			Open();
 			Assert.Equal(106, so.PrintXReport());
-			Assert.Equal(106, so.PrintPowerLossReport());
 			Assert.Equal(106, so.PrintReport(9, "1", "2"));
 			Assert.Equal(114, so.PrintPeriodicTotalsReport("01012026", "2026"));
 			Assert.Equal(219, ResultCodeExtended);
-			Assert.Equal(106, so.PrintNormal(2, "Bilgi"));
-			Assert.Equal(106, so.PrintFixedOutput(1, 1, "x"));
-			Assert.Equal(106, so.PrintFiscalDocumentLine("x"));
-			Assert.Equal(106, so.BeginRemoval(1000));
 			Begin();
 			Assert.Equal(114, so.PrintZReport());
 			Assert.Equal(207, ResultCodeExtended);

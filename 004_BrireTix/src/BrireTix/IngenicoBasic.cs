@@ -182,8 +182,7 @@ namespace BrireTix
         /// </summary>
         public override int PrintRecTotal_(decimal Total, decimal Payment, string Description)
         {
-            decimal remaining;
-            return TerminalError(terminal.TicketPayment(AktifOdeme.Type.Type, AktifOdeme.ActualAmount, out remaining));
+            return TerminalError(terminal.TicketPayment(AktifOdeme.Type.Type, AktifOdeme.ActualAmount));
         }
 
         public override int EndFiscalReceipt_(bool PrintHeader)
