@@ -303,6 +303,7 @@ namespace DalraTro
 
             // The new item becomes the current line that later adjustments and voids walk back
             // from.
+            TEvrakSatir Previous = AktifSatir;
             AktifSatir = TargetItem;
 
             AktifSatir.Type = TEvrakSatirType.RecItem;
@@ -355,9 +356,12 @@ namespace DalraTro
 
             // The device receives the parsed description from the line rather than the raw
             // key:value text.
+            // A line the device refuses is taken out of the receipt again.
             if (Failed(InvokeOPOSMethod("PrintRecItem_", AktifSatir.description, Price, Quantity == 0 ? _QuantityDecimalDivider : Quantity, VatInfo, UnitPrice, (UnitName == null ? "" : UnitName))))
             {
                 WriteTrace("PrintRecItem failed.");
+                AktifEvrak.Items.Remove(AktifSatir);
+                AktifSatir = Previous;
                 return _LastReturnValue;
             }
 
@@ -947,6 +951,7 @@ namespace DalraTro
 
 
             //------DESCRIPTION
+            TEvrakSatir Previous = AktifSatir;
             AktifSatir = new TEvrakSatir(AktifEvrak);
 
             AktifSatir.Type = TEvrakSatirType.RecItemVoid;
@@ -985,8 +990,8 @@ namespace DalraTro
 
             AktifSatir.Related = TargetItem;
 
-            // The void is linked to the target before the device call, so it stays recorded even
-            // if the call fails.
+            // The void is linked to the target before the device call; if the call fails, the
+            // void is taken out of the target and the receipt again.
             if (TargetItem != null)
                 TargetItem.VoidWith.Add(AktifSatir);
 
@@ -995,6 +1000,9 @@ namespace DalraTro
             if (Failed(InvokeOPOSMethod("PrintRecItemVoid_", Description, Price, Quantity, VatInfo, UnitPrice, UnitName)))
             {
                 WriteTrace("PrintRecItemVoid failed.");
+                TargetItem?.VoidWith.Remove(AktifSatir);
+                AktifEvrak.Items.Remove(AktifSatir);
+                AktifSatir = Previous;
                 return _LastReturnValue;
             }
 

@@ -47,9 +47,9 @@ namespace DalraTro
             string pDegerliKagitSeri = "";
             bool pSelectOnPos = false;
             string pCurrencyCode = "";
-            // The rate defaults to 1, so a currency payment without r= passes the override check
-            // below, which only refuses rates other than 1.
-            double pRate = 1;
+            // The rate stays null without r=, so a currency payment then passes the override check
+            // below, which only refuses rates other than 1, and takes the currency's own rate.
+            double? pRate = null;
             MahsupEvrakType pMahEvrTip = MahsupEvrakType.FPTR_MET_UNKNOWN;
             DegerliKagitType pDegEvrTip = DegerliKagitType.FPTR_DKT_UNKNOWN;
             // Set by a ^ written before the card list braces; it is copied into
@@ -722,9 +722,13 @@ namespace DalraTro
             else
             {
                 // A new payment takes its Type from the device's configured payment types by the
-                // type letter. Both amounts start as Payment at rate 1, and the cash step may
-                // later change ActualAmount and the rate.
-                AktifOdeme = new TEvrakOdeme(AktifEvrak, DeviceSettings.PaymentTypes.Find(x => x.Type == pType));
+                // type letter, and a letter the device has no type for is refused. Both amounts
+                // start as Payment at rate 1, and the cash step may later change ActualAmount and
+                // the rate.
+                PaymentType type = DeviceSettings.PaymentTypes.Find(x => x.Type == pType);
+                if (type == null)
+                    return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, "Ödeme tipi '{0}' tanımlanmamış.", pType);
+                AktifOdeme = new TEvrakOdeme(AktifEvrak, type);
                 AktifOdeme.OriginalAmount = Payment;
                 AktifOdeme.ActualAmount = Payment;
                 AktifOdeme.CurrencyRate = 1;
@@ -750,18 +754,16 @@ namespace DalraTro
                                     "{0} dövizli ödemeyi desteklemiyor.");
 
                             // A rate other than 1 is refused unless the device can override rates.
-                            // With that capability the given rate is always used, or 1 if r= was
-                            // absent.
-                            if (pRate != 1 && !DeviceSettings.DeviceInfo.CapOverrideCurrencyRate)
+                            // With that capability a given rate is used.
+                            if (pRate.GetValueOrDefault(1) != 1 && !DeviceSettings.DeviceInfo.CapOverrideCurrencyRate)
                                 return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                                     "{0} satış anında döviz kurunu değiştiremez.");
 
-                            // Without override, the rate comes from the currency detail by
-                            // transaction direction: a sale uses BuyRate, while buy, refund and
-                            // void use SaleRate. Any other transaction type leaves CurrencyRate
-                            // unchanged.
-                            if (DeviceSettings.DeviceInfo.CapOverrideCurrencyRate)
-                                AktifOdeme.CurrencyRate = pRate;
+                            // Otherwise, the rate comes from the currency detail by transaction
+                            // direction: a sale uses BuyRate, while buy, refund and void use
+                            // SaleRate. Any other transaction type leaves CurrencyRate unchanged.
+                            if (DeviceSettings.DeviceInfo.CapOverrideCurrencyRate && pRate != null)
+                                AktifOdeme.CurrencyRate = pRate.Value;
                             else
                                 switch (AktifEvrak.TransactionType)
                                 {
@@ -802,6 +804,8 @@ namespace DalraTro
                         AktifOdeme.Sub = AktifOdeme.Type.Details.Find(x => (x as PaymentBankaKarti).BKMId == pBKMId);
                     else
                         AktifOdeme.Sub = AktifOdeme.Type.Details.Find(x => (x as PaymentBankaKarti).Name.Equals(pName, StringComparison.CurrentCultureIgnoreCase));
+                    if (AktifOdeme.Sub == null)
+                        return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, "Ödeme açıklamasındaki banka tanımlanmamış.");
 
                     // SelectOnPos collects what the POS should offer for selection: the card list,
                     // the payment itself when s=pos was given, and any bonus, installment or

@@ -144,6 +144,10 @@ namespace DalraTro
             // so that call only runs the completion step further down.
             if (this.__GetPropertyInt(PIDXFptr_PrinterState) != Consts.FPTR_PS_FISCAL_RECEIPT_ENDING)
             {
+                // A new payment registers itself in the receipt's Payments; one that then fails,
+                // in the description or at the device, is taken out again.
+                int paymentCount = AktifEvrak.Payments.Count;
+
                 // With predefined payment lines, an empty description is rejected with extended
                 // code 314. Otherwise PaymentDescriptionTypeInfo handles the payment and its
                 // description.
@@ -155,7 +159,10 @@ namespace DalraTro
                     }
 
                     if (Failed(this.PaymentDescriptionTypeInfo(Payment, Description)))
+                    {
+                        AktifEvrak.Payments.RemoveRange(paymentCount, AktifEvrak.Payments.Count - paymentCount);
                         return this._LastReturnValue;
+                    }
                 }
 
                 // When a correction has been added, the active payment must cover it, so an
@@ -187,6 +194,7 @@ namespace DalraTro
                 if (Failed(this.InvokeOPOSMethod("PrintRecTotal_", Total, Payment, Description)))
                 {
                     WriteTrace("PrintRecTotal failed.");
+                    AktifEvrak.Payments.RemoveRange(paymentCount, AktifEvrak.Payments.Count - paymentCount);
 
                     if (this._LastReturnValue == Consts.OPOS_E_EXTENDED && this.__GetPropertyInt(Consts.PIDX_ResultCodeExtended) == 310 && this.AktifOdeme.Void)
                     {

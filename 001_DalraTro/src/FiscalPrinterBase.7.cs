@@ -589,11 +589,12 @@ namespace DalraTro
                     // Only the main document kind is tested, with dispatch-note and tax-free bits
                     // masked off. A value with two kinds set, such as INVOICE together with
                     // E_INVOICE, matches no case and skips the customer prompts.
-                    switch (Evrak.DocumentType & (FiscalDocumentType.FPTR_DOC_RECEIPT | FiscalDocumentType.FPTR_DOC_INVOICE | FiscalDocumentType.FPTR_DOC_E_INVOICE | FiscalDocumentType.FPTR_DOC_E_ARCHIVE_INVOICE | FiscalDocumentType.FPTR_DOC_FOOD | FiscalDocumentType.FPTR_DOC_PARK | FiscalDocumentType.FPTR_DOC_ADVANCED_PAYMENT | FiscalDocumentType.FPTR_DOC_TRAVEL_TICKET))
+                    switch (Evrak.DocumentType & (FiscalDocumentType.FPTR_DOC_RECEIPT | FiscalDocumentType.FPTR_DOC_INVOICE | FiscalDocumentType.FPTR_DOC_E_INVOICE | FiscalDocumentType.FPTR_DOC_E_ARCHIVE_INVOICE | FiscalDocumentType.FPTR_DOC_FOOD | FiscalDocumentType.FPTR_DOC_PARK | FiscalDocumentType.FPTR_DOC_ADVANCED_PAYMENT | FiscalDocumentType.FPTR_DOC_TRAVEL_TICKET | FiscalDocumentType.FPTR_DOC_CURRENT_ACCOUNT_COLLECTION))
                     {
                         case FiscalDocumentType.FPTR_DOC_INVOICE:
                         case FiscalDocumentType.FPTR_DOC_E_INVOICE:
                         case FiscalDocumentType.FPTR_DOC_E_ARCHIVE_INVOICE:
+                        case FiscalDocumentType.FPTR_DOC_CURRENT_ACCOUNT_COLLECTION:
                             // The series and number are read from AktifEvrak, the active receipt,
                             // rather than from the Evrak argument. The request is made only while
                             // the series is blank.

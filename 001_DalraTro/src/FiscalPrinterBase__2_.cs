@@ -801,9 +801,10 @@ namespace DalraTro
                 || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_SIMPLE_INVOICE
                 || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_GENERIC)
             {
-                // A receipt with no items is voided with that text instead of closed; the void
-                // leaves FISCAL_RECEIPT_ENDING, so the receipt then ends as any other.
-                if (AktifEvrak.Items.Count == 0 && Failed(PrintRecVoid("*** Satışsız ***")))
+                // A receipt with no items is voided with that text instead of closed, unless it
+                // is voided already; the void leaves FISCAL_RECEIPT_ENDING, so the receipt then
+                // ends as any other.
+                if (AktifEvrak.Items.Count == 0 && AktifEvrak.TransactionType != FiscalTransactionType.FPTR_TT_VOID && Failed(PrintRecVoid("*** Satışsız ***")))
                     return _LastReturnValue;
 
                 // A receipt, paid or voided, can close only from `FISCAL_RECEIPT_ENDING`.

@@ -511,6 +511,7 @@ namespace PelroRo
                 __SetProperty(16549, true, false);
                 __SetProperty(16035, 24, false);
                 __SetProperty(16016, int.MaxValue, false);
+                __SetProperty(16540, !__GetPropertyBool(PIDX_ASYNC), false);
             }
 
             if (Level == CommonBase.ResetLevels.RL_CREATE || Level == CommonBase.ResetLevels.RL_OPENDEVICE1 || Level == CommonBase.ResetLevels.RL_CLAIMDEVICE)
@@ -1843,7 +1844,12 @@ namespace PelroRo
             if (Pidx == 16002)
             {
                 if (OldValue != NewValue && (int)NewValue == 0)
+                {
+                    // SendAsyncBuffer sends only in async mode, so the old value stands meanwhile.
+                    __SetProperty(16002, (int)OldValue, true);
                     SendAsyncBuffer();
+                    __SetProperty(16002, (int)NewValue, true);
+                }
                 __SetProperty(16540, (int)NewValue == 0, true);
             }
             base.__PropertyChanged(Pidx, OldValue, NewValue);

@@ -311,10 +311,14 @@ namespace Hugin.POS.CompactPrinter.FP300
 			return Reply("GetLastDocumentInfo", ErrorCode.ERR_SUCCESS, D.ReceiptNo, D.ZNo, D.EkuNo, "", D.LastDocument.ToString("yyyy-MM-dd"), D.LastDocument.ToString("HH:mm:ss"), D.DocCount, (double)D.LastTotal, D.SalesCount, (double)D.SalesTotal);
 		}
 
+		/// <summary>
+		/// The receipt number as a 16-digit document number, which reads both as the number and
+		/// as a document ID of a 7-character series and a 9-digit sequence.
+		/// </summary>
 		public string PrintDocumentHeader()
 		{
 			ErrorCode error = OpenDocument("FİŞ");
-			return Reply("PrintDocumentHeader", error, D.ReceiptNo);
+			return Reply("PrintDocumentHeader", error, D.ReceiptNo.ToString("D16"));
 		}
 
 		/// <summary>
@@ -393,6 +397,8 @@ namespace Hugin.POS.CompactPrinter.FP300
 		{
 			if (D.Status != StatusCode.ST_SELLING && D.Status != StatusCode.ST_SUBTOTAL)
 				return Reply(command, ErrorCode.ERR_INVALID_STATE);
+			if (Blocked(false) != ErrorCode.ERR_SUCCESS)
+				return Reply(command, Blocked(false));
 			if (quantity <= 0)
 				return Reply(command, ErrorCode.ERR_INVALID_QUANTITY);
 			List<FP300Line> sold = D.Lines.Where(match).ToList();

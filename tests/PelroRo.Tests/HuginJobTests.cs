@@ -121,7 +121,7 @@ namespace PelroRo.Tests
 		{
 			Open();
 			sink.DirectIOAnswer = (e, d, s) => e == 312 ? "ABC2026000000123" : e == 319 ? "Ali" : e == 320 ? "Veli" : e == 311 ? "2" : e == 315 ? "Merkez" : e == 314 ? "1234567890" : e == 310 ? docType : s;
-			foreach (var type in new[] { ("2", "FATURA ABC2026000000123"), ("4", "E-FATURA ABC2026000000123"), ("8", "E-ARŞİV ABC2026000000123"), ("16", "YEMEK ÇEKİ"), ("512", "CARİ HESAP TAHSİLAT") })
+			foreach (var type in new[] { ("1", "FİŞ NO"), ("2", "FATURA ABC2026000000123"), ("4", "E-FATURA ABC2026000000123"), ("8", "E-ARŞİV ABC2026000000123"), ("16", "YEMEK ÇEKİ"), ("512", "CARİ HESAP TAHSİLAT ABC2026000000123 Ali Veli") })
 			{
 				docType = type.Item1;
 				device.Paper.Clear();
@@ -132,7 +132,7 @@ namespace PelroRo.Tests
 				Assert.Equal(0, so.EndFiscalReceipt(false));
 			}
 			Assert.Contains(sink.Events, x => x.StartsWith("DirectIO 314 "));
-			Assert.Equal(5, device.SalesCount);
+			Assert.Equal(6, device.SalesCount);
 		}
 		private string docType;
 
@@ -151,6 +151,23 @@ namespace PelroRo.Tests
 			Assert.DoesNotContain(device.Paper, x => x.StartsWith("ELMA"));
 			Assert.Equal(0, so.EndFiscalReceipt(false));
 			Assert.Equal(1, device.SalesCount);
+		}
+
+		[Fact]
+		public void SwitchingAsyncOffSendsTheBufferedItemsAndAllowsSubtotals()
+		{
+			Open();
+			Assert.NotEqual(0, so.GetPropertyNumber(16540));
+			so.SetPropertyNumber(16002, 1);
+			Assert.Equal(0, so.GetPropertyNumber(16540));
+			Begin();
+			so.PrintRecItem("ARMUT", 18.00m, 1000, 1, 0, "");
+			so.SetPropertyNumber(16002, 0);
+			Assert.NotEqual(0, so.GetPropertyNumber(16540));
+			Assert.Equal(0, so.PrintRecItem("ELMA", 10.00m, 1000, 1, 0, ""));
+			Assert.Equal(0, so.PrintRecTotal(28.00m, 30.00m, "n"));
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+			Assert.Equal("TOPLAM 28.00 PARA ÜSTÜ 2.00", device.Paper.Last());
 		}
 
 		[Fact]

@@ -92,7 +92,47 @@ namespace PelroRo.Tests
 			// A key that does not apply to the type has no effect.
 			Assert.Equal(0, so.PrintRecTotal(100m, 10m, "n,a=1"));
 			Assert.Equal(0, so.PrintRecTotal(90m, 2m, "n,c=840,r=32.5"));
-			Assert.Equal(new[] { "NAKİT 10.00", "NAKİT 65.00" }, device.Paper.Skip(2));
+			// Without r= the currency's own rate applies: 2 euros at 35.1.
+			Assert.Equal(0, so.PrintRecTotal(25m, 2m, "n,c=978"));
+			Assert.Equal(new[] { "NAKİT 10.00", "NAKİT 65.00", "NAKİT 70.20" }, device.Paper.Skip(2).Take(3));
+		}
+
+		[Fact]
+		public void APaymentThatFailsLeavesNoTrace()
+		{
+			Open();
+			Begin();
+			so.PrintRecItem("SUT", 147.60m, 1000, 1, 0, "");
+			so.PrintRecTotal(147.60m, 20m, "n");
+			Assert.Equal(114, so.PrintRecTotal(127.60m, 20m, "b,b=\"4321\""));
+			Assert.Equal(314, ResultCodeExtended);
+			Assert.Equal(114, so.PrintRecTotal(127.60m, 20m, "x"));
+			Assert.Equal(314, ResultCodeExtended);
+			device.PaperOut = true;
+			Assert.Equal(111, so.PrintRecTotal(127.60m, 20m, "n"));
+			device.PaperOut = false;
+			// The void pays the rest in cash: what the printer still owes.
+			Assert.Equal(0, so.PrintRecVoid(""));
+			Assert.Contains("NAKİT 127.60", device.Paper);
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+		}
+
+		[Fact]
+		public void ALineThePrinterRefusesLeavesTheReceiptAsItWas()
+		{
+			Open();
+			Begin();
+			so.PrintRecItem("KIRAZ", 219.50m, 1000, 1, 0, "");
+			Assert.Equal(114, so.PrintRecItem("77", 9m, 1000, 1, 0, ""));
+			device.PaperOut = true;
+			Assert.Equal(111, so.PrintRecItemVoid("KIRAZ", 219.50m, 1000, 1, 0, ""));
+			device.PaperOut = false;
+			int opt = 0;
+			string total = "";
+			so.GetData(1, ref opt, ref total);
+			Assert.Equal("219.50", total);
+			Assert.Equal(0, so.PrintRecTotal(219.50m, 219.50m, "n"));
+			Assert.Equal(0, so.EndFiscalReceipt(false));
 		}
 
 		[Fact]
@@ -104,6 +144,12 @@ namespace PelroRo.Tests
 			Assert.Equal(0, so.EndFiscalReceipt(false));
 			Assert.Equal(1, so.GetPropertyNumber(16020));
 			Assert.Equal("FİŞ İPTAL EDİLDİ", device.Paper.Last());
+			// A receipt the host voided already is only ended.
+			Begin();
+			Assert.Equal(0, so.PrintRecVoid("Boş"));
+			device.Paper.Clear();
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+			Assert.Empty(device.Paper);
 			Begin();
 		}
 
