@@ -447,6 +447,8 @@ namespace DalraTro
 
             //------DESC//DESCRIPTION
 
+            TEvrakSatir Previous = AktifSatir;
+            TEvrakElement TargetRelated = TargetItem?.Related;
             AktifSatir = new TEvrakSatir(AktifEvrak);
 
 
@@ -512,9 +514,14 @@ namespace DalraTro
             }
 
 
+            // An adjustment the device refuses is taken out of the receipt again.
             if (Failed(InvokeOPOSMethod("PrintRecItemAdjustment_", AdjustmentType, Description, Amount, VatInfo)))
             {
                 WriteTrace("PrintRecItemAdjustment failed.");
+                AktifEvrak.Items.Remove(AktifSatir);
+                if (TargetItem != null)
+                    TargetItem.Related = TargetRelated;
+                AktifSatir = Previous;
                 return _LastReturnValue;
             }
 

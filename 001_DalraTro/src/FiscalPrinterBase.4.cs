@@ -131,6 +131,7 @@ namespace DalraTro
             while (s != null && !(s.IsSaleElement() || s.IsAdjustmentElement()))
                 s = s.Prev; // Find last adjustable element
 
+            TEvrakSatir Previous = AktifSatir;
             AktifSatir = new TEvrakSatir(AktifEvrak);
             AktifSatir.Type = TEvrakSatirType.SubtotalAdjustment;
             AktifSatir.adjustmentType = AdjustmentType;
@@ -157,11 +158,12 @@ namespace DalraTro
                 }
             }
 
-            // The adjustment line is already set as AktifSatir, so it stays in place even when the
-            // device call fails.
+            // An adjustment the device refuses is taken out of the receipt again.
             if (Failed(InvokeOPOSMethod("PrintRecSubtotalAdjustment_", AdjustmentType, Description, Amount)))
             {
                 WriteTrace("PrintRecSubtotalAdjustment_ failed.");
+                AktifEvrak.Items.Remove(AktifSatir);
+                AktifSatir = Previous;
                 return _LastReturnValue;
             }
 

@@ -391,15 +391,18 @@ namespace PelroRo
                         case 2:
                             if (AsyncBuffer.FiscalItems.Count != 0)
                             {
-                                // The whole buffer is serialized to JSON. Items are cleared only
-                                // after a status check succeeds, so they stay buffered if that
-                                // check fails.
+                                // The whole buffer is serialized to JSON. Items and adjustments
+                                // are cleared only after a status check succeeds, so they stay
+                                // buffered if that check fails.
                                 response = new CPResponse(printer.PrintJSONDocumentDeptOnly(CommonBase.JSonFromClass<JSONDocument>(AsyncBuffer, false, null)));
                                 if (response.EnumErrorCode == FP300Service.ErrorCode.ERR_SUCCESS)
                                 {
                                     response = new CPResponse(printer.CheckPrinterStatus());
                                     if (HandleError(response) == 0)
+                                    {
                                         AsyncBuffer.FiscalItems.Clear();
+                                        AsyncBuffer.Adjustments.Clear();
+                                    }
                                 }
                                 else
                                     return HandleError(response);
@@ -1279,6 +1282,53 @@ namespace PelroRo
             {
                 return this.SetResultCodeWithMsg(212, 0, ex.Message);
             }
+        }
+
+        public override int PrintRecItemAdjustment_(int AdjustmentType, string Description, decimal Amount, int VatInfo)
+        {
+            return PrintDiscount(false, AdjustmentType, Description, Amount);
+        }
+
+        public override int PrintRecSubtotalAdjustment_(int AdjustmentType, string Description, decimal Amount)
+        {
+            return PrintDiscount(true, AdjustmentType, Description, Amount);
+        }
+
+        /// <summary>
+        /// Discounts only: an amount (type 1) or a whole percent (type 3) off the last item or off
+        /// the subtotal, with Description as its note; other types give 106. In async mode it goes
+        /// with the buffered items, on the last one or on the document; otherwise, or once the
+        /// items are sent, the printer takes it at once.
+        /// </summary>
+        private int PrintDiscount(bool Subtotal, int AdjustmentType, string Description, decimal Amount)
+        {
+            Adjustment discount = new Adjustment() { NoteLine1 = Description };
+            switch (AdjustmentType)
+            {
+                case 1:
+                    discount.Amount = Amount;
+                    break;
+                case 3:
+                    discount.percentage = (int)Amount;
+                    if (discount.percentage != Amount)
+                        return this.SetResultCodeWithMsg(114, OPOS_EFPTR_BAD_ITEM_AMOUNT, "");
+                    break;
+                default:
+                    return SetResultCode(106, 0);
+            }
+
+            if (__GetPropertyBool(PIDX_ASYNC) && AsyncBuffer != null && AsyncBuffer.FiscalItems.Count != 0)
+            {
+                if (Subtotal)
+                    AsyncBuffer.Adjustments.Add(discount);
+                else
+                    AsyncBuffer.FiscalItems.Last().Adj = discount;
+                return SetResultCode(0, 0);
+            }
+
+            if (Subtotal)
+                return HandleError(new CPResponse(Printer.PrintSubtotalAdjustment((int)discount.Type, discount.Amount, discount.percentage, discount.NoteLine1, discount.NoteLine2)));
+            return HandleError(new CPResponse(Printer.PrintAdjustment((int)discount.Type, discount.Amount, discount.percentage, discount.NoteLine1, discount.NoteLine2)));
         }
 
         /// <summary>

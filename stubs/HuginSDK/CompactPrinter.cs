@@ -71,6 +71,8 @@ namespace Hugin.POS.CompactPrinter.FP300
 		string VoidDepartment(int deptId, string name, decimal quantity);
 		string Void(int pluNo, decimal quantity);
 		string PrintSubtotal(bool hardcopy);
+		string PrintAdjustment(int adjustmentType, decimal amount, int percentage, string noteLine1, string noteLine2);
+		string PrintSubtotalAdjustment(int adjustmentType, decimal amount, int percentage, string noteLine1, string noteLine2);
 		string PrintPayment(int paymentType, int index, decimal amount);
 		string GetEFTAuthorisation(decimal amount, int installment, string cardNumber);
 		string GetEFTCardInfo(decimal amount);
@@ -431,6 +433,37 @@ namespace Hugin.POS.CompactPrinter.FP300
 		}
 
 		/// <summary>
+		/// A discount (type 0) while selling: an amount, or a percent of what it discounts, and
+		/// never more than that.
+		/// </summary>
+		private string Discount(string command, int adjustmentType, decimal discounted, decimal amount, int percentage, string note, int department)
+		{
+			ErrorCode error = D.Status != StatusCode.ST_SELLING && D.Status != StatusCode.ST_SUBTOTAL ? ErrorCode.ERR_INVALID_STATE : Blocked(false);
+			decimal discount = percentage > 0 ? Math.Round(discounted * percentage / 100, 2) : amount;
+			if (error == ErrorCode.ERR_SUCCESS && (adjustmentType != 0 || discount <= 0 || discount > discounted))
+				error = adjustmentType != 0 ? ErrorCode.ERR_INVALID_OPTION : ErrorCode.ERR_INVALID_AMOUNT;
+			if (error != ErrorCode.ERR_SUCCESS)
+				return Reply(command, error);
+			D.Lines.Add(new FP300Line { Department = department, Plu = -1, Name = note, Quantity = 1, Price = -discount });
+			D.Paper.Add(string.Format(CultureInfo.CurrentCulture, "{0} {1}-{2:0.00}", note, percentage > 0 ? "%" + percentage + " " : "", discount));
+			return Reply(command, ErrorCode.ERR_SUCCESS, D.Total);
+		}
+
+		/// <summary>
+		/// Discounts the last line, which has to be a sale.
+		/// </summary>
+		public string PrintAdjustment(int adjustmentType, decimal amount, int percentage, string noteLine1, string noteLine2)
+		{
+			FP300Line line = D.Lines.LastOrDefault();
+			return Discount("PrintAdjustment", adjustmentType, line == null ? 0 : line.Quantity * line.Price, amount, percentage, noteLine1, line == null ? 0 : line.Department);
+		}
+
+		public string PrintSubtotalAdjustment(int adjustmentType, decimal amount, int percentage, string noteLine1, string noteLine2)
+		{
+			return Discount("PrintSubtotalAdjustment", adjustmentType, D.Total, amount, percentage, noteLine1, 0);
+		}
+
+		/// <summary>
 		/// Takes a payment for the open receipt; a card may not pay more than is left.
 		/// </summary>
 		private ErrorCode Pay(decimal amount, bool cash, string text)
@@ -567,8 +600,9 @@ namespace Hugin.POS.CompactPrinter.FP300
 		}
 
 		/// <summary>
-		/// Sells the document's items by department and closes the receipt when asked to; the
-		/// payments come through PrintPayment.
+		/// Sells the document's items by department with their discounts, takes the document's
+		/// discounts on the subtotal and closes the receipt when asked to; the payments come
+		/// through PrintPayment.
 		/// </summary>
 		public string PrintJSONDocumentDeptOnly(string json)
 		{
@@ -576,6 +610,15 @@ namespace Hugin.POS.CompactPrinter.FP300
 			foreach (JToken item in document["FiscalItems"])
 			{
 				string reply = Sell("PrintJSONDocumentDeptOnly", (int)item["DeptId"], (decimal)item["Quantity"], (decimal)item["Price"], (string)item["Name"], 0);
+				JToken adj = item["Adj"];
+				if (reply.StartsWith("0|") && adj.Type == JTokenType.Object)
+					reply = PrintAdjustment((int)adj["Type"], (decimal)adj["Amount"], (int)adj["percentage"], (string)adj["NoteLine1"], (string)adj["NoteLine2"]);
+				if (!reply.StartsWith("0|"))
+					return reply;
+			}
+			foreach (JToken adj in document["Adjustments"])
+			{
+				string reply = PrintSubtotalAdjustment((int)adj["Type"], (decimal)adj["Amount"], (int)adj["percentage"], (string)adj["NoteLine1"], (string)adj["NoteLine2"]);
 				if (!reply.StartsWith("0|"))
 					return reply;
 			}

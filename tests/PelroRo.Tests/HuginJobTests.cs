@@ -171,6 +171,26 @@ namespace PelroRo.Tests
 		}
 
 		[Fact]
+		public void DiscountsOnItemsAndTheSubtotalDirectAndAsync()
+		{
+			Open();
+			foreach (int async in new[] { 0, 1 })
+			{
+				so.SetPropertyNumber(16002, async);
+				Begin();
+				so.PrintRecItem("PEYNIR", 50.00m, 1000, 1, 0, "");
+				Assert.Equal(0, so.PrintRecItemAdjustment(1, "İNDİRİM", 5.00m, 1));
+				so.PrintRecItem("ZEYTIN", 40.00m, 2000, 2, 0, "");
+				Assert.Equal(0, so.PrintRecItemAdjustment(3, "İNDİRİM", 10m, 2));
+				Assert.Equal(0, so.PrintRecSubtotalAdjustment(1, "ARA İNDİRİM", 1.00m));
+				Assert.Equal(0, so.PrintRecTotal(80.00m, 80.00m, "n"));
+				Assert.Equal(0, so.EndFiscalReceipt(false));
+				Assert.Equal(new[] { "İNDİRİM %10 -4.00", "ARA İNDİRİM -1.00", "NAKİT 80.00", "TOPLAM 80.00 PARA ÜSTÜ 0.00" }, device.Paper.Skip(device.Paper.Count - 4));
+			}
+			Assert.Equal(160m, device.SalesTotal);
+		}
+
+		[Fact]
 		public void ZReportAndTheCountersOfGetData()
 		{
 			Open();

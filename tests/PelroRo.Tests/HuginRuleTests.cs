@@ -136,6 +136,23 @@ namespace PelroRo.Tests
 		}
 
 		[Fact]
+		public void ADiscountLargerThanItsItemOrOfAPartPercentIsRefused()
+		{
+			Open();
+			Begin();
+			so.PrintRecItem("SUT", 10m, 1000, 1, 0, "");
+			Assert.Equal(114, so.PrintRecItemAdjustment(1, "İNDİRİM", 11m, 1));
+			Assert.Equal(114, so.PrintRecSubtotalAdjustment(3, "İNDİRİM", 12.5m));
+			Assert.Equal(214, ResultCodeExtended);
+			int opt = 0;
+			string total = "";
+			so.GetData(1, ref opt, ref total);
+			Assert.Equal("10", total);
+			Assert.Equal(0, so.PrintRecTotal(10m, 10m, "n"));
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+		}
+
+		[Fact]
 		public void AnEmptyReceiptIsVoidedAndEnds()
 		{
 			Open();
