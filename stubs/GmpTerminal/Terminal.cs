@@ -1,8 +1,9 @@
 /*
  * Stand-in for the Ingenico fiscal terminal library and the terminal behind it: a plain in-memory
  * terminal. Open reads the library's configuration file, GMP.XML (<GMP><Connection IsTcpConnection
- * IP Port PortName/></GMP>) or GMP.INI ([CONNECTION] with the same keys), and meets the terminal at
- * that link, so every open on the same link sees the same counters and ticket. Text crosses as
+ * IP Port PortName Model/></GMP>) or GMP.INI ([CONNECTION] with the same keys), and meets the
+ * terminal at that link, so every open on the same link sees the same counters, bank applications
+ * and ticket; the terminal reports the model the file names, IWE280 when it names none. Text crosses as
  * zero-terminated single-byte (Turkish, code page 1254) buffers; every call returns 0 or an error
  * code of TerminalCodes.
  */
@@ -30,6 +31,26 @@ namespace GmpTerminal
 		public const int BadPaymentType = 10;
 	}
 
+	/// <summary>
+	/// A bank application of the terminal's card reader.
+	/// </summary>
+	public class BankApp
+	{
+		public int AppId;
+		public short BkmId;
+		public string Name;
+	}
+
+	/// <summary>
+	/// A line of the open ticket; a void is a line of negative quantity and amount.
+	/// </summary>
+	public class TicketLine
+	{
+		public string Name;
+		public int VatIndex;
+		public decimal Quantity, Amount;
+	}
+
 	public enum TicketState
 	{
 		Idle,
@@ -55,10 +76,16 @@ namespace GmpTerminal
 			}
 		}
 
-		public string Model = "IWE280";
 		public string FiscalId = "JI20000001";
 		public int[] VatRates = { 1, 10, 20 };
 		public Dictionary<string, string> Cashiers = new Dictionary<string, string> { { "KASIYER 1", "1111" }, { "KASIYER 2", "2222" } };
+		public List<BankApp> BankApps = new List<BankApp>
+		{
+			new BankApp { AppId = 1, BkmId = 62, Name = "GARANTI BBVA" },
+			new BankApp { AppId = 2, BkmId = 46, Name = "AKBANK" },
+			new BankApp { AppId = 3, BkmId = 64, Name = "IS BANKASI" }
+		};
+		public List<TicketLine> Lines = new List<TicketLine>();
 		public TicketState State = TicketState.Idle;
 		public int ZNo = 1, ReceiptNo;
 		public decimal Total, Paid, DayTotal;
@@ -70,6 +97,7 @@ namespace GmpTerminal
 	{
 		private static readonly Encoding text = Encoding.GetEncoding(1254);
 		private TerminalDevice device;
+		private string model;
 
 		private static string Text(byte[] buffer)
 		{
@@ -83,10 +111,10 @@ namespace GmpTerminal
 		}
 
 		/// <summary>
-		/// The link the configuration file names, "tcp://ip:port" or "serial://port"; null when the
-		/// file is missing or names none.
+		/// The connection keys of the configuration file; null when the file is missing or has no
+		/// connection.
 		/// </summary>
-		private static string Link(string configFile)
+		private static Dictionary<string, string> Settings(string configFile)
 		{
 			if (!File.Exists(configFile))
 				return null;
@@ -110,18 +138,27 @@ namespace GmpTerminal
 						values[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
 				}
 			}
-			string value;
-			if (values.TryGetValue("IsTcpConnection", out value) && value == "1")
-				return values.ContainsKey("IP") && values.ContainsKey("Port") ? "tcp://" + values["IP"] + ":" + values["Port"] : null;
-			return values.TryGetValue("PortName", out value) ? "serial://" + value : null;
+			return values;
 		}
 
+		/// <summary>
+		/// Meets the terminal at the link the configuration file names, "tcp://ip:port" or
+		/// "serial://port".
+		/// </summary>
 		public int Open(byte[] configFile)
 		{
-			string link = Link(Text(configFile));
+			Dictionary<string, string> values = Settings(Text(configFile));
+			string link = null, value;
+			if (values == null)
+				return TerminalCodes.NoConfig;
+			if (values.TryGetValue("IsTcpConnection", out value) && value == "1")
+				link = values.ContainsKey("IP") && values.ContainsKey("Port") ? "tcp://" + values["IP"] + ":" + values["Port"] : null;
+			else if (values.TryGetValue("PortName", out value))
+				link = "serial://" + value;
 			if (link == null)
 				return TerminalCodes.NoConfig;
 			device = TerminalDevice.At(link);
+			model = values.TryGetValue("Model", out value) ? value : "IWE280";
 			return TerminalCodes.Ok;
 		}
 
@@ -139,7 +176,7 @@ namespace GmpTerminal
 			model = fiscalId = null;
 			if (device == null)
 				return TerminalCodes.NotOpen;
-			model = Buffer(device.Model.PadRight(12));
+			model = Buffer(this.model.PadRight(12));
 			fiscalId = Buffer(device.FiscalId);
 			return TerminalCodes.Ok;
 		}
@@ -163,6 +200,17 @@ namespace GmpTerminal
 		public int GetVatRates(out int[] rates)
 		{
 			rates = device == null ? null : (int[])device.VatRates.Clone();
+			return device == null ? TerminalCodes.NotOpen : TerminalCodes.Ok;
+		}
+
+		/// <summary>
+		/// The bank applications: application id, BKM id and name.
+		/// </summary>
+		public int GetBankApps(out int[] appIds, out short[] bkmIds, out byte[][] names)
+		{
+			appIds = device?.BankApps.Select(x => x.AppId).ToArray();
+			bkmIds = device?.BankApps.Select(x => x.BkmId).ToArray();
+			names = device?.BankApps.Select(x => Buffer(x.Name)).ToArray();
 			return device == null ? TerminalCodes.NotOpen : TerminalCodes.Ok;
 		}
 
@@ -191,6 +239,7 @@ namespace GmpTerminal
 				return result;
 			device.ReceiptNo++;
 			device.Total = device.Paid = 0;
+			device.Lines.Clear();
 			device.State = TicketState.TicketOpen;
 			device.Printed.Add("FİŞ NO: " + device.ReceiptNo + " " + device.Cashier);
 			return TerminalCodes.Ok;
@@ -210,27 +259,81 @@ namespace GmpTerminal
 			if (vatIndex < 1 || vatIndex > device.VatRates.Length)
 				return TerminalCodes.BadVat;
 			device.Total += amount;
+			device.Lines.Add(new TicketLine { Name = Text(name), VatIndex = vatIndex, Quantity = quantity, Amount = amount });
 			device.Printed.Add(string.Format("{0} {1} {2} {3:0.00} %{4}", Text(name), quantity, Text(unit), amount, device.VatRates[vatIndex - 1]));
 			return TerminalCodes.Ok;
 		}
 
 		/// <summary>
-		/// 'n' pays cash, 'b' by card; a card may not pay more than is left.
+		/// Takes a quantity and amount off what the ticket sold under that name and VAT index, and
+		/// never more than that.
 		/// </summary>
-		public int TicketPayment(char type, decimal amount)
+		public int TicketItemVoid(byte[] name, decimal amount, decimal quantity, int vatIndex, byte[] unit)
+		{
+			int result = Check(TicketState.TicketOpen);
+			if (result != TerminalCodes.Ok)
+				return result;
+			List<TicketLine> sold = device.Lines.Where(x => x.Name == Text(name) && x.VatIndex == vatIndex).ToList();
+			if (sold.Count == 0)
+				return TerminalCodes.BadName;
+			if (quantity <= 0 || quantity > sold.Sum(x => x.Quantity))
+				return TerminalCodes.BadQuantity;
+			if (amount <= 0 || amount > sold.Sum(x => x.Amount))
+				return TerminalCodes.BadAmount;
+			device.Total -= amount;
+			device.Lines.Add(new TicketLine { Name = Text(name), VatIndex = vatIndex, Quantity = -quantity, Amount = -amount });
+			device.Printed.Add(string.Format("İPTAL {0} {1} {2} {3:0.00}", Text(name), quantity, Text(unit), amount));
+			return TerminalCodes.Ok;
+		}
+
+		public int TicketSubtotal()
+		{
+			int result = Check(TicketState.TicketOpen);
+			if (result == TerminalCodes.Ok)
+				device.Printed.Add(string.Format("ARA TOPLAM {0:0.00}", device.Total));
+			return result;
+		}
+
+		/// <summary>
+		/// An amount, or a percent of what it discounts, off the last line (which has to be a sale)
+		/// or off the ticket total, and never more than that.
+		/// </summary>
+		public int TicketDiscount(bool subtotal, bool percent, decimal value, byte[] text)
+		{
+			int result = Check(TicketState.TicketOpen);
+			if (result != TerminalCodes.Ok)
+				return result;
+			TicketLine line = device.Lines.LastOrDefault();
+			decimal discounted = subtotal ? device.Total : line == null ? 0 : line.Amount;
+			decimal discount = percent ? Math.Round(discounted * value / 100, 2) : value;
+			if (discount <= 0 || discount > discounted)
+				return TerminalCodes.BadAmount;
+			if (!subtotal)
+				line.Amount -= discount;
+			device.Total -= discount;
+			device.Printed.Add(string.Format("{0} {1}-{2:0.00}", Text(text), percent ? "%" + value + " " : "", discount));
+			return TerminalCodes.Ok;
+		}
+
+		/// <summary>
+		/// 'n' pays cash, 'b' by card through the bank application of that BKM id; a card may not
+		/// pay more than is left.
+		/// </summary>
+		public int TicketPayment(char type, decimal amount, short bkmId)
 		{
 			int result = Check(TicketState.TicketOpen, TicketState.Payment);
 			if (result != TerminalCodes.Ok)
 				return result;
 			if (device.Total <= 0)
 				return TerminalCodes.WrongState;
-			if (type != 'n' && type != 'b')
+			BankApp bank = device.BankApps.Find(x => x.BkmId == bkmId);
+			if (type != 'n' && (type != 'b' || bank == null))
 				return TerminalCodes.BadPaymentType;
 			if (amount <= 0 || (type == 'b' && amount > device.Total - device.Paid))
 				return TerminalCodes.BadAmount;
 			device.Paid += amount;
 			device.State = TicketState.Payment;
-			device.Printed.Add(string.Format("{0} {1:0.00}", type == 'n' ? "NAKİT" : "KART", amount));
+			device.Printed.Add(string.Format("{0} {1:0.00}", type == 'n' ? "NAKİT" : "KART " + bank.Name, amount));
 			return TerminalCodes.Ok;
 		}
 
@@ -258,6 +361,14 @@ namespace GmpTerminal
 			device.Printed.Add("FİŞ İPTAL");
 			device.State = TicketState.Idle;
 			return TerminalCodes.Ok;
+		}
+
+		/// <summary>
+		/// Voids an open ticket; an idle terminal is left as it is.
+		/// </summary>
+		public int Reset()
+		{
+			return device != null && device.State == TicketState.Idle ? TerminalCodes.Ok : TicketVoid();
 		}
 
 		public int ZReport()

@@ -81,11 +81,11 @@ namespace BrireTix.Tests
 		[Fact]
 		public void ListedModelsTurnTheirCapabilitiesOn()
 		{
+			// With no model in GMP.XML the terminal reports IWE280.
 			var so = new IXE280();
 			Register(so, "IXE280P");
-			terminal.Model = "IDE281";
 			Assert.Equal(0, so.OpenService("FiscalPrinter", "IXE280P", sink));
-			Assert.Equal("IDE281      ", so.GetPropertyString(1000003));
+			Assert.Equal("IWE280      ", so.GetPropertyString(1000003));
 			int data = 16115;
 			string text = "";
 			so.DirectIO(306, ref data, ref text);
@@ -96,8 +96,7 @@ namespace BrireTix.Tests
 			so.CloseService();
 
 			so = new IXE280();
-			Register(so, "IXE280P");
-			terminal.Model = "XYZ100";
+			Register(so, "IXE280P", terminalModel: "IXE999");
 			sink.DirectIOAnswer = (e, d, s) => e == 301 ? "JI20000001" : s;
 			Assert.Equal(0, so.OpenService("FiscalPrinter", "IXE280P", sink));
 			data = 16115;
@@ -156,6 +155,66 @@ namespace BrireTix.Tests
 				"FİŞ NO: 2 KASIYER 1", "ÇAY 1  30.00 %20", "FİŞ İPTAL", "X RAPORU FİŞ: 2 TOPLAM: 35.50", "Z RAPORU NO: 1 FİŞ: 2 TOPLAM: 35.50" }, terminal.Printed);
 			Assert.Equal(2, terminal.ZNo);
 			Assert.Equal(0, so.ReleaseDevice());
+		}
+
+		[Fact]
+		public void ItemVoidSubtotalAndDiscountsAgreeWithTheTerminal()
+		{
+			var ixe = new IXE280();
+			Register(ixe, "IXE280V");
+			Open(ixe, "IXE280V");
+			Assert.NotEqual(0, so.GetPropertyNumber(16540));
+			so.SetPropertyNumber(16034, 4);
+			so.BeginFiscalReceipt(true);
+			so.PrintRecItem("KİTAP", 45.00m, 1000, 2, 0, "");
+			so.PrintRecItem("KALEM", 12.40m, 2000, 3, 0, "");
+			Assert.Equal(0, so.PrintRecItemAdjustment(1, "İNDİRİM", 2.40m, 3));
+			so.PrintRecItem("DEFTER", 96.00m, 2000, 2, 0, "");
+			Assert.Equal(0, so.PrintRecItemAdjustment(3, "İNDİRİM", 10m, 2));
+			Assert.Equal(114, so.PrintRecItemAdjustment(1, "İNDİRİM", 90m, 2));
+			Assert.Equal(0, so.PrintRecItemVoid("KİTAP", 45.00m, 1000, 2, 0, ""));
+			Assert.Equal(0, so.PrintRecSubtotal(96.40m));
+			Assert.Equal(0, so.PrintRecSubtotalAdjustment(3, "ARA İNDİRİM", 10m));
+			int opt = 0;
+			string total = "";
+			so.GetData(1, ref opt, ref total);
+			Assert.Equal(86.76m, decimal.Parse(total, System.Globalization.CultureInfo.InvariantCulture));
+			Assert.Equal(86.76m, terminal.Total);
+			Assert.Equal(new[] { "İPTAL KİTAP 1  45.00", "ARA TOPLAM 96.40", "ARA İNDİRİM %10 -9.64" }, terminal.Printed.Skip(6));
+			Assert.Equal(0, so.PrintRecVoid(""));
+			Assert.Equal(114, so.PrintRecItemVoid("KİTAP", 45.00m, 1000, 2, 0, ""));
+		}
+
+		[Fact]
+		public void CardAndCashPaymentsGoToTheTerminalsBanks()
+		{
+			var ixe = new IXE280();
+			Register(ixe, "IXE280B");
+			Open(ixe, "IXE280B");
+			so.SetPropertyNumber(16034, 4);
+			so.BeginFiscalReceipt(true);
+			so.PrintRecItem("KİTAP", 108.40m, 1000, 2, 0, "");
+			Assert.Equal(0, so.PrintRecTotal(108.40m, 58.40m, "b,b=\"0046\""));
+			Assert.Equal(114, so.PrintRecTotal(50.00m, 10.00m, "b,b=\"0099\""));
+			Assert.Equal(314, so.GetPropertyNumber(7));
+			Assert.Equal(0, so.PrintRecTotal(50.00m, 100.00m, "n"));
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+			Assert.Equal(new[] { "KART AKBANK 58.40", "NAKİT 100.00", "TOPLAM 108.40 PARA ÜSTÜ 50.00" }, terminal.Printed.Skip(2));
+		}
+
+		[Fact]
+		public void ResetPrinterVoidsTheOpenTicket()
+		{
+			var ixe = new IXE280();
+			Register(ixe, "IXE280Z");
+			Open(ixe, "IXE280Z");
+			so.SetPropertyNumber(16034, 4);
+			so.BeginFiscalReceipt(true);
+			so.PrintRecItem("ÇAY", 30.00m, 1000, 3, 0, "");
+			Assert.Equal(0, so.ResetPrinter());
+			Assert.Equal(1, so.GetPropertyNumber(16020));
+			Assert.Equal("FİŞ İPTAL", terminal.Printed.Last());
+			Assert.Equal(0, so.BeginFiscalReceipt(true));
 		}
 
 		[Fact]

@@ -60,8 +60,6 @@ namespace BrireTix.Tests
 			string ini = Path.Combine(TestSetup.TracePath, "GMP-v10.INI");
 			File.Delete(ini);
 			RegisterV10("IXE280R10", ini, ("ConnectionType", 2), ("TCPIP", "127.0.0.1"), ("TCPPort", ++port));
-			var device = GmpTerminal.TerminalDevice.At("tcp://127.0.0.1:" + port);
-			device.Model = "IDE280";
 			var old = new IXE280v10();
 			Open(old, "IXE280R10");
 			int data = 2;

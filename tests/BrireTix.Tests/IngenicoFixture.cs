@@ -22,12 +22,12 @@ namespace BrireTix.Tests
 		protected const string Key = @"Software\OLEForRetail\ServiceOPOS\FiscalPrinter\";
 
 		/// <summary>
-		/// A GMP.XML of its own for a new terminal.
+		/// A GMP.XML of its own for a new terminal, which reports the model named.
 		/// </summary>
-		protected string ConfigFile()
+		protected string ConfigFile(string terminalModel)
 		{
 			string file = Path.Combine(TestSetup.TracePath, "GMP" + ++port + ".XML");
-			File.WriteAllText(file, "<GMP><Connection IsTcpConnection=\"1\" IP=\"127.0.0.1\" Port=\"" + port + "\" /></GMP>");
+			File.WriteAllText(file, "<GMP><Connection IsTcpConnection=\"1\" IP=\"127.0.0.1\" Port=\"" + port + "\"" + (terminalModel == null ? "" : " Model=\"" + terminalModel + "\"") + " /></GMP>");
 			terminal = TerminalDevice.At("tcp://127.0.0.1:" + port);
 			return file;
 		}
@@ -36,13 +36,13 @@ namespace BrireTix.Tests
 		/// CreateRegistry as the setup interface forwards it, then the configuration file and
 		/// fiscal ID the installer sets.
 		/// </summary>
-		protected void Register(FiscalPrinterBase service, string device, string model = "IWE280", int version = 11000000, string fiscalId = "JI20000001")
+		protected void Register(FiscalPrinterBase service, string device, string model = "IWE280", int version = 11000000, string fiscalId = "JI20000001", string terminalModel = null)
 		{
 			TestSetup.DeviceKey("FiscalPrinter", device);
 			service.CreateRegistry(device, model, version);
 			using (var rk = Registry.LocalMachine.OpenSubKey(Key + device, true))
 			{
-				rk.SetValue("ConfigFile", ConfigFile());
+				rk.SetValue("ConfigFile", ConfigFile(terminalModel));
 				rk.SetValue("PrgFiscalID", fiscalId);
 			}
 		}

@@ -2,7 +2,8 @@
  * Adapts an Ingenico fiscal terminal to the OPOS fiscal printer service. The terminal library is
  * opened with the connection's configuration file, and each receipt operation becomes one terminal
  * call, with text passed as the zero-terminated single-byte buffers GMP_Tools converts. The model
- * the terminal reports goes into the device-name property, where IXE280 reads it. TerminalError
+ * the terminal reports goes into the device-name property, where IXE280 reads it, and its bank
+ * applications become the card payment's banks. TerminalError
  * turns the terminal's result codes into OPOS result codes.
  */
 using System;
@@ -98,6 +99,7 @@ namespace BrireTix
             __SetProperty(PIDXFptr_CapHasVatTable, true, false);
             __SetProperty(PIDXFptr_CapSetPOSID, true, false);
             __SetProperty(PIDXFptr_CapXReport, true, false);
+            __SetProperty(PIDXFptr_CapSubtotal, true, false);
             return OPOS_SUCCESS;
         }
 
@@ -112,6 +114,28 @@ namespace BrireTix
             for (int i = 0; i < rates.Length; i++)
                 if (DeviceSettings.TaxTypes.Find(x => x.taxID == i + 1) == null)
                     DeviceSettings.TaxTypes.Add(new TaxType() { taxID = i + 1, taxRate = rates[i] * _TaxRateDivider });
+            return OPOS_SUCCESS;
+        }
+
+        /// <summary>
+        /// The card type holds the bank applications the terminal reports, by application id, BKM
+        /// id and name; one already known is made available again.
+        /// </summary>
+        protected override int LoadPaymentTypes(ref int _LoadState)
+        {
+            int[] appIds;
+            short[] bkmIds;
+            byte[][] names;
+            if (Failed(TerminalError(terminal.GetBankApps(out appIds, out bkmIds, out names))))
+                return _LastReturnValue;
+            PaymentType cards = GetPaymentType('b', "Kredi Kartı");
+            for (int i = 0; i < appIds.Length; i++)
+            {
+                PaymentBankaKarti card = (PaymentBankaKarti)cards.Details.Find(x => (x as PaymentBankaKarti).AppId == appIds[i].ToString());
+                if (card == null)
+                    cards.Details.Add(card = new PaymentBankaKarti() { AppId = appIds[i].ToString(), BKMId = bkmIds[i].ToString("D4"), Name = GMP_Tools.GetStringFromBytes(names[i]) });
+                card.Available = true;
+            }
             return OPOS_SUCCESS;
         }
 
@@ -178,11 +202,47 @@ namespace BrireTix
         }
 
         /// <summary>
-        /// Pays the active payment: its type letter and its amount in lira.
+        /// The void goes by the description the item was sold under.
+        /// </summary>
+        public override int PrintRecItemVoid_(string Description, decimal Price, int Quantity, int VatInfo, decimal UnitPrice, string UnitName)
+        {
+            return TerminalError(terminal.TicketItemVoid(GMP_Tools.GetBytesFromString(Description), Price, (decimal)Quantity / _QuantityDecimalDivider, VatInfo, GMP_Tools.GetBytesFromString(UnitName ?? "")));
+        }
+
+        public override int PrintRecSubtotal_(decimal Amount)
+        {
+            return TerminalError(terminal.TicketSubtotal());
+        }
+
+        public override int PrintRecItemAdjustment_(int AdjustmentType, string Description, decimal Amount, int VatInfo)
+        {
+            return Discount(false, AdjustmentType, Description, Amount);
+        }
+
+        public override int PrintRecSubtotalAdjustment_(int AdjustmentType, string Description, decimal Amount)
+        {
+            return Discount(true, AdjustmentType, Description, Amount);
+        }
+
+        /// <summary>
+        /// Discounts only: an amount (type 1) or a percent (type 3) off the last item or off the
+        /// subtotal; other types give 106.
+        /// </summary>
+        private int Discount(bool Subtotal, int AdjustmentType, string Description, decimal Amount)
+        {
+            if (AdjustmentType != 1 && AdjustmentType != 3)
+                return SetResultCode(OPOS_E_ILLEGAL);
+            return TerminalError(terminal.TicketDiscount(Subtotal, AdjustmentType == 3, Amount, GMP_Tools.GetBytesFromString(Description ?? "")));
+        }
+
+        /// <summary>
+        /// Pays the active payment: its type letter, its amount in lira and, for a card, the BKM id
+        /// of its bank.
         /// </summary>
         public override int PrintRecTotal_(decimal Total, decimal Payment, string Description)
         {
-            return TerminalError(terminal.TicketPayment(AktifOdeme.Type.Type, AktifOdeme.ActualAmount));
+            PaymentBankaKarti card = AktifOdeme.Sub as PaymentBankaKarti;
+            return TerminalError(terminal.TicketPayment(AktifOdeme.Type.Type, AktifOdeme.ActualAmount, card == null ? (short)0 : short.Parse(card.BKMId)));
         }
 
         public override int EndFiscalReceipt_(bool PrintHeader)
@@ -193,6 +253,14 @@ namespace BrireTix
         public override int PrintRecVoid_(string Description)
         {
             return TerminalError(terminal.TicketVoid());
+        }
+
+        /// <summary>
+        /// Voids an open ticket; the base then brings the printer back to monitor.
+        /// </summary>
+        public override int ResetPrinter_()
+        {
+            return TerminalError(terminal.Reset());
         }
 
         public override int PrintZReport_()
