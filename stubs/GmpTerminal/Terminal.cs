@@ -273,7 +273,8 @@ namespace GmpTerminal
 			int result = Check(TicketState.TicketOpen);
 			if (result != TerminalCodes.Ok)
 				return result;
-			List<TicketLine> sold = device.Lines.Where(x => x.Name == Text(name) && x.VatIndex == vatIndex).ToList();
+			string item = Text(name);
+			List<TicketLine> sold = device.Lines.Where(x => x.Name == item && x.VatIndex == vatIndex).ToList();
 			if (sold.Count == 0)
 				return TerminalCodes.BadName;
 			if (quantity <= 0 || quantity > sold.Sum(x => x.Quantity))
@@ -281,8 +282,8 @@ namespace GmpTerminal
 			if (amount <= 0 || amount > sold.Sum(x => x.Amount))
 				return TerminalCodes.BadAmount;
 			device.Total -= amount;
-			device.Lines.Add(new TicketLine { Name = Text(name), VatIndex = vatIndex, Quantity = -quantity, Amount = -amount });
-			device.Printed.Add(string.Format("İPTAL {0} {1} {2} {3:0.00}", Text(name), quantity, Text(unit), amount));
+			device.Lines.Add(new TicketLine { Name = item, VatIndex = vatIndex, Quantity = -quantity, Amount = -amount });
+			device.Printed.Add(string.Format("İPTAL {0} {1} {2} {3:0.00}", item, quantity, Text(unit), amount));
 			return TerminalCodes.Ok;
 		}
 

@@ -399,8 +399,9 @@ namespace Hugin.POS.CompactPrinter.FP300
 		{
 			if (D.Status != StatusCode.ST_SELLING && D.Status != StatusCode.ST_SUBTOTAL)
 				return Reply(command, ErrorCode.ERR_INVALID_STATE);
-			if (Blocked(false) != ErrorCode.ERR_SUCCESS)
-				return Reply(command, Blocked(false));
+			ErrorCode error = Blocked(false);
+			if (error != ErrorCode.ERR_SUCCESS)
+				return Reply(command, error);
 			if (quantity <= 0)
 				return Reply(command, ErrorCode.ERR_INVALID_QUANTITY);
 			List<FP300Line> sold = D.Lines.Where(match).ToList();
