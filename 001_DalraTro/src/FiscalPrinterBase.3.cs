@@ -541,9 +541,9 @@ namespace DalraTro
         /// <summary>
         /// Cancels an earlier adjustment, with the same type, capability and amount checks as
         /// PrintRecItemAdjustment. If the device supports adjustment voids, a RecItemAdjustmentVoid
-        /// line is sent to the void hook. If not, the void is done by recording the opposite
-        /// adjustment through the adjustment hook. The target's VoidWith list gets the new line
-        /// only after the device call succeeds.
+        /// line is sent to the void hook. If not, the void is done by sending the opposite
+        /// adjustment of the target's value through the adjustment hook. The target's VoidWith
+        /// list gets the new line only after the device call succeeds.
         /// </summary>
         public int PrintRecItemAdjustmentVoid(int AdjustmentType, string Description, decimal Amount, int VatInfo)
         {
@@ -606,6 +606,9 @@ namespace DalraTro
             if (Failed(CheckDescription(Desc, 12))) return _LastReturnValue;
 
             //------DEVICESETTINGS
+            // The void line follows its target, whose value it gives back, and is taken out of the
+            // receipt again when the device refuses it.
+            TEvrakSatir Previous = AktifSatir;
             if (DeviceSettings.DeviceInfo.CapAdjustmentVoid)
             {
                 AktifSatir = new TEvrakSatir(AktifEvrak);
@@ -623,20 +626,28 @@ namespace DalraTro
                 AktifSatir.vatInfo = VatInfo;
 
                 AktifSatir.Related = TargetItem;
+                AktifSatir.Matrah = TargetItem;
 
                 if (AktifSatir.amount == 0)
                 {
                     if (TargetItem != null) AktifSatir.amount = TargetItem.calculated;
                 }
-                else if (TargetItem != null && AktifSatir.amount > TargetItem.calculated)
+                // A percent is checked against the target's percent, an amount against its value.
+                else if (TargetItem != null && AktifSatir.amount > (AktifSatir.IsPercentageElement() ? TargetItem.amount : TargetItem.calculated))
                 {
+                    AktifEvrak.Items.Remove(AktifSatir);
+                    AktifSatir = Previous;
                     return SetResultCodeWithMsg((int)OPOSConstantsError.OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_AMOUNT, "");
                 }
+                if (TargetItem != null)
+                    AktifSatir.calculated = AktifSatir.price = AktifSatir.IsPercentageElement() ? TargetItem.calculated * AktifSatir.amount / TargetItem.amount : AktifSatir.amount;
 
                 // The device receives the original Description, including any OutputID prefix.
                 if (Failed(InvokeOPOSMethod("PrintRecItemAdjustmentVoid_", AdjustmentType, Description, Amount, VatInfo)))
                 {
-                    WriteTrace("PrintRecItemAdjustment failed.");
+                    WriteTrace("PrintRecItemAdjustmentVoid failed.");
+                    AktifEvrak.Items.Remove(AktifSatir);
+                    AktifSatir = Previous;
                     return _LastReturnValue;
                 }
                 if (TargetItem != null) TargetItem.VoidWith.Add(AktifSatir);
@@ -661,6 +672,10 @@ namespace DalraTro
                     case 5: AktifSatir.adjustmentType = 2; break;
                     case 6: AktifSatir.adjustmentType = 1; break;
                 }
+                // The opposite type goes to the device; the line keeps the voided type, so that it
+                // counts back what the target took.
+                int ReverseType = AktifSatir.adjustmentType;
+                AktifSatir.adjustmentType = AdjustmentType;
 
                 // With an empty text and a known target, a description is built from the target's
                 // LineNumber.
@@ -668,15 +683,18 @@ namespace DalraTro
                 AktifSatir.description = Desc;
 
                 //------TOTAL
-                AktifSatir.amount = TargetItem != null ? TargetItem.calculated : Amount;
+                AktifSatir.amount = AktifSatir.calculated = AktifSatir.price = TargetItem != null ? TargetItem.calculated : Amount;
                 //------VATINFO
                 AktifSatir.vatInfo = VatInfo;
 
                 AktifSatir.Related = TargetItem;
+                AktifSatir.Matrah = TargetItem;
 
-                if (Failed(InvokeOPOSMethod("PrintRecItemAdjustment_", AktifSatir.adjustmentType, AktifSatir.description, AktifSatir.amount, AktifSatir.vatInfo)))
+                if (Failed(InvokeOPOSMethod("PrintRecItemAdjustment_", ReverseType, AktifSatir.description, AktifSatir.amount, AktifSatir.vatInfo)))
                 {
                     WriteTrace("PrintRecItemAdjustmentVoid failed.");
+                    AktifEvrak.Items.Remove(AktifSatir);
+                    AktifSatir = Previous;
                     return _LastReturnValue;
                 }
                 if (TargetItem != null) TargetItem.VoidWith.Add(AktifSatir);

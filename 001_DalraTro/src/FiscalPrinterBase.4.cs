@@ -174,7 +174,8 @@ namespace DalraTro
         #region "FiscalPrinter: Ara Toplam İndirimi Overrided"
         /// <summary>
         /// Runs the same flush, requirement and state-2 guards as the adjustment, then sets a new
-        /// RecItemVoid line as AktifSatir before calling the device method.
+        /// SubtotalAdjustmentVoid line as AktifSatir, linked to the last subtotal adjustment not
+        /// yet voided and giving back its value, before calling the device method.
         /// </summary>
         public int PrintRecSubtotalAdjustVoid(int AdjustmentType, decimal Amount)
         {
@@ -187,17 +188,30 @@ namespace DalraTro
             if (__GetPropertyInt(PIDXFptr_PrinterState) != 2)
                 return SetResultCode(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE);
 
-            AktifEvrak.Items.FindLast(x =>
+            TEvrakSatir Target = AktifEvrak.Items.FindLast(x =>
                 x.Type == TEvrakSatirType.SubtotalAdjustment &&
                 (x.VoidWith.Count() == 0 || x.VoidWith.Sum(y => y.total) < x.total));
+            TEvrakSatir Previous = AktifSatir;
             AktifSatir = new TEvrakSatir(AktifEvrak);
-            AktifSatir.Type = TEvrakSatirType.RecItemVoid;
+            AktifSatir.Type = TEvrakSatirType.SubtotalAdjustmentVoid;
+            AktifSatir.adjustmentType = AdjustmentType;
+            AktifSatir.amount = Amount;
+            AktifSatir.Related = Target;
+            if (Target != null)
+            {
+                AktifSatir.adjustmentType = Target.adjustmentType;
+                AktifSatir.description = Target.description;
+                AktifSatir.calculated = Target.calculated;
+            }
 
             if (Failed(InvokeOPOSMethod("PrintRecSubtotalAdjustVoid_", AdjustmentType, Amount)))
             {
                 WriteTrace("PrintRecSubtotalAdjustVoid_ failed.");
+                AktifEvrak.Items.Remove(AktifSatir);
+                AktifSatir = Previous;
                 return _LastReturnValue;
             }
+            Target?.VoidWith.Add(AktifSatir);
 
             return SetResultCode(OPOS_SUCCESS);
         }

@@ -1295,10 +1295,19 @@ namespace PelroRo
         }
 
         /// <summary>
-        /// Discounts only: an amount (type 1) or a whole percent (type 3) off the last item or off
-        /// the subtotal, with Description as its note; other types give 106. In async mode it goes
-        /// with the buffered items, on the last one or on the document; otherwise, or once the
-        /// items are sent, the printer takes it at once.
+        /// Gives back the value of the subtotal discount that the base's void line names.
+        /// </summary>
+        public override int PrintRecSubtotalAdjustVoid_(int AdjustmentType, decimal Amount)
+        {
+            return PrintDiscount(true, 2, AktifSatir.description, AktifSatir.calculated);
+        }
+
+        /// <summary>
+        /// Discounts: an amount (type 1) or a whole percent (type 3) off the last item or off the
+        /// subtotal, with Description as its note; type 2, with which the base voids a discount,
+        /// gives back its value as a fee; other types give 106. In async mode it goes with the
+        /// buffered items, on the last one or on the document, and a void takes a buffered
+        /// discount out; otherwise, or once the items are sent, the printer takes it at once.
         /// </summary>
         private int PrintDiscount(bool Subtotal, int AdjustmentType, string Description, decimal Amount)
         {
@@ -1306,6 +1315,10 @@ namespace PelroRo
             switch (AdjustmentType)
             {
                 case 1:
+                    discount.Amount = Amount;
+                    break;
+                case 2:
+                    discount.Type = PelroRo.AdjustmentType.FEE;
                     discount.Amount = Amount;
                     break;
                 case 3:
@@ -1317,12 +1330,17 @@ namespace PelroRo
                     return SetResultCode(106, 0);
             }
 
-            if (__GetPropertyBool(PIDX_ASYNC) && AsyncBuffer != null && AsyncBuffer.FiscalItems.Count != 0)
+            // A void takes a discount that is still in the buffer out of it; otherwise the printer
+            // gives its value back.
+            if (__GetPropertyBool(PIDX_ASYNC) && AsyncBuffer != null && AsyncBuffer.FiscalItems.Count != 0
+                && (AdjustmentType != 2 || (Subtotal ? AsyncBuffer.Adjustments.Count != 0 : AsyncBuffer.FiscalItems.Last().Adj != null)))
             {
-                if (Subtotal)
+                if (Subtotal && AdjustmentType == 2)
+                    AsyncBuffer.Adjustments.RemoveAt(AsyncBuffer.Adjustments.Count - 1);
+                else if (Subtotal)
                     AsyncBuffer.Adjustments.Add(discount);
                 else
-                    AsyncBuffer.FiscalItems.Last().Adj = discount;
+                    AsyncBuffer.FiscalItems.Last().Adj = AdjustmentType == 2 ? null : discount;
                 return SetResultCode(0, 0);
             }
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace PelroRo
 {
-    enum AdjustmentType { DISCOUNT }
+    enum AdjustmentType { DISCOUNT, FEE }
 
     /// <summary>
     /// Payment kinds as the printer's PrintPayment numbers them: 0 cash, 1 card.

@@ -42,13 +42,14 @@ namespace GmpTerminal
 	}
 
 	/// <summary>
-	/// A line of the open ticket; a void is a line of negative quantity and amount.
+	/// A line of the open ticket; a void is a line of negative quantity and amount. Amount is
+	/// after the Discount taken off it.
 	/// </summary>
 	public class TicketLine
 	{
 		public string Name;
 		public int VatIndex;
-		public decimal Quantity, Amount;
+		public decimal Quantity, Amount, Discount;
 	}
 
 	public enum TicketState
@@ -88,7 +89,7 @@ namespace GmpTerminal
 		public List<TicketLine> Lines = new List<TicketLine>();
 		public TicketState State = TicketState.Idle;
 		public int ZNo = 1, ReceiptNo;
-		public decimal Total, Paid, DayTotal;
+		public decimal Total, Paid, DayTotal, Discount;
 		public string Cashier;
 		public List<string> Printed = new List<string>();
 	}
@@ -238,7 +239,7 @@ namespace GmpTerminal
 			if (result != TerminalCodes.Ok)
 				return result;
 			device.ReceiptNo++;
-			device.Total = device.Paid = 0;
+			device.Total = device.Paid = device.Discount = 0;
 			device.Lines.Clear();
 			device.State = TicketState.TicketOpen;
 			device.Printed.Add("FİŞ NO: " + device.ReceiptNo + " " + device.Cashier);
@@ -310,9 +311,39 @@ namespace GmpTerminal
 			if (discount <= 0 || discount > discounted)
 				return TerminalCodes.BadAmount;
 			if (!subtotal)
+			{
 				line.Amount -= discount;
+				line.Discount += discount;
+			}
+			else
+				device.Discount += discount;
 			device.Total -= discount;
 			device.Printed.Add(string.Format("{0} {1}-{2:0.00}", Text(text), percent ? "%" + value + " " : "", discount));
+			return TerminalCodes.Ok;
+		}
+
+		/// <summary>
+		/// Gives back an amount of the discounts on the last line or on the ticket total, and
+		/// never more than they took.
+		/// </summary>
+		public int TicketDiscountVoid(bool subtotal, decimal value, byte[] text)
+		{
+			int result = Check(TicketState.TicketOpen);
+			if (result != TerminalCodes.Ok)
+				return result;
+			TicketLine line = device.Lines.LastOrDefault();
+			value = Math.Round(value, 2);
+			if (value <= 0 || value > (subtotal ? device.Discount : line == null ? 0 : line.Discount))
+				return TerminalCodes.BadAmount;
+			if (!subtotal)
+			{
+				line.Amount += value;
+				line.Discount -= value;
+			}
+			else
+				device.Discount -= value;
+			device.Total += value;
+			device.Printed.Add(string.Format("İPTAL {0} +{1:0.00}", Text(text), value));
 			return TerminalCodes.Ok;
 		}
 

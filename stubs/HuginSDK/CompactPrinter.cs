@@ -435,33 +435,38 @@ namespace Hugin.POS.CompactPrinter.FP300
 
 		/// <summary>
 		/// A discount (type 0) while selling: an amount, or a percent of what it discounts, and
-		/// never more than that.
+		/// never more than that; or a fee (type 1), an amount that gives back no more than the
+		/// discounts it meets have taken.
 		/// </summary>
-		private string Discount(string command, int adjustmentType, decimal discounted, decimal amount, int percentage, string note, int department)
+		private string Adjust(string command, int adjustmentType, decimal discounted, decimal discounts, decimal amount, int percentage, string note, int department)
 		{
 			ErrorCode error = D.Status != StatusCode.ST_SELLING && D.Status != StatusCode.ST_SUBTOTAL ? ErrorCode.ERR_INVALID_STATE : Blocked(false);
-			decimal discount = percentage > 0 ? Math.Round(discounted * percentage / 100, 2) : amount;
-			if (error == ErrorCode.ERR_SUCCESS && (adjustmentType != 0 || discount <= 0 || discount > discounted))
-				error = adjustmentType != 0 ? ErrorCode.ERR_INVALID_OPTION : ErrorCode.ERR_INVALID_AMOUNT;
+			decimal value = Math.Round(percentage > 0 ? discounted * percentage / 100 : amount, 2);
+			if (error == ErrorCode.ERR_SUCCESS && (adjustmentType < 0 || adjustmentType > 1 || value <= 0 || value > (adjustmentType == 1 ? discounts : discounted)))
+				error = adjustmentType < 0 || adjustmentType > 1 ? ErrorCode.ERR_INVALID_OPTION : ErrorCode.ERR_INVALID_AMOUNT;
 			if (error != ErrorCode.ERR_SUCCESS)
 				return Reply(command, error);
-			D.Lines.Add(new FP300Line { Department = department, Plu = -1, Name = note, Quantity = 1, Price = -discount });
-			D.Paper.Add(string.Format(CultureInfo.CurrentCulture, "{0} {1}-{2:0.00}", note, percentage > 0 ? "%" + percentage + " " : "", discount));
+			D.Lines.Add(new FP300Line { Department = department, Plu = -1, Name = note, Quantity = 1, Price = adjustmentType == 1 ? value : -value });
+			D.Paper.Add(string.Format(CultureInfo.CurrentCulture, "{0} {1}{2}{3:0.00}", note, percentage > 0 ? "%" + percentage + " " : "", adjustmentType == 1 ? "+" : "-", value));
 			return Reply(command, ErrorCode.ERR_SUCCESS, D.Total);
 		}
 
 		/// <summary>
-		/// Discounts the last line, which has to be a sale.
+		/// Adjusts the last sale, after the adjustments it already has.
 		/// </summary>
 		public string PrintAdjustment(int adjustmentType, decimal amount, int percentage, string noteLine1, string noteLine2)
 		{
-			FP300Line line = D.Lines.LastOrDefault();
-			return Discount("PrintAdjustment", adjustmentType, line == null ? 0 : line.Quantity * line.Price, amount, percentage, noteLine1, line == null ? 0 : line.Department);
+			int sale = D.Lines.FindLastIndex(x => x.Plu != -1);
+			decimal discounts = -D.Lines.Skip(sale + 1).Sum(x => x.Price);
+			return Adjust("PrintAdjustment", adjustmentType, sale < 0 ? 0 : D.Lines[sale].Quantity * D.Lines[sale].Price - discounts, discounts, amount, percentage, noteLine1, sale < 0 ? 0 : D.Lines[sale].Department);
 		}
 
+		/// <summary>
+		/// Adjusts the subtotal; its adjustments are the lines of department 0.
+		/// </summary>
 		public string PrintSubtotalAdjustment(int adjustmentType, decimal amount, int percentage, string noteLine1, string noteLine2)
 		{
-			return Discount("PrintSubtotalAdjustment", adjustmentType, D.Total, amount, percentage, noteLine1, 0);
+			return Adjust("PrintSubtotalAdjustment", adjustmentType, D.Total, -D.Lines.Where(x => x.Plu == -1 && x.Department == 0).Sum(x => x.Price), amount, percentage, noteLine1, 0);
 		}
 
 		/// <summary>

@@ -186,6 +186,35 @@ namespace BrireTix.Tests
 		}
 
 		[Fact]
+		public void DiscountVoidsGiveTheTerminalsTotalBackOnListedAndOtherModels()
+		{
+			foreach (string model in new[] { null, "IXE999" })
+			{
+				var ixe = new IXE280();
+				Register(ixe, "IXE280D" + model, terminalModel: model);
+				Open(ixe, "IXE280D" + model);
+				so.SetPropertyNumber(16034, 4);
+				so.BeginFiscalReceipt(true);
+				so.PrintRecItem("KİTAP", 100.00m, 1000, 2, 0, "");
+				Assert.Equal(0, so.PrintRecItemAdjustment(3, "İNDİRİM", 10m, 2));
+				// Where the model keeps CapAdjustmentVoid, a percent is checked against the percent.
+				Assert.Equal(model == null ? 0 : 114, so.PrintRecItemAdjustmentVoid(3, "İNDİRİM", 15m, 2));
+				if (model != null)
+					Assert.Equal(0, so.PrintRecItemAdjustmentVoid(3, "İNDİRİM", 10m, 2));
+				Assert.Equal(0, so.PrintRecSubtotalAdjustment(1, "ARA İNDİRİM", 5.00m));
+				Assert.Equal(0, so.PrintRecSubtotalAdjustVoid(1, 5.00m));
+				int opt = 0;
+				string total = "";
+				so.GetData(1, ref opt, ref total);
+				Assert.Equal(100m, decimal.Parse(total, System.Globalization.CultureInfo.InvariantCulture));
+				Assert.Equal(100m, terminal.Total);
+				Assert.Equal(0, so.PrintRecTotal(100m, 100m, "n"));
+				Assert.Equal(0, so.EndFiscalReceipt(false));
+				so.CloseService();
+			}
+		}
+
+		[Fact]
 		public void CardAndCashPaymentsGoToTheTerminalsBanks()
 		{
 			var ixe = new IXE280();

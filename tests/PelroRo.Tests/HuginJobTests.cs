@@ -191,6 +191,31 @@ namespace PelroRo.Tests
 		}
 
 		[Fact]
+		public void DiscountVoidsGiveTheTotalBackDirectAndAsync()
+		{
+			Open();
+			foreach (int async in new[] { 0, 1 })
+			{
+				so.SetPropertyNumber(16002, async);
+				Begin();
+				so.PrintRecItem("PEYNIR", 50.00m, 1000, 1, 0, "");
+				Assert.Equal(0, so.PrintRecItemAdjustment(3, "İNDİRİM", 10m, 1));
+				Assert.Equal(0, so.PrintRecItemAdjustmentVoid(3, "İNDİRİM", 10m, 1));
+				Assert.Equal(0, so.PrintRecSubtotalAdjustment(1, "ARA İNDİRİM", 4.00m));
+				Assert.Equal(0, so.PrintRecSubtotalAdjustVoid(1, 4.00m));
+				Assert.Equal(114, so.PrintRecSubtotalAdjustVoid(1, 4.00m));
+				int opt = 0;
+				string total = "";
+				so.GetData(1, ref opt, ref total);
+				Assert.Equal(50m, decimal.Parse(total, System.Globalization.CultureInfo.InvariantCulture));
+				Assert.Equal(0, so.PrintRecTotal(50.00m, 50.00m, "n"));
+				Assert.Equal(0, so.EndFiscalReceipt(false));
+				Assert.Equal("TOPLAM 50.00 PARA ÜSTÜ 0.00", device.Paper.Last());
+			}
+			Assert.Contains("ARA İNDİRİM +4.00", device.Paper);
+		}
+
+		[Fact]
 		public void ZReportAndTheCountersOfGetData()
 		{
 			Open();

@@ -124,14 +124,20 @@ namespace PelroRo.Tests
 			Begin();
 			so.PrintRecItem("KIRAZ", 219.50m, 1000, 1, 0, "");
 			Assert.Equal(114, so.PrintRecItem("77", 9m, 1000, 1, 0, ""));
+			so.PrintRecItemAdjustment(1, "İNDİRİM", 19.50m, 1);
+			so.PrintRecSubtotalAdjustment(1, "ARA İNDİRİM", 10m);
 			device.PaperOut = true;
 			Assert.Equal(111, so.PrintRecItemVoid("KIRAZ", 219.50m, 1000, 1, 0, ""));
+			Assert.Equal(111, so.PrintRecItemAdjustmentVoid(1, "İNDİRİM", 19.50m, 1));
+			Assert.Equal(111, so.PrintRecSubtotalAdjustVoid(1, 10m));
 			device.PaperOut = false;
+			// The next percent is taken of the receipt as it stands.
+			Assert.Equal(0, so.PrintRecSubtotalAdjustment(3, "ARA İNDİRİM", 10m));
 			int opt = 0;
 			string total = "";
 			so.GetData(1, ref opt, ref total);
-			Assert.Equal("219.50", total);
-			Assert.Equal(0, so.PrintRecTotal(219.50m, 219.50m, "n"));
+			Assert.Equal("171.00", total);
+			Assert.Equal(0, so.PrintRecTotal(171m, 171m, "n"));
 			Assert.Equal(0, so.EndFiscalReceipt(false));
 		}
 

@@ -225,11 +225,28 @@ namespace BrireTix
         }
 
         /// <summary>
-        /// Discounts only: an amount (type 1) or a percent (type 3) off the last item or off the
-        /// subtotal; other types give 106.
+        /// A void, on a model that keeps CapAdjustmentVoid, gives back the value of the base's void
+        /// line.
+        /// </summary>
+        public override int PrintRecItemAdjustmentVoid_(int AdjustmentType, string Description, decimal Amount, int VatInfo)
+        {
+            return Discount(false, 2, AktifSatir.description, AktifSatir.calculated);
+        }
+
+        public override int PrintRecSubtotalAdjustVoid_(int AdjustmentType, decimal Amount)
+        {
+            return Discount(true, 2, AktifSatir.description, AktifSatir.calculated);
+        }
+
+        /// <summary>
+        /// Discounts: an amount (type 1) or a percent (type 3) off the last item or off the
+        /// subtotal; type 2, with which the base voids a discount, gives back its value; other
+        /// types give 106.
         /// </summary>
         private int Discount(bool Subtotal, int AdjustmentType, string Description, decimal Amount)
         {
+            if (AdjustmentType == 2)
+                return TerminalError(terminal.TicketDiscountVoid(Subtotal, Amount, GMP_Tools.GetBytesFromString(Description ?? "")));
             if (AdjustmentType != 1 && AdjustmentType != 3)
                 return SetResultCode(OPOS_E_ILLEGAL);
             return TerminalError(terminal.TicketDiscount(Subtotal, AdjustmentType == 3, Amount, GMP_Tools.GetBytesFromString(Description ?? "")));
