@@ -1361,7 +1361,7 @@ namespace DalraTro
 		/// <summary>
 		/// Timer call back pause and resume property, 0 or less is resume, 1 or pos over is pause
 		/// </summary>
-		internal int TimerEnableCount { get { return _TimerEnableCount; } set { if (_TimerEnableCount != value) { _TimerEnableCount = value; if (_timer == null) return; if (_TimerEnableCount <= 0) _TimerEnableCount = 0; switch (_TimerEnableCount) { case 0: _timer.Change(0, TimerInterval); break; case 1: _timer.Change(-1, TimerInterval); break; } } } }
+		internal int TimerEnableCount { get { return _TimerEnableCount; } set { if (_TimerEnableCount != value) { _TimerEnableCount = value; if (_timer == null) return; if (_TimerEnableCount <= 0) _TimerEnableCount = 0; switch (_TimerEnableCount) { case 0: _timer.Change(TimerInterval, TimerInterval); break; case 1: _timer.Change(-1, TimerInterval); break; } } } }
 		/// <summary>
 		/// Turning this on creates the timer, started at once if TimerEnabled is true and paused
 		/// otherwise; turning it off disposes the timer.
@@ -1370,7 +1370,7 @@ namespace DalraTro
 		/// <summary>
 		/// Pause-counter view: false adds one pause and true removes one, and the timer runs only
 		/// at zero. Example: two false sets give 2; one true gives 1 and the timer stays paused; a
-		/// second true gives 0 and it resumes through Change(0, TimerInterval), firing at once.
+		/// second true gives 0 and it resumes through Change, firing a TimerInterval later.
 		/// </summary>
 		protected bool TimerEnabled { get { return TimerEnableCount == 0; } set { if (value) TimerEnableCount--; else TimerEnableCount++; } }
 		/// <summary>

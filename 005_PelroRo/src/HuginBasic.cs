@@ -55,6 +55,11 @@ namespace PelroRo
         /// ReleaseAsyncBuffer drops it.
         /// </summary>
         private JSONDocument AsyncBuffer;
+        /// <summary>
+        /// Set once an async document of this receipt reached the printer, which opens the receipt
+        /// there; BeginFiscalReceipt_ clears it.
+        /// </summary>
+        private bool _AsyncDocumentSent;
 
         protected override void ReadFromRegistry(RegistryKey rk)
         {
@@ -397,6 +402,7 @@ namespace PelroRo
                                 response = new CPResponse(printer.PrintJSONDocumentDeptOnly(CommonBase.JSonFromClass<JSONDocument>(AsyncBuffer, false, null)));
                                 if (response.EnumErrorCode == FP300Service.ErrorCode.ERR_SUCCESS)
                                 {
+                                    _AsyncDocumentSent = true;
                                     response = new CPResponse(printer.CheckPrinterStatus());
                                     if (HandleError(response) == 0)
                                     {
@@ -416,6 +422,7 @@ namespace PelroRo
                                 response = new CPResponse(printer.PrintJSONDocumentDeptOnly(CommonBase.JSonFromClass<JSONDocument>(AsyncBuffer, false, null)));
                                 if (response.EnumErrorCode == FP300Service.ErrorCode.ERR_SUCCESS)
                                 {
+                                    _AsyncDocumentSent = true;
                                     response = new CPResponse(printer.CheckPrinterStatus());
                                     if (HandleError(response) == 0)
                                     {
@@ -934,6 +941,7 @@ namespace PelroRo
         {
             if (__GetPropertyBool(PIDX_ASYNC))
                 AsyncBuffer = new JSONDocument();
+            _AsyncDocumentSent = false;
 
             if (PrintHeader && !__GetPropertyBool(16510) && Failed(PrintRecHeader()))
                 return _LastReturnValue;
@@ -1335,6 +1343,10 @@ namespace PelroRo
             if (__GetPropertyBool(PIDX_ASYNC) && AsyncBuffer != null && AsyncBuffer.FiscalItems.Count != 0
                 && (AdjustmentType != 2 || (Subtotal ? AsyncBuffer.Adjustments.Count != 0 : AsyncBuffer.FiscalItems.Last().Adj != null)))
             {
+                // A buffered discount larger than what it discounts is refused now, as the printer
+                // would refuse it, by the base's line for it.
+                if ((Subtotal ? AktifSatir.subtotal : AktifSatir.total) < 0)
+                    return this.SetResultCodeWithMsg(114, OPOS_EFPTR_BAD_ITEM_AMOUNT, "");
                 if (Subtotal && AdjustmentType == 2)
                     AsyncBuffer.Adjustments.RemoveAt(AsyncBuffer.Adjustments.Count - 1);
                 else if (Subtotal)
@@ -1459,11 +1471,14 @@ namespace PelroRo
 
         public override int PrintRecVoid_(string Description)
         {
-            // Phase 2 voids on the printer, and phase 3 uses the cash pay-off. Other phases return
-            // success without any printer action.
+            // Phase 2 voids on the printer, and phase 3 uses the cash pay-off. Other phases, and an
+            // async receipt that never reached the printer, return success without any printer
+            // action.
             switch (__GetPropertyInt(16020))
             {
                 case 2:
+                    if (__GetPropertyBool(PIDX_ASYNC) && !_AsyncDocumentSent)
+                        break;
                     CPResponse response = new CPResponse(Printer.VoidReceipt());
                     if (Failed(HandleError(response)))
                     {

@@ -608,11 +608,23 @@ namespace Hugin.POS.CompactPrinter.FP300
 		/// <summary>
 		/// Sells the document's items by department with their discounts, takes the document's
 		/// discounts on the subtotal and closes the receipt when asked to; the payments come
-		/// through PrintPayment.
+		/// through PrintPayment. A document that fails leaves the receipt as it was.
 		/// </summary>
 		public string PrintJSONDocumentDeptOnly(string json)
 		{
 			JObject document = JObject.Parse(json);
+			List<FP300Line> lines = D.Lines.ToList();
+			StatusCode status = D.Status;
+			int receiptNo = D.ReceiptNo, paper = D.Paper.Count;
+			Func<string, string> undo = reply =>
+			{
+				D.Lines.Clear();
+				D.Lines.AddRange(lines);
+				D.Status = status;
+				D.ReceiptNo = receiptNo;
+				D.Paper.RemoveRange(paper, D.Paper.Count - paper);
+				return reply;
+			};
 			foreach (JToken item in document["FiscalItems"])
 			{
 				string reply = Sell("PrintJSONDocumentDeptOnly", (int)item["DeptId"], (decimal)item["Quantity"], (decimal)item["Price"], (string)item["Name"], 0);
@@ -620,13 +632,13 @@ namespace Hugin.POS.CompactPrinter.FP300
 				if (reply.StartsWith("0|") && adj.Type == JTokenType.Object)
 					reply = PrintAdjustment((int)adj["Type"], (decimal)adj["Amount"], (int)adj["percentage"], (string)adj["NoteLine1"], (string)adj["NoteLine2"]);
 				if (!reply.StartsWith("0|"))
-					return reply;
+					return undo(reply);
 			}
 			foreach (JToken adj in document["Adjustments"])
 			{
 				string reply = PrintSubtotalAdjustment((int)adj["Type"], (decimal)adj["Amount"], (int)adj["percentage"], (string)adj["NoteLine1"], (string)adj["NoteLine2"]);
 				if (!reply.StartsWith("0|"))
-					return reply;
+					return undo(reply);
 			}
 			if ((bool)document["EndOfReceiptInfo"]["CloseReceiptFlag"])
 				return CloseReceipt(false);

@@ -66,7 +66,8 @@ namespace DalraTro.Tests
 			Assert.Equal(0, scanner.Ticks);
 			scanner.SetPropertyNumber(3, 1);
 			Thread.Sleep(300);
-			Assert.True(scanner.Ticks > 2);
+			// A tick every 20 ms, not back to back.
+			Assert.InRange(scanner.Ticks, 3, 30);
 			scanner.SetPropertyNumber(3, 0);
 			Thread.Sleep(100);
 			int ticks = scanner.Ticks;

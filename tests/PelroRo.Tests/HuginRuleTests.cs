@@ -173,7 +173,35 @@ namespace PelroRo.Tests
 			device.Paper.Clear();
 			Assert.Equal(0, so.EndFiscalReceipt(false));
 			Assert.Empty(device.Paper);
+			// In async mode nothing of these reached the printer, so there is nothing to void there.
+			so.SetPropertyNumber(16002, 1);
 			Begin();
+			Assert.Equal(0, so.PrintRecVoid(""));
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+			Begin();
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+			Assert.Equal(1, so.GetPropertyNumber(16020));
+			Begin();
+		}
+
+		[Fact]
+		public void AnAsyncReceiptRefusesALargeDiscountAtOnceAndSellsEachItemOnce()
+		{
+			Open();
+			so.SetPropertyNumber(16002, 1);
+			Begin();
+			so.PrintRecItem("SUT", 10m, 1000, 1, 0, "");
+			Assert.Equal(114, so.PrintRecItemAdjustment(1, "İNDİRİM", 11m, 1));
+			Assert.Equal(114, so.PrintRecSubtotalAdjustment(1, "İNDİRİM", 11m));
+			Assert.Equal(214, ResultCodeExtended);
+			so.PrintRecItem("SU", 5m, 1000, 2, 0, "");
+			// A document the printer refuses halfway sells nothing, so the next send sells it once.
+			device.VatRates[1] = -1;
+			Assert.NotEqual(0, so.PrintRecSubtotal(15m));
+			device.VatRates[1] = 10;
+			Assert.Equal(0, so.PrintRecTotal(15m, 15m, "n"));
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+			Assert.Single(device.Paper, x => x.StartsWith("SUT"));
 		}
 
 		[Fact]
