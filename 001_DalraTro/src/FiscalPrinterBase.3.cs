@@ -788,13 +788,21 @@ namespace DalraTro
         }
 
         /// <summary>
-        /// Voids an item and its adjustment in one call: the adjustment void first, when there is
-        /// one, then the item void.
+        /// Voids an item and its adjustment in one call: the void of the last adjustment of the item
+        /// that Description names, found as PrintRecItemVoid finds it, first, when there is one,
+        /// then the item void.
         /// </summary>
         public virtual int PrintRecVoidItem(string Description, decimal Amount, int Quantity, int AdjustmentType, decimal Adjustment, int VatInfo)
         {
-            if (Adjustment != 0 && Failed(PrintRecItemAdjustmentVoid(AdjustmentType, Description, Adjustment, VatInfo)))
-                return _LastReturnValue;
+            if (Adjustment != 0)
+            {
+                TEvrakSatir Item = AktifSatir;
+                if (!__GetPropertyBool(PIDXFptr_CapOnlyVoidLastItem) && Failed(ItemDescriptionParse(Description, false, out Item)))
+                    return _LastReturnValue;
+                TEvrakSatir Adjusted = Item == null ? null : AktifEvrak.Items.FindLast(x => x.Type == TEvrakSatirType.RecItemAdjustment && x.IsRelated(Item));
+                if (Failed(PrintRecItemAdjustmentVoid(AdjustmentType, Adjusted == null ? Description : Adjusted.OutputID + "," + Description, Adjustment, VatInfo)))
+                    return _LastReturnValue;
+            }
             return PrintRecItemVoid(Description, Amount, Quantity, VatInfo, 0m, "");
         }
 

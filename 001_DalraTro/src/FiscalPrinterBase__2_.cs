@@ -245,6 +245,8 @@ namespace DalraTro
 					__SetProperty((int)PIDXFptr_CapSubPercentAdjustment, true, true);
 					__SetProperty((int)PIDXFptr_CapAmountAdjustment, true, true);
 					__SetProperty((int)PIDXFptr_CapSubAmountAdjustment, true, true);
+					// A receipt begun without a FiscalReceiptType is a sales receipt.
+					__SetProperty((int)PIDXFptr_FiscalReceiptType, (int)FiscalReceiptType.FPTR_RT_SALES, false);
                     goto case ResetLevels.RL_OPENDEVICE2;
 				case ResetLevels.RL_OPENDEVICE2:
 					__SetProperty((int)PIDXFptr_DuplicateReceipt, false, false );

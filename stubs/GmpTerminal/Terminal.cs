@@ -323,15 +323,15 @@ namespace GmpTerminal
 		}
 
 		/// <summary>
-		/// Gives back an amount of the discounts on the last line or on the ticket total, and
-		/// never more than they took.
+		/// Gives back an amount of the discounts on the last line sold under that name that holds
+		/// one, or on the ticket total, and never more than they took.
 		/// </summary>
-		public int TicketDiscountVoid(bool subtotal, decimal value, byte[] text)
+		public int TicketDiscountVoid(bool subtotal, byte[] name, decimal value, byte[] text)
 		{
 			int result = Check(TicketState.TicketOpen);
 			if (result != TerminalCodes.Ok)
 				return result;
-			TicketLine line = device.Lines.LastOrDefault();
+			TicketLine line = device.Lines.LastOrDefault(x => x.Name == Text(name) && x.Discount > 0);
 			value = Math.Round(value, 2);
 			if (value <= 0 || value > (subtotal ? device.Discount : line == null ? 0 : line.Discount))
 				return TerminalCodes.BadAmount;

@@ -134,7 +134,7 @@ namespace BrireTix.Tests
 			Register(ixe, "IXE280R");
 			Open(ixe, "IXE280R");
 			Assert.Equal(1, so.GetPropertyNumber(16020));
-			so.SetPropertyNumber(16034, 4);
+			// FiscalReceiptType is left as opened: a sales receipt.
 			Assert.Equal(0, so.BeginFiscalReceipt(true));
 			Assert.Equal(0, so.PrintRecItem("EKMEK", 10.00m, 2000, 1, 0, ""));
 			Assert.Equal(0, so.PrintRecItem("SÜT", 25.50m, 1000, 2, 0, ""));
@@ -195,6 +195,8 @@ namespace BrireTix.Tests
 				Open(ixe, "IXE280D" + model);
 				so.SetPropertyNumber(16034, 4);
 				so.BeginFiscalReceipt(true);
+				so.PrintRecItem("TERLİK", 75.00m, 1000, 2, 0, "");
+				Assert.Equal(0, so.PrintRecItemAdjustment(1, "İNDİRİM", 5.00m, 2));
 				so.PrintRecItem("KİTAP", 100.00m, 1000, 2, 0, "");
 				Assert.Equal(0, so.PrintRecItemAdjustment(3, "İNDİRİM", 10m, 2));
 				// Where the model keeps CapAdjustmentVoid, a percent is checked against the percent.
@@ -203,6 +205,8 @@ namespace BrireTix.Tests
 					Assert.Equal(0, so.PrintRecItemAdjustmentVoid(3, "İNDİRİM", 10m, 2));
 				Assert.Equal(0, so.PrintRecSubtotalAdjustment(1, "ARA İNDİRİM", 5.00m));
 				Assert.Equal(0, so.PrintRecSubtotalAdjustVoid(1, 5.00m));
+				// An earlier item is voided with its own discount.
+				Assert.Equal(0, so.PrintRecVoidItem("TERLİK", 75.00m, 1000, 1, 5.00m, 2));
 				int opt = 0;
 				string total = "";
 				so.GetData(1, ref opt, ref total);

@@ -240,13 +240,18 @@ namespace BrireTix
 
         /// <summary>
         /// Discounts: an amount (type 1) or a percent (type 3) off the last item or off the
-        /// subtotal; type 2, with which the base voids a discount, gives back its value; other
-        /// types give 106.
+        /// subtotal; type 2, with which the base voids a discount, gives back its value, on the
+        /// item that the voided discount was taken off; other types give 106.
         /// </summary>
         private int Discount(bool Subtotal, int AdjustmentType, string Description, decimal Amount)
         {
             if (AdjustmentType == 2)
-                return TerminalError(terminal.TicketDiscountVoid(Subtotal, Amount, GMP_Tools.GetBytesFromString(Description ?? "")));
+            {
+                TEvrakSatir item = AktifSatir;
+                while (item != null && !item.IsSaleElement())
+                    item = item.Matrah as TEvrakSatir;
+                return TerminalError(terminal.TicketDiscountVoid(Subtotal, GMP_Tools.GetBytesFromString(item == null ? "" : item.description ?? item.plu.ToString()), Amount, GMP_Tools.GetBytesFromString(Description ?? "")));
+            }
             if (AdjustmentType != 1 && AdjustmentType != 3)
                 return SetResultCode(OPOS_E_ILLEGAL);
             return TerminalError(terminal.TicketDiscount(Subtotal, AdjustmentType == 3, Amount, GMP_Tools.GetBytesFromString(Description ?? "")));
