@@ -247,9 +247,7 @@ namespace BrireTix
         {
             if (AdjustmentType == 2)
             {
-                TEvrakSatir item = AktifSatir;
-                while (item != null && !item.IsSaleElement())
-                    item = item.Matrah as TEvrakSatir;
+                TEvrakSatir item = AktifSatir.RelatedRoot;
                 return TerminalError(terminal.TicketDiscountVoid(Subtotal, GMP_Tools.GetBytesFromString(item == null ? "" : item.description ?? item.plu.ToString()), Amount, GMP_Tools.GetBytesFromString(Description ?? "")));
             }
             if (AdjustmentType != 1 && AdjustmentType != 3)
