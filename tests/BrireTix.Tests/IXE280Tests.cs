@@ -145,10 +145,7 @@ namespace BrireTix.Tests
 			Assert.Equal(0, so.PrintRecItem("ÇAY", 30.00m, 1000, 3, 0, ""));
 			Assert.Equal(0, so.PrintRecVoid("Vazgeçildi"));
 			Assert.Equal(0, so.EndFiscalReceipt(false));
-			int opt = 0;
-			string data = "";
-			so.GetData(20, ref opt, ref data);
-			Assert.Equal("2", data);
+			Assert.Equal("2", so.GetData(20));
 			Assert.Equal(0, so.PrintXReport());
 			Assert.Equal(0, so.PrintZReport());
 			Assert.Equal(new[] { "FİŞ NO: 1 KASIYER 1", "EKMEK 2  10.00 %1", "SÜT 1  25.50 %10", "NAKİT 50.00", "TOPLAM 35.50 PARA ÜSTÜ 14.50",
@@ -175,10 +172,7 @@ namespace BrireTix.Tests
 			Assert.Equal(0, so.PrintRecItemVoid("KİTAP", 45.00m, 1000, 2, 0, ""));
 			Assert.Equal(0, so.PrintRecSubtotal(96.40m));
 			Assert.Equal(0, so.PrintRecSubtotalAdjustment(3, "ARA İNDİRİM", 10m));
-			int opt = 0;
-			string total = "";
-			so.GetData(1, ref opt, ref total);
-			Assert.Equal(86.76m, decimal.Parse(total, System.Globalization.CultureInfo.InvariantCulture));
+			Assert.Equal(86.76m, decimal.Parse(so.GetData(1), System.Globalization.CultureInfo.InvariantCulture));
 			Assert.Equal(86.76m, terminal.Total);
 			Assert.Equal(new[] { "İPTAL KİTAP 1  45.00", "ARA TOPLAM 96.40", "ARA İNDİRİM %10 -9.64" }, terminal.Printed.Skip(6));
 			Assert.Equal(0, so.PrintRecVoid(""));
@@ -207,10 +201,7 @@ namespace BrireTix.Tests
 				Assert.Equal(0, so.PrintRecSubtotalAdjustVoid(1, 5.00m));
 				// An earlier item is voided with its own discount.
 				Assert.Equal(0, so.PrintRecVoidItem("TERLİK", 75.00m, 1000, 1, 5.00m, 2));
-				int opt = 0;
-				string total = "";
-				so.GetData(1, ref opt, ref total);
-				Assert.Equal(100m, decimal.Parse(total, System.Globalization.CultureInfo.InvariantCulture));
+				Assert.Equal(100m, decimal.Parse(so.GetData(1), System.Globalization.CultureInfo.InvariantCulture));
 				Assert.Equal(100m, terminal.Total);
 				Assert.Equal(0, so.PrintRecTotal(100m, 100m, "n"));
 				Assert.Equal(0, so.EndFiscalReceipt(false));

@@ -204,10 +204,7 @@ namespace PelroRo.Tests
 				Assert.Equal(0, so.PrintRecSubtotalAdjustment(1, "ARA İNDİRİM", 4.00m));
 				Assert.Equal(0, so.PrintRecSubtotalAdjustVoid(1, 4.00m));
 				Assert.Equal(114, so.PrintRecSubtotalAdjustVoid(1, 4.00m));
-				int opt = 0;
-				string total = "";
-				so.GetData(1, ref opt, ref total);
-				Assert.Equal(50m, decimal.Parse(total, System.Globalization.CultureInfo.InvariantCulture));
+				Assert.Equal(50m, decimal.Parse(so.GetData(1), System.Globalization.CultureInfo.InvariantCulture));
 				Assert.Equal(0, so.PrintRecTotal(50.00m, 50.00m, "n"));
 				Assert.Equal(0, so.EndFiscalReceipt(false));
 				Assert.Equal("TOPLAM 50.00 PARA ÜSTÜ 0.00", device.Paper.Last());
@@ -223,20 +220,15 @@ namespace PelroRo.Tests
 			so.PrintRecItem("SUT", 30.00m, 1000, 1, 0, "");
 			so.PrintRecTotal(30.00m, 30.00m, "n");
 			so.EndFiscalReceipt(false);
+			Assert.Equal("1", so.GetData(20));
+			Assert.Equal("FT40000001", so.GetData(9));
+			Assert.Equal("FP300 FT40000001 v1.0", so.GetData(10));
+			Assert.Equal("1", so.GetData(302));
+			Assert.Equal(0, so.PrintZReport());
+			Assert.Equal("2", so.GetData(7));
+			Assert.Equal(0, so.GetPropertyNumber(16006));
 			int opt = 0;
 			string data = "";
-			so.GetData(20, ref opt, ref data);
-			Assert.Equal("1", data);
-			so.GetData(9, ref opt, ref data);
-			Assert.Equal("FT40000001", data);
-			so.GetData(10, ref opt, ref data);
-			Assert.Equal("FP300 FT40000001 v1.0", data);
-			so.GetData(302, ref opt, ref data);
-			Assert.Equal("1", data);
-			Assert.Equal(0, so.PrintZReport());
-			so.GetData(7, ref opt, ref data);
-			Assert.Equal("2", data);
-			Assert.Equal(0, so.GetPropertyNumber(16006));
 			Assert.Equal(106, so.GetData(28, ref opt, ref data));
 		}
 

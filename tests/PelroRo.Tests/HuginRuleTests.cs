@@ -26,10 +26,7 @@ namespace PelroRo.Tests
 			sink.DirectIOAnswer = (e, d, s) => e == 301 ? "FT40000001" : s;
 			Assert.Equal(0, so.OpenService("FiscalPrinter", "HuginFP300", sink));
 			Assert.Equal(0, so.ClaimDevice(1000));
-			int opt = 0;
-			string id = "";
-			so.GetData(9, ref opt, ref id);
-			Assert.Equal("FT40000001", id);
+			Assert.Equal("FT40000001", so.GetData(9));
 			Assert.Contains("DirectIO 301 0", sink.Events);
 		}
 
@@ -133,10 +130,7 @@ namespace PelroRo.Tests
 			device.PaperOut = false;
 			// The next percent is taken of the receipt as it stands.
 			Assert.Equal(0, so.PrintRecSubtotalAdjustment(3, "ARA İNDİRİM", 10m));
-			int opt = 0;
-			string total = "";
-			so.GetData(1, ref opt, ref total);
-			Assert.Equal("171.00", total);
+			Assert.Equal("171.00", so.GetData(1));
 			Assert.Equal(0, so.PrintRecTotal(171m, 171m, "n"));
 			Assert.Equal(0, so.EndFiscalReceipt(false));
 		}
@@ -150,10 +144,7 @@ namespace PelroRo.Tests
 			Assert.Equal(114, so.PrintRecItemAdjustment(1, "İNDİRİM", 11m, 1));
 			Assert.Equal(114, so.PrintRecSubtotalAdjustment(3, "İNDİRİM", 12.5m));
 			Assert.Equal(214, ResultCodeExtended);
-			int opt = 0;
-			string total = "";
-			so.GetData(1, ref opt, ref total);
-			Assert.Equal("10", total);
+			Assert.Equal("10", so.GetData(1));
 			Assert.Equal(0, so.PrintRecTotal(10m, 10m, "n"));
 			Assert.Equal(0, so.EndFiscalReceipt(false));
 		}

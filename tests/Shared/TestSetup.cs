@@ -36,6 +36,17 @@ namespace Tests
 					rk.SetValue(v.Name, v.Value);
 		}
 
+		/// <summary>
+		/// What GetData answers for an item, such as 1 for the receipt's total.
+		/// </summary>
+		public static string GetData(this FiscalPrinterBase so, int item)
+		{
+			int opt = 0;
+			string data = "";
+			so.GetData(item, ref opt, ref data);
+			return data;
+		}
+
 		public static string ReadLog(string baseName)
 		{
 			string path = Path.Combine(TracePath, "OposSO_" + baseName + DateTime.Now.ToString("yyyyMMdd") + ".log");
