@@ -789,17 +789,23 @@ namespace DalraTro
 
         /// <summary>
         /// Voids an item and its adjustment in one call: the void of the last adjustment of the item
-        /// that Description names, found as PrintRecItemVoid finds it, first, when there is one,
-        /// then the item void.
+        /// that Description names, found as PrintRecItemVoid finds it, first, then the item void.
+        /// An item that can't be found or holds no adjustment is refused before anything is voided.
         /// </summary>
         public virtual int PrintRecVoidItem(string Description, decimal Amount, int Quantity, int AdjustmentType, decimal Adjustment, int VatInfo)
         {
             if (Adjustment != 0)
             {
-                TEvrakSatir Item = AktifSatir;
-                if (!__GetPropertyBool(PIDXFptr_CapOnlyVoidLastItem) && Failed(ItemDescriptionParse(Description, false, out Item)))
-                    return _LastReturnValue;
-                TEvrakSatir Adjusted = Item == null ? null : AktifEvrak.Items.FindLast(x => x.Type == TEvrakSatirType.RecItemAdjustment && x.IsRelated(Item));
+                TEvrakSatir Item = AktifSatir, Adjusted = null;
+                // Outside a receipt the adjustment void below gives the state error.
+                if (__GetPropertyInt(PIDXFptr_PrinterState) == (int)FiscalPrinterState.FPTR_PS_FISCAL_RECEIPT)
+                {
+                    if (!__GetPropertyBool(PIDXFptr_CapOnlyVoidLastItem) && Failed(ItemDescriptionParse(Description, false, out Item)))
+                        return _LastReturnValue;
+                    Adjusted = Item == null ? null : AktifEvrak.Items.FindLast(x => x.Type == TEvrakSatirType.RecItemAdjustment && x.IsRelated(Item));
+                    if (Adjusted == null)
+                        return SetResultCodeWithMsg((int)OPOSConstantsError.OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION, OPOSResources.SOPOS_EFPTR_BAD_ITEM);
+                }
                 if (Failed(PrintRecItemAdjustmentVoid(AdjustmentType, Adjusted == null ? Description : Adjusted.OutputID + "," + Description, Adjustment, VatInfo)))
                     return _LastReturnValue;
             }

@@ -150,6 +150,21 @@ namespace PelroRo.Tests
 		}
 
 		[Fact]
+		public void AnItemVoidWithADiscountTheItemLacksIsRefusedWholly()
+		{
+			Open();
+			Begin();
+			so.PrintRecItem("HAVLU", 25m, 1000, 2, 0, "");
+			so.PrintRecItem("TERLIK", 75m, 1000, 2, 0, "");
+			so.PrintRecItemAdjustment(1, "İNDİRİM", 5m, 2);
+			Assert.Equal(114, so.PrintRecVoidItem("HAVLU", 25m, 1000, 1, 5m, 2));
+			Assert.Equal(215, ResultCodeExtended);
+			Assert.Equal("95", so.GetData(1));
+			Assert.Equal(0, so.PrintRecTotal(95m, 95m, "n"));
+			Assert.Equal(0, so.EndFiscalReceipt(false));
+		}
+
+		[Fact]
 		public void AnEmptyReceiptIsVoidedAndEnds()
 		{
 			Open();
