@@ -404,11 +404,13 @@ namespace PelroRo
                                 {
                                     _AsyncDocumentSent = true;
                                     response = new CPResponse(printer.CheckPrinterStatus());
-                                    if (HandleError(response) == 0)
+                                    if (Succeeded(HandleError(response)))
                                     {
                                         AsyncBuffer.FiscalItems.Clear();
                                         AsyncBuffer.Adjustments.Clear();
                                     }
+                                    else
+                                        return _LastReturnValue;
                                 }
                                 else
                                     return HandleError(response);
@@ -424,15 +426,17 @@ namespace PelroRo
                                 {
                                     _AsyncDocumentSent = true;
                                     response = new CPResponse(printer.CheckPrinterStatus());
-                                    if (HandleError(response) == 0)
+                                    if (Succeeded(HandleError(response)))
                                     {
                                         AsyncBuffer.FiscalItems.Clear();
                                         AsyncBuffer.Adjustments.Clear();
                                         AsyncBuffer.Payments.Clear();
                                     }
                                     else
-                                        return HandleError(response);
+                                        return _LastReturnValue;
                                 }
+                                else
+                                    return HandleError(response);
                             }
                             break;
                         case 4:
@@ -444,15 +448,14 @@ namespace PelroRo
                                 return HandleError(response);
 
                             response = new CPResponse(printer.CheckPrinterStatus());
-                            if (HandleError(response) != 0)
-                                return HandleError(response);
+                            if (Failed(HandleError(response)))
+                                return _LastReturnValue;
 
                             // The status reply supplies the Z report number, the receipt number
-                            // and date fields, which are stored on AktifEvrak.
+                            // and the date and time fields, which are stored on AktifEvrak.
                             int.TryParse(response.GetNextParam(), out AktifEvrak.FiscalID.ZReportNo);
                             int.TryParse(response.GetNextParam(), out AktifEvrak.FiscalID.ReceiptNo);
-                            DateTime.TryParse(response.GetNextParam(), out AktifEvrak.EvrakTarihi);
-                            DateTime.TryParse(response.GetNextParam(), out AktifEvrak.EvrakTarihi);
+                            DateTime.TryParse(response.GetNextParam() + " " + response.GetNextParam(), out AktifEvrak.EvrakTarihi);
                             // The buffer is emptied and its close flag reset for the next receipt.
                             // This path returns before 16020 is updated below.
                             AsyncBuffer.FiscalItems.Clear();
@@ -1231,11 +1234,14 @@ namespace PelroRo
                 // Takes the active line's quantity off buffered items with the same description. A
                 // larger item is reduced; otherwise the whole item is removed and its quantity is
                 // subtracted from what remains. Example: voiding 3 against buffered lines of 2 and
-                // 5 removes the 2 and leaves 4.
+                // 5 removes the 2 and leaves 4. What no buffered line holds was sent already, under
+                // the buffered name, and is voided on the printer.
                 decimal remaining = (decimal)AktifSatir.quantity / quantityDecimals;
                 while (remaining > 0)
                 {
                     JSONItem item = AsyncBuffer.FiscalItems.Find(x => x.Name.Equals(AktifSatir.description));
+                    if (item == null)
+                        return HandleError(new CPResponse(Printer.VoidDepartment(VatInfo, AktifSatir.description, remaining)));
                     if (item.Quantity > remaining)
                     {
                         item.Quantity = item.Quantity - remaining;
@@ -1421,8 +1427,10 @@ namespace PelroRo
                     else
                     {
                         // Other banks only fetch card info for the amount, and its first four
-                        // fields are read and discarded.
+                        // fields are read and discarded. A refusal reports 114/314.
                         response = new CPResponse(Printer.GetEFTCardInfo(AktifOdeme.ActualAmount));
+                        if (response.ErrorCode != 0)
+                            return this.SetResultCodeWithMsg(114, 314, response.ErrorMessage);
                         response.GetNextParam();
                         response.GetNextParam();
                         response.GetNextParam();

@@ -72,6 +72,7 @@ namespace PelroRo.Tests
 			so.PrintRecItem("SUT", 80.00m, 1000, 1, 0, "");
 			Assert.Equal(0, so.PrintRecTotal(80.00m, 20.00m, "b,b=\"999\""));
 			Assert.Equal(0, so.PrintRecTotal(60.00m, 20.00m, "b,b=\"998\",t=3"));
+			Assert.Equal(114, so.PrintRecTotal(40.00m, 50.00m, "b,b=\"0046\""));
 			Assert.Equal(0, so.PrintRecTotal(40.00m, 10.00m, "b,b=\"0046\""));
 			Assert.Equal(3, so.GetPropertyNumber(16020));
 			Assert.Equal(0, so.PrintRecTotal(30.00m, 50.00m, "n"));
@@ -146,11 +147,15 @@ namespace PelroRo.Tests
 			so.PrintRecItem("ELMA", 25.00m, 2500, 1, 0, "KG");
 			Assert.Equal(0, so.PrintRecItemVoid("ELMA", 25.00m, 2500, 1, 0, "KG"));
 			Assert.Empty(device.Paper);
-			Assert.Equal(0, so.PrintRecTotal(15.00m, 15.00m, "n"));
+			Assert.Equal(0, so.PrintRecSubtotal(15.00m));
 			Assert.Contains("SU 3 x 5.00 %1", device.Paper);
+			// An item the printer holds already is voided there.
+			Assert.Equal(0, so.PrintRecItemVoid("SU", 5.00m, 1000, 1, 0, ""));
+			Assert.Equal(0, so.PrintRecTotal(10.00m, 10.00m, "n"));
 			Assert.DoesNotContain(device.Paper, x => x.StartsWith("ELMA"));
 			Assert.Equal(0, so.EndFiscalReceipt(false));
 			Assert.Equal(1, device.SalesCount);
+			Assert.Equal(10m, device.SalesTotal);
 		}
 
 		[Fact]
