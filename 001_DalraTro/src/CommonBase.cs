@@ -65,7 +65,7 @@ namespace DalraTro
 		/// into _StatusText.
 		/// </summary>
 		protected virtual string _ErrorText { get { return __ErrorText; } set { __ErrorText = value; } }
-		private string __ErrorText;
+		private string __ErrorText = "";
 		/// <summary>
 		/// Set by LoadFromRegistry from the DeviceName given to OpenService; it appears in every
 		/// error text and in the claim mutex name.
@@ -384,24 +384,23 @@ namespace DalraTro
 		}
 
 		/// <summary>
-		/// Returns the requesting assembly when it is known and exists on disk. Otherwise it takes
-		/// the simple name before the first comma, for example "Newtonsoft.Json" from a full
-		/// display name, and loads "Newtonsoft.Json.dll" from the first assembly folder in this
-		/// type's hierarchy that holds it.
+		/// Returns the requesting assembly when it is the one asked for and exists on disk.
+		/// Otherwise it takes the simple name before the first comma, for example
+		/// "Newtonsoft.Json" from a full display name, and loads "Newtonsoft.Json.dll" from the
+		/// first assembly folder in this type's hierarchy that holds it.
 		/// </summary>
 		protected virtual Assembly OPOSAssemblyResolve(object sender, ResolveEventArgs args)
 		{
 			WriteTrace("Assembly search {0} ", args.Name);
-			if (args.RequestingAssembly != null && File.Exists(args.RequestingAssembly.Location))
+			if (args.RequestingAssembly != null && args.RequestingAssembly.FullName == args.Name && File.Exists(args.RequestingAssembly.Location))
 				return args.RequestingAssembly;
 
-			string FilenameOnly = args.Name.Substring(0, args.Name.IndexOf(','));
+			string FilenameOnly = args.Name.Split(',')[0];
 			string FoundPath = FindFileNearAssemblies(FilenameOnly + ".dll");
 			if (!string.IsNullOrEmpty(FoundPath))
 				return Assembly.LoadFrom(FoundPath);
-			// Falls back to the requesting assembly, which may be null; a null return tells the
-			// runtime the resolve failed.
-			return args.RequestingAssembly;
+			// A null return tells the runtime the resolve failed.
+			return null;
 		}
 
 		/// <summary>
@@ -534,9 +533,9 @@ namespace DalraTro
 			if (!string.IsNullOrEmpty(AErrorText))
 			{
 				if (args.Length == 0)
-					errMsg = string.Format(AErrorText, _CODeviceName, _CODeviceClass);
+					errMsg = FormatText(AErrorText, _CODeviceName, _CODeviceClass);
 				else
-					errMsg = string.Format(AErrorText, args);
+					errMsg = FormatText(AErrorText, args);
 			}
 
 			if (errMsg != "")
@@ -554,6 +553,16 @@ namespace DalraTro
 					_ErrorText = errMsg;
 			}
 			return res;
+		}
+
+		/// <summary>
+		/// string.Format that gives Text back unchanged when it is no format string, as an
+		/// exception message with braces may not be.
+		/// </summary>
+		private static string FormatText(string Text, params object[] args)
+		{
+			try { return string.Format(Text, args); }
+			catch (FormatException) { return Text; }
 		}
 
 		/// <summary>
@@ -592,7 +601,7 @@ namespace DalraTro
 							break;
 						}
 				}
-				_ErrorText = string.Format(_ErrorText, _CODeviceName);
+				_ErrorText = FormatText(_ErrorText, _CODeviceName);
 				UpdateStatus(OPOS_S_ERROR, _ErrorText);
 				WriteTrace("** Failed: OpenService error({0}) {1}", ResultCodeStr, _ErrorText);
 				return _nOpenResult;
@@ -611,7 +620,7 @@ namespace DalraTro
 					case CommonBase.OPOS_OR_FAILEDOPEN: ResultCodeStr = "OPOS_OR_FAILEDOPEN "; _ErrorText = string.Format(OPOSResources.SOPOS_OR_FAILEDOPEN, _CODeviceName); break;
 					case CommonBase.OPOS_OR_BADVERSION: ResultCodeStr = "OPOS_OR_BADVERSION "; _ErrorText = string.Format(OPOSResources.SOPOS_OR_BADVERSION, _CODeviceName); break;
 				}
-				_ErrorText = string.Format(_ErrorText, _CODeviceName);
+				_ErrorText = FormatText(_ErrorText, _CODeviceName);
 				UpdateStatus(OPOS_S_ERROR, _ErrorText);
 				WriteTrace("** Failed: {0} OpenService error(OR) {1}", ResultCodeStr, _ErrorText);
 				return _nOpenResult;
@@ -649,7 +658,7 @@ namespace DalraTro
 					case CommonBase.OPOS_E_EXTENDED:
 						{
 							__SetProperty(PIDX_ResultCodeExtended, AExtended);
-							_ErrorText = string.Format(_ErrorText, _CODeviceName);
+							_ErrorText = FormatText(_ErrorText, _CODeviceName);
 							WriteTrace("** Extended Error: 0x{0:X} ({0}) : {1}", AExtended, _ErrorText);
 							if (bOpened == false)
 								_nOpenResult = OPOS_OR_FAILEDOPEN;
@@ -657,7 +666,7 @@ namespace DalraTro
 							return AResultCode;
 						}
 				}
-				_ErrorText = string.Format(_ErrorText, _CODeviceName);
+				_ErrorText = FormatText(_ErrorText, _CODeviceName);
 				UpdateStatus(OPOS_S_ERROR, _ErrorText);
 				WriteTrace("Error : 0x{0:X} ({0} {1}) : '{2}'", (int)AResultCode, ResultCodeStr, _ErrorText);
 			}
@@ -972,6 +981,17 @@ namespace DalraTro
 					// message.
 					return SetResultCodeWithMsg(OPOS_E_ILLEGAL, 0, ex.Message);
 				}
+				finally
+				{
+					// A claim that did not succeed gives the mutex up, so that another process
+					// can claim the device.
+					if (!GetPropertyBool(PIDX_Claimed))
+					{
+						try { MutexForClaim.ReleaseMutex(); } catch (ApplicationException) { }
+						MutexForClaim.Dispose();
+						MutexForClaim = null;
+					}
+				}
 			}
 
 			return SetResultCodeWithMsg(OPOS_E_ILLEGAL, 0, OPOSResources.SOPOS_E_ILLEGAL_METHOD, "ClaimDevice");
@@ -1211,7 +1231,7 @@ namespace DalraTro
 
 						try
 						{
-							Stream inputStream = File.OpenRead(ModuleFile);
+							using Stream inputStream = File.OpenRead(ModuleFile);
 
 							byte[] hashBytes = hash.ComputeHash(inputStream);
 							StringBuilder builder = new StringBuilder();

@@ -159,6 +159,10 @@ namespace DalraTro
                     rk.SetValue("TCPPort", ConnectionData.TCPPort);
 					break;
 
+                case CommonBase.ConnectionTypes.ctUSB:
+                    rk.SetValue("DEVUID", ConnectionData.DevUID);
+					break;
+
 				case CommonBase.ConnectionTypes.ctConfigFile:
                     rk.SetValue("ConfigFile", ConnectionData.ConfigFile);
                     rk.SetValue("ConfigSection", ConnectionData.ConfigSection);
@@ -277,8 +281,8 @@ namespace DalraTro
             if (mReg == null)
                 throw new OPOSPrgException("COM bileşeninin bulabildiği kayıt defteri alanına servis bileşeni ulaşamıyor ????");
 
-            ReadFromRegistry(mReg);
-            mReg.Close();
+            try { ReadFromRegistry(mReg); }
+            finally { mReg.Close(); }
 
             WriteTrace("Registry values read complete");
         }
@@ -294,6 +298,7 @@ namespace DalraTro
                 return;
             }
             WriteToRegistry(rk);
+            rk.Close();
         }
 
         /// <summary>
@@ -323,6 +328,7 @@ namespace DalraTro
 
 
             CreateRegistry(rk, ModelName, Version);
+            rk.Close();
             RegistryChanged(PhysicalName);
         }
 
@@ -375,6 +381,7 @@ namespace DalraTro
             // exist.
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\OLEForRetail\ServiceOPOS\" + _CODeviceClass + "\\" + PhysicalName, true);
             RegistryChanged(rk);
+            rk?.Close();
         }
         public virtual void RegistryChanged(RegistryKey rk) { }
         /// <summary>
@@ -666,7 +673,7 @@ namespace DalraTro
         protected void WriteTrace(string pFormat, params object[] args)
         {
             string ExMsg = "";
-            if (!_TraceOn) return;
+            if (!_TraceOn || _LogFileStream == null) return;
             StreamWriter SWForLog = new StreamWriter(_LogFileStream);
             int i = 0;
             do
@@ -1305,7 +1312,7 @@ namespace DalraTro
             for (int i = 0; i < Names.Length; i++)
             {
                 RetObjectXML = RetObjectXML + @"<Enum Name=""" + Names[i] + @""" Value=""" + ((int)Values.GetValue(i)).ToString() + @"""";
-                if (DisplayNames[i] != "") RetObjectXML = RetObjectXML + @" DisplayName=""" + DisplayNames[i] + @"""";
+                if (!string.IsNullOrEmpty(DisplayNames[i])) RetObjectXML = RetObjectXML + @" DisplayName=""" + DisplayNames[i] + @"""";
                 RetObjectXML = RetObjectXML + @"/>";
             }
             RetObjectXML = RetObjectXML + @"</" + AType.Name + ">";
@@ -1417,7 +1424,7 @@ namespace DalraTro
             {
                 XslCompiledTransform transform = new XslCompiledTransform();
                 transform.Load(TransformFilePath);
-                StreamReader sr = new StreamReader(FilePath);
+                using StreamReader sr = new StreamReader(FilePath);
                 XmlReader reader = XmlReader.Create(sr);
                 
                 StringWriter stringWriter = new StringWriter();

@@ -2,9 +2,9 @@
  * Builds a printer command string in _messagestr. ClearBuffer or Reset starts the buffer. Feed,
  * cut and barcode calls then append control characters, most computed as a fixed offset plus the
  * argument. Style setters only change the CurrValue record. PrintText compares CurrValue with
- * PrevValue and appends an ESC ! mode byte and an ESC - underline byte only when they differ. The
- * bitmap, logo, raw data, ruled line and stamp methods return false and PrintComplete returns 0,
- * leaving those outputs to subclasses that override them.
+ * PrevValue, appends an ESC ! mode byte and an ESC - underline byte only when they differ, then
+ * the text. The bitmap, logo, raw data, ruled line and stamp methods return false and
+ * PrintComplete returns 0, leaving those outputs to subclasses that override them.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -409,8 +409,8 @@ namespace DalraTro
         }
 
         /// <summary>
-        /// Of the whole record, only PrintMode and UnderlineTickness reach the output here. Always
-        /// returns 0.
+        /// Of the whole record, only PrintMode and UnderlineTickness reach the output here, ahead of
+        /// the text. Always returns 0.
         /// </summary>
         public virtual int PrintText(string Text)
         {
@@ -431,6 +431,7 @@ namespace DalraTro
                     _messagestr += "\x1B" + "-" + (char)(CurrValue.UnderlineTickness);
                 }
             }
+            _messagestr += Text;
             PrevValue = CurrValue;
             return (0);
         }

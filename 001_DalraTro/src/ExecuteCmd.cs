@@ -27,7 +27,7 @@ namespace DalraTro
 				startInfo.RedirectStandardOutput = true;
 				startInfo.UseShellExecute = false;
 				startInfo.CreateNoWindow = true;
-				Process process = new Process
+				using Process process = new Process
 				{
 					StartInfo = startInfo
 				};

@@ -163,7 +163,7 @@ namespace DalraTro
                 // was present.
                 if (File.Exists(Path.ChangeExtension(s, ".XML")))
                 {
-                    XmlReader reader = XmlReader.Create(new StreamReader(Path.ChangeExtension(s, ".XML")));
+                    using XmlReader reader = XmlReader.Create(new StreamReader(Path.ChangeExtension(s, ".XML")), new XmlReaderSettings { CloseInput = true });
                     // Each CcyNtry element is one country and currency pair. The five locals are
                     // reset for every entry, so values never carry over from the previous one.
                     while (reader.ReadToFollowing("CcyNtry"))

@@ -969,10 +969,10 @@ namespace DalraTro
                 Price = tPrice + aPrice;
                 Quantity = tQuantity;
             }
-            else if (Price == 0)
+            else if (Price == 0 && tQuantity != 0)
             {
                 // With only a quantity given, the price is prorated: remaining 27 over 3 units,
-                // voiding 1, gives 9.
+                // voiding 1, gives 9. With nothing left, the quantity check below refuses it.
                 Price = (tPrice + aPrice) * Quantity / tQuantity;
             }
             else if (Quantity == 0)

@@ -302,8 +302,9 @@ namespace DalraTro
                         else if (tNameFromData != "")
                         {
                             // Label checks run in a fixed order: passport, T.C. Kimlik No, a
-                            // first-name word followed by a surname word, first name alone, then
-                            // surname alone. The first match wins.
+                            // first-name word followed by a surname word, first name alone (a word
+                            // that starts with it, so "Soyadı" is no first name), then surname
+                            // alone. The first match wins.
                             if (tNameFromData.IndexOf("PASSPORT", StringComparison.CurrentCultureIgnoreCase) >= 0 ||
                                 tNameFromData.IndexOf("PASAPORT", StringComparison.CurrentCultureIgnoreCase) >= 0)
                             {
@@ -322,7 +323,7 @@ namespace DalraTro
                             {
                                 AktifEvrak.ClientInfo.FullName = value;
                             }
-                            else if (System.Text.RegularExpressions.Regex.Match(tNameFromData, @"(?:(İsim|isim|Adı|Ad|İsmi|First))", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Success)
+                            else if (System.Text.RegularExpressions.Regex.Match(tNameFromData, @"\b(?:(İsim|isim|Adı|Ad|İsmi|First))", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Success)
                             {
                                 AktifEvrak.ClientInfo.FirstName = value;
                             }

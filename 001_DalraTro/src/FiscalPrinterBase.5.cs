@@ -923,7 +923,7 @@ namespace DalraTro
                     AktifOdeme.Sub = AktifOdeme.Type.Details.Find(x => x.Available && (x as PaymentMahsupFisi).EvrakTipi == pMahEvrTip);
                     if (AktifOdeme.Sub == null)
                     {
-                        SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
+                        return SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION,
                             "{0} mahsup evrak tipi tanımlı değil.",
                             typeof(MahsupEvrakType).GetEnumName(pMahEvrTip));
                     }

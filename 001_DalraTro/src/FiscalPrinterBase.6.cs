@@ -65,12 +65,14 @@ namespace DalraTro
                     WriteTrace("CapCheckTotal: {0} != {1} olduğundan evrak iptal ediliyor.", totallyAmount, threadTotal);
 
                     // On a mismatch the receipt is voided and then ended. A failure in either step
-                    // returns its code, and success continues to the steps below.
+                    // returns its code, and success returns the bad amount error with both totals.
                     if (Failed(this.PrintRecVoid(OPOSResources.SFPTR_CheckTotalVoidStd)))
                         return this._LastReturnValue;
 
                     if (Failed(this.EndFiscalReceipt(false)))
                         return this._LastReturnValue;
+
+                    return this.SetResultCodeWithMsg(Consts.OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_AMOUNT, OPOSResources.SFPTR_BAD_ITEM_AMOUNT, _CODeviceName, totallyAmount, threadTotal);
                 }
                 else
                 {

@@ -224,14 +224,15 @@ namespace DalraTro
                     }
                     else if (pData < pType.Details.Count(x => x.Available))
                     {
-                        // The index is applied to the full Details list by position, and each
-                        // entry is cast to PaymentNakit.
+                        // The index counts the available rows only, and the rates are written
+                        // with a '.' whatever the culture.
+                        PaymentNakit cur = (PaymentNakit)pType.Details.Where(x => x.Available).ElementAt(pData);
                         pString = string.Join(",",
-                            ((PaymentNakit)pType.Details[pData]).Code ?? "",
-                            ((PaymentNakit)pType.Details[pData]).Name ?? "",
-                            ((PaymentNakit)pType.Details[pData]).CurrencySymbol ?? "",
-                            ((PaymentNakit)pType.Details[pData]).SaleRate.ToString("F6") ?? "1",
-                            ((PaymentNakit)pType.Details[pData]).BuyRate.ToString("F6") ?? "1");
+                            cur.Code ?? "",
+                            cur.Name ?? "",
+                            cur.CurrencySymbol ?? "",
+                            cur.SaleRate.ToString("F6", System.Globalization.CultureInfo.InvariantCulture) ?? "1",
+                            cur.BuyRate.ToString("F6", System.Globalization.CultureInfo.InvariantCulture) ?? "1");
                     }
                     else
                     {
@@ -426,7 +427,7 @@ namespace DalraTro
                     {
                         if (Evraklar[i] != null)
                         {
-                            pString = String.Join(",", pString, Evraklar[i].FaturaUUID);
+                            pString = (pString == "" ? "" : pString + ",") + Evraklar[i].FaturaUUID;
                         }
                     }
                     return OPOS_SUCCESS;
@@ -647,10 +648,10 @@ namespace DalraTro
                                 {
                                     case FiscalTaxIDType.FPTR_TIT_TCKIMLIKNO:
                                         _SODirectIO(316, Evrak.OutputID, ref Evrak.ClientInfo.TCKimlikNo);
-                                        // An empty national ID is replaced by "11111111111". Any
-                                        // other value must be 11 characters long: "12345" returns
-                                        // extended error 302.
-                                        if (Evrak.ClientInfo.TCKimlikNo == "")
+                                        // An empty or missing national ID is replaced by
+                                        // "11111111111". Any other value must be 11 characters
+                                        // long: "12345" returns extended error 302.
+                                        if (string.IsNullOrEmpty(Evrak.ClientInfo.TCKimlikNo))
                                         {
                                             Evrak.ClientInfo.TCKimlikNo = "11111111111";
                                         }
@@ -813,15 +814,15 @@ namespace DalraTro
             }
         }
         /// <summary>
-        /// Reached from the string overload only with the day closed, so this base body returns
-        /// OPOS_E_ILLEGAL there. The NotImplementedException is reached only on direct calls made
-        /// while the day is open.
+        /// Refuses while the fiscal day is open, as the string overload does. A device without
+        /// its own override throws NotImplementedException, which the string overload takes as
+        /// success.
         /// </summary>
         public virtual int SetDate(DateTime Date)
         {
             if (Failed(__RequirementCheck(true, true, true, 0)))
                 return _LastReturnValue;
-            if (!__GetPropertyBool(PIDXFptr_DayOpened))
+            if (__GetPropertyBool(PIDXFptr_DayOpened))
                 return SetResultCode(OPOS_E_ILLEGAL, 0);
             throw new NotImplementedException();
         }
@@ -900,7 +901,7 @@ namespace DalraTro
                 {
                     // The cashier list is loaded here only if it was not loaded before; a failed
                     // load leaves the cashier unresolved for the next step.
-                    if (CashiersLoaded || Succeeded(LoadCashierList()))
+                    if (CashiersLoaded || (CashiersLoaded = Succeeded(LoadCashierList())))
                     {
                         DeviceSettings.FiscalInfo.ActiveCashier = DeviceSettings.Cashiers.Find(x => x.Name.Equals(_Name, StringComparison.InvariantCultureIgnoreCase));
                     }
@@ -908,12 +909,12 @@ namespace DalraTro
                 if (DeviceSettings.FiscalInfo.ActiveCashier == null)
                 {
                     // Searches the cashier list again without loading it. If the name is still
-                    // missing, a new entry with the given name and password is created, added to
-                    // the list and made active.
+                    // missing, a new entry with the given name and no password is created, added
+                    // to the list and made active; only the device's list holds passwords.
                     DeviceSettings.FiscalInfo.ActiveCashier = DeviceSettings.Cashiers.Find(x => x.Name.Equals(_Name, StringComparison.InvariantCultureIgnoreCase));
                     if (DeviceSettings.FiscalInfo.ActiveCashier == null)
                     {
-                        DeviceSettings.Cashiers.Add(DeviceSettings.FiscalInfo.ActiveCashier = new TCashierInfo() { Name = _Name, Password = _Password });
+                        DeviceSettings.Cashiers.Add(DeviceSettings.FiscalInfo.ActiveCashier = new TCashierInfo() { Name = _Name });
                     }               
                 }
             }
@@ -933,8 +934,8 @@ namespace DalraTro
                     // extended error 305, and any other combination rethrows.
                     if (DeviceSettings.DeviceInfo.CapCashierPasswords && DeviceSettings.DeviceInfo.CapCashierList && CashiersLoaded)
                     {
-                        // A stored null password makes this comparison throw rather than fail.
-                        if (DeviceSettings.FiscalInfo.ActiveCashier.Password.Equals(_Password))
+                        // A missing password, given or stored, fails the comparison.
+                        if (_Password != null && _Password.Equals(DeviceSettings.FiscalInfo.ActiveCashier.Password))
                         {
                             WriteTrace("SetPOSID ( POSID : {0} Cashier : {1}, CashierLogin not implemented, login required, compare on Cashiers list and continue ", POSID, CashierID);
                             return SetResultCode(OPOS_SUCCESS, 0);

@@ -325,9 +325,9 @@ namespace DalraTro
 			/// </summary>
 			public string FullName
 			{
-				// Example: FirstName "Ali", SurName "Can" gives "Ali Can". An empty FirstName
-				// gives just "Can" with no leading space.
-				get { return FirstName + (FirstName == "" ? "" : " ") + SurName; }
+				// Example: FirstName "Ali", SurName "Can" gives "Ali Can". An empty or unset
+				// FirstName gives just "Can" with no leading space.
+				get { return FirstName + (string.IsNullOrEmpty(FirstName) ? "" : " ") + SurName; }
 				set
 				{
 					// The split is at the last space, so "Ali Veli Can" sets FirstName "Ali Veli"

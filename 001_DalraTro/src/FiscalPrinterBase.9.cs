@@ -69,7 +69,7 @@ namespace DalraTro
 		{
 			FPTR_RP_X = 1,
 			FPTR_RP_Z = 2,
-			FPTR_RP_EJ = 3,
+			FPTR_RP_EJ = 4,
 			FPTR_RP_SIMPLE = 16,
 			FPTR_RP_TWODAY = 32,
 			FPTR_RP_SEASON = 64

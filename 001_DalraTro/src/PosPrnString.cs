@@ -109,6 +109,7 @@ namespace DalraTro
 				}
 				int pos = 0;
 				int end = 0;
+				int result = 0;
 				int number = 0;
 				string modifier = "";
 				bool skipData = false;
@@ -128,15 +129,16 @@ namespace DalraTro
 					if (Message[pos] != '\u001b')
 					{
 						// Text up to the next ESC is printed. If no ESC follows, the rest is
-						// printed and pos becomes -1, which ends the loop.
+						// printed and pos becomes -1, which ends the loop. A helper error ends
+						// Print with that error.
 						end = Message.IndexOf('\u001b', pos);
 						if (end > pos)
 						{
-							LocalPrintText(Message.Substring(pos, end - pos));
+							if ((result = LocalPrintText(Message.Substring(pos, end - pos))) != 0) return result;
 						}
 						else if (end < 0)
 						{
-							LocalPrintText(Message.Substring(pos));
+							if ((result = LocalPrintText(Message.Substring(pos))) != 0) return result;
 						}
 						pos = end;
 					}
@@ -184,8 +186,8 @@ namespace DalraTro
 					}
 					switch (Message[pos])
 					{
-					// A missing or zero number means 100 percent. "f" feeds and cuts, "s" also
-					// stamps, and other modifiers do nothing.
+					// A missing or zero number means 100 percent. No modifier only cuts, "f" feeds
+					// and cuts, "s" also stamps, and other modifiers do nothing.
 					case 'P':
 						if (number == 0)
 						{
@@ -193,6 +195,9 @@ namespace DalraTro
 						}
 						switch (modifier)
 						{
+						case "":
+							Helper.FeedCutStamp(number, false, false);
+							break;
 						case "f":
 							Helper.FeedCutStamp(number, true, false);
 							break;
@@ -510,7 +515,7 @@ namespace DalraTro
 			}
 			if (Immediately)
 			{
-				return Helper.PrintComplete();
+				return (Helper ?? NoPrinting).PrintComplete();
 			}
 			return 0;
 		}

@@ -29,19 +29,21 @@ namespace DalraTro.Tests
 		{
 			var rec = Print("abc\r\ndef\r\n\r\nghi");
 			Assert.Equal(new[] { "abc", "def", "ghi" }, rec.Texts);
-			Assert.Equal("\x1B@\n\n\n", rec.Bytes);
+			Assert.Equal("\x1B@abc\ndef\n\nghi", rec.Bytes);
 			Assert.Equal("def", new PosPrnString().SimpleText("abc\r\ndef"));
+			// With no helper, an immediate print completes on the one that printed nothing.
+			Assert.Equal(0, new PosPrnString().Print("abc", true));
 		}
 
 		[Fact]
 		public void EscapeSequencesReachTheHelper()
 		{
-			Assert.Equal("\x1B@" + (char)130 + "  " + (char)215 + "\n", Print(ESC + "3lF" + ESC + "2uF" + ESC + "fP").Bytes);
+			Assert.Equal("\x1B@" + (char)130 + "  " + (char)215 + "\n" + (char)215, Print(ESC + "3lF" + ESC + "2uF" + ESC + "fP" + ESC + "P").Bytes);
 			// A ruled line consumes exactly its parameter characters.
 			Assert.Equal(new[] { "TEXT" }, Print(ESC + "8dLp10,5w2TEXT").Texts);
 			// A barcode: symbology 110, height 2, text below, data ABC.
 			var rec = Print(ESC + "15Rs110h2t-13dABCeX");
-			Assert.Equal("\x1B@" + (char)135 + "g\x88" + (char)76 + "ABC", rec.Bytes);
+			Assert.Equal("\x1B@" + (char)135 + "g\x88" + (char)76 + "ABCX", rec.Bytes);
 			Assert.Equal(new[] { "X" }, rec.Texts);
 			// ESC without '|' ends the print.
 			Assert.Equal(new[] { "A" }, Print("A\u001bB" + ESC + "2lF").Texts);
@@ -51,7 +53,7 @@ namespace DalraTro.Tests
 		public void PrintModeFollowsTheStyleOfEachSegment()
 		{
 			var rec = Print(ESC + "2CWIDE" + ESC + "1Cnormal" + ESC + "uCline" + ESC + "!uCplain");
-			Assert.Equal("\x1B@" + "\x1B!\x20" + "\x1B!\x00" + "\x1B!\x80" + "\x1B!\x00", rec.Bytes);
+			Assert.Equal("\x1B@" + "\x1B!\x20WIDE" + "\x1B!\x00normal" + "\x1B!\x80line" + "\x1B!\x00plain", rec.Bytes);
 			Assert.Equal(new[] { "WIDE", "normal", "line", "plain" }, rec.Texts);
 		}
 

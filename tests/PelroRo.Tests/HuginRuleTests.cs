@@ -162,6 +162,12 @@ namespace PelroRo.Tests
 			Assert.Equal("95", so.GetData(1));
 			Assert.Equal(0, so.PrintRecTotal(95m, 95m, "n"));
 			Assert.Equal(0, so.EndFiscalReceipt(false));
+			// Nothing is left of an item voided wholly to void by quantity.
+			Begin();
+			so.PrintRecItem("HAVLU", 25m, 1000, 2, 0, "");
+			so.PrintRecItemVoid("HAVLU", 25m, 1000, 2, 0, "");
+			Assert.Equal(114, so.PrintRecItemVoid("HAVLU", 0m, 1000, 2, 0, ""));
+			Assert.Equal(213, ResultCodeExtended);
 		}
 
 		[Fact]
@@ -226,6 +232,16 @@ namespace PelroRo.Tests
 				so.DirectIO(309, ref counts[i], ref text);
 			}
 			Assert.Equal(counts[0], counts[1]);
+			// A rate reads the same in any culture.
+			var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+			try
+			{
+				int row = 1;
+				Assert.Equal(0, so.DirectIO(309, ref row, ref text));
+				Assert.Equal("840,ABD Doları,USD,32.500000,32.500000", text);
+			}
+			finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
 		}
 
 		[Fact]
@@ -259,6 +275,13 @@ namespace PelroRo.Tests
 			so.EndFiscalReceipt(false);
 			Assert.Equal(114, so.PrintRecTaxID("abc"));
 			Assert.Equal(302, ResultCodeExtended);
+			// A surname label holds the letters of a first-name one, yet is the surname.
+			so.PrintRecTaxID("Adı: Can\r\nSoyadı: Ak");
+			int document = 2;
+			string xml = "";
+			so.DirectIO(207, ref document, ref xml);
+			Assert.Contains("<FirstName>Can</FirstName>", xml);
+			Assert.Contains("<SurName>Ak</SurName>", xml);
 		}
 
 		[Fact]
