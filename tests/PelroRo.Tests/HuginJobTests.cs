@@ -134,6 +134,11 @@ namespace PelroRo.Tests
 			}
 			Assert.Contains(sink.Events, x => x.StartsWith("DirectIO 314 "));
 			Assert.Equal(6, device.SalesCount);
+			// A national ID the host leaves unanswered is the anonymous one.
+			sink.DirectIOAnswer = (e, d, s) => e == 312 ? "ABC2026000000123" : e == 311 ? "1" : e == 310 ? "2" : s;
+			device.Paper.Clear();
+			Begin(6);
+			Assert.StartsWith("FATURA ABC2026000000123", device.Paper[0]);
 		}
 		private string docType;
 
