@@ -207,9 +207,9 @@ namespace DalraTro
 			// assemblies load even when the host's probing path does not cover that folder.
 			AppDomain.CurrentDomain.AssemblyResolve += OPOSAssemblyResolve;
 
-			// Index 6 is PIDX_ResultCode, so a ResultCode read before OpenService reports a closed
+			// A ResultCode read before OpenService reports a closed
 			// device. immediately=true stores the value without calling __PropertyChanged.
-			__SetProperty(6, CommonBase.OPOS_E_CLOSED, true);
+			__SetProperty(PIDX_ResultCode, OPOS_E_CLOSED, true);
 
 			// Reads the trace path and on/off flag before the first WriteTrace. Until then
 			// _TraceOn is false and trace calls return at once.
@@ -1089,7 +1089,7 @@ namespace DalraTro
 			// instead of raising an event.
 			if (InputDataQueue.Count > 0 && InputDataQueuePos >= InputDataQueue.Count)
 			{ ClearInput(); return; }
-			if (GetPropertyBool(PIDX_DataEventEnabled) == false || GetPropertyBool((int)PIDX_FreezeEvents)) return;
+			if (GetPropertyBool(PIDX_DataEventEnabled) == false || GetPropertyBool(PIDX_FreezeEvents)) return;
 			if (InputDataQueue.Count == 0) return;
 
 			CommonBase.InputData Data = (CommonBase.InputData)InputDataQueue[InputDataQueuePos];

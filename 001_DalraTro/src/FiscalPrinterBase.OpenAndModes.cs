@@ -41,7 +41,7 @@ namespace DalraTro
             // A parsed value of 0 or 1 marks the day as opened; for example "2" sets `DayOpened`
             // to false.
             if (Succeeded(_GetData(20, state, ref result)) && int.TryParse(result, out state))
-                __SetProperty((int)PIDXFptr_DayOpened, state <= 1, false );
+                __SetProperty(PIDXFptr_DayOpened, state <= 1, false );
 
             return 0;
         }
@@ -239,17 +239,17 @@ namespace DalraTro
 					DeviceSettings.DeviceInfo.Clear();
                     goto case ResetLevels.RL_OPENDEVICE1;
 				case ResetLevels.RL_OPENDEVICE1:
-					__SetProperty((int)PIDXFptr_DayOpened, false, false );
-					__SetProperty((int)PIDXFptr_ChangeDue, OPOSResources.SFPTR_ChangeDue, false );
-					__SetProperty((int)PIDXFptr_CapPercentAdjustment, true, true);
-					__SetProperty((int)PIDXFptr_CapSubPercentAdjustment, true, true);
-					__SetProperty((int)PIDXFptr_CapAmountAdjustment, true, true);
-					__SetProperty((int)PIDXFptr_CapSubAmountAdjustment, true, true);
+					__SetProperty(PIDXFptr_DayOpened, false, false );
+					__SetProperty(PIDXFptr_ChangeDue, OPOSResources.SFPTR_ChangeDue, false );
+					__SetProperty(PIDXFptr_CapPercentAdjustment, true, true);
+					__SetProperty(PIDXFptr_CapSubPercentAdjustment, true, true);
+					__SetProperty(PIDXFptr_CapAmountAdjustment, true, true);
+					__SetProperty(PIDXFptr_CapSubAmountAdjustment, true, true);
 					// A receipt begun without a FiscalReceiptType is a sales receipt.
-					__SetProperty((int)PIDXFptr_FiscalReceiptType, (int)FiscalReceiptType.FPTR_RT_SALES, false);
+					__SetProperty(PIDXFptr_FiscalReceiptType, (int)FiscalReceiptType.FPTR_RT_SALES, false);
                     goto case ResetLevels.RL_OPENDEVICE2;
 				case ResetLevels.RL_OPENDEVICE2:
-					__SetProperty((int)PIDXFptr_DuplicateReceipt, false, false );
+					__SetProperty(PIDXFptr_DuplicateReceipt, false, false );
 					// Every level that reaches `OPENDEVICE2` resets `_StatesChecked` and the
 					// duplicate-receipt flag.
 					_StatesChecked = false;
@@ -270,13 +270,13 @@ namespace DalraTro
                     prn.Helper.ClearBuffer();
                     prn.Helper.Reset();
 
-                    _QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityLength));
+                    _QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_QuantityLength));
                     // A zero place value falls back to 9 before the adjustment below.
                     if (_QuantityMax == 0)
                         _QuantityMax = 9;
                     _QuantityMax = (1 - 1 / _QuantityMax) * _QuantityMax;
 
-                    _QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityDecimalPlaces));
+                    _QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
                     // Non-positive dividers fall back to 1, so the divisions that follow never
                     // divide by zero.
                     if (_QuantityDecimalDivider <= 0)
@@ -284,7 +284,7 @@ namespace DalraTro
                     // The quantity ceiling is scaled down by the quantity decimal divider.
                     _QuantityMax /= _QuantityDecimalDivider;
 
-                    _AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_AmountDecimalPlaces));
+                    _AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_AmountDecimalPlaces));
                     if (_AmountDecimalDivider <= 0)
                         _AmountDecimalDivider = 1;
 
@@ -296,7 +296,7 @@ namespace DalraTro
                     // `NumVatRates` is updated only when tax types were loaded; otherwise it keeps
                     // its previous value.
                     if (DeviceSettings.TaxTypes.Count > 0)
-                        __SetProperty((int)PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
+                        __SetProperty(PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
 
                     break;
 			}
@@ -436,17 +436,17 @@ namespace DalraTro
 						prn.Helper.ClearBuffer();
 						prn.Helper.Reset();
 
-						_QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityLength));
+						_QuantityMax = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_QuantityLength));
 						if (_QuantityMax == 0)
 							_QuantityMax = 9;
 						_QuantityMax = (1 - 1 / _QuantityMax) * _QuantityMax;
 
-						_QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_QuantityDecimalPlaces));
+						_QuantityDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
 						if (_QuantityDecimalDivider <= 0)
 							_QuantityDecimalDivider = 1;
 						_QuantityMax /= _QuantityDecimalDivider;
 
-						_AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt((int)PIDXFptr_AmountDecimalPlaces));
+						_AmountDecimalDivider = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_AmountDecimalPlaces));
 						if (_AmountDecimalDivider <= 0)
 							_AmountDecimalDivider = 1;
 
@@ -454,7 +454,7 @@ namespace DalraTro
 							_DuzeltmeDegeri = 1.0M / _AmountDecimalDivider;
 
 						if (DeviceSettings.TaxTypes.Count > 0)
-							__SetProperty((int)PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
+							__SetProperty(PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false );
 
 						ResetParameters(ResetLevels.RL_OPENDEVICE2);
 						stageState++;
@@ -548,7 +548,7 @@ namespace DalraTro
 	    {
 	        // Requires the slip fiscal document capability. The result is returned unchanged,
 	        // without `SetResultCode`.
-	        if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpFiscalDocument)))
+	        if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapSlpFiscalDocument)))
 	            return _LastReturnValue;
 
 	        int ret = InvokeOPOSMethod("BeginFiscalDocument_", new object[] {DocumentAmount});
@@ -556,8 +556,8 @@ namespace DalraTro
 	        if (ret == 0)
 	        {
 	            // Only a zero return moves the state to fixed output and marks the day opened.
-	            __SetProperty((int) PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
-				__SetProperty((int)PIDXFptr_DayOpened, true, false);
+	            __SetProperty(PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
+				__SetProperty(PIDXFptr_DayOpened, true, false);
 	        }
 
 	        return ret;
@@ -574,14 +574,14 @@ namespace DalraTro
                 return _LastReturnValue;
 
 			// StationSelection parameter validation, and disabling with capabilities.
-			if ( !__GetPropertyBool( (int)PIDXFptr_CapFiscalReceiptStation ) )
-				__SetProperty((int)PIDXFptr_FiscalReceiptStation, (int)FPTR_S_JOURNAL, true);
+			if ( !__GetPropertyBool( PIDXFptr_CapFiscalReceiptStation ) )
+				__SetProperty(PIDXFptr_FiscalReceiptStation, FPTR_S_JOURNAL, true);
 
 			// The monitor-state check runs when training is unsupported or active. A device that
 			// supports training but has it inactive skips it.
-			if ( __GetPropertyBool( (int)PIDXFptr_CapTrainingMode ) == false || __GetPropertyBool( (int)PIDXFptr_TrainingModeActive ))
+			if ( __GetPropertyBool( PIDXFptr_CapTrainingMode ) == false || __GetPropertyBool( PIDXFptr_TrainingModeActive ))
 			{
-				if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+				if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 					return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
 			}
 
@@ -591,8 +591,8 @@ namespace DalraTro
             AktifEvrak = new TEvrak(Evraklar, this);
 
             // Yeni Fiş Ayarlarının Oluşturulması
-            if (__GetPropertyBool((int)PIDXFptr_CapFiscalReceiptType))
-                AktifEvrak.ReceiptType = (FiscalReceiptType)__GetPropertyInt((int)PIDXFptr_FiscalReceiptType);
+            if (__GetPropertyBool(PIDXFptr_CapFiscalReceiptType))
+                AktifEvrak.ReceiptType = (FiscalReceiptType)__GetPropertyInt(PIDXFptr_FiscalReceiptType);
             else
                 AktifEvrak.ReceiptType = FiscalReceiptType.FPTR_RT_GENERIC;
 
@@ -607,13 +607,13 @@ namespace DalraTro
 
 	        if (ret == 0 )
 	        {
-	            __SetProperty((int) PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FISCAL_RECEIPT, false);
-				__SetProperty((int)PIDXFptr_DayOpened, true, false);
+	            __SetProperty(PIDXFptr_PrinterState, (int) PrinterStates.FPTR_PS_FISCAL_RECEIPT, false);
+				__SetProperty(PIDXFptr_DayOpened, true, false);
 
 
                 // The header is printed separately only when requested and `CapIndependentHeader`
                 // is set. If it fails, the state is already `FISCAL_RECEIPT`.
-                if ( PrintHeader && __GetPropertyBool((int)PIDXFptr_CapIndependentHeader)  && Failed(PrintRecHeader() ))
+                if ( PrintHeader && __GetPropertyBool(PIDXFptr_CapIndependentHeader)  && Failed(PrintRecHeader() ))
 					return _LastReturnValue;
 
 	            return SetResultCode(OPOS_SUCCESS);
@@ -625,14 +625,14 @@ namespace DalraTro
 
 		public int BeginFixedOutput(int Station, int DocumentType)
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapFixedOutput)))
+            if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapFixedOutput)))
                 return _LastReturnValue;
 
 			// The monitor-state check applies only when `Station` equals the fiscal receipt
 			// station and that capability exists.
-			if ( __GetPropertyBool((int)PIDXFptr_CapFiscalReceiptStation) && __GetPropertyInt( (int)PIDXFptr_FiscalReceiptStation ) == Station)
+			if ( __GetPropertyBool(PIDXFptr_CapFiscalReceiptStation) && __GetPropertyInt( PIDXFptr_FiscalReceiptStation ) == Station)
 			{
-				if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+				if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 					return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, OPOSResources.SOPOS_EFPTR_WRONG_STATE + "\n BeginFixedOutput");
 			}
 
@@ -640,25 +640,25 @@ namespace DalraTro
 
             // `Station` is a bitmask, and each selected station needs its presence capability. For
             // example, receipt|slip checks both `CapRecPresent` and `CapSlpPresent`.
-            if (((Station & (int)FPTR_S_RECEIPT) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)PIDXFptr_CapRecPresent)) != 0))
+            if (((Station & FPTR_S_RECEIPT) != 0) && ((nResult = __RequirementCheck(true, true, true, PIDXFptr_CapRecPresent)) != 0))
                 return nResult;
 
 
-            if (((Station & (int)FPTR_S_SLIP) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)PIDXFptr_CapSlpPresent)) != 0))
+            if (((Station & FPTR_S_SLIP) != 0) && ((nResult = __RequirementCheck(true, true, true, PIDXFptr_CapSlpPresent)) != 0))
                 return nResult;
 
 
-            if (((Station & (int)FPTR_S_JOURNAL) != 0) && ((nResult = __RequirementCheck(true, true, true, (int)PIDXFptr_CapJrnPresent)) != 0))
+            if (((Station & FPTR_S_JOURNAL) != 0) && ((nResult = __RequirementCheck(true, true, true, PIDXFptr_CapJrnPresent)) != 0))
                 return nResult;
 
 			// Slip istasyonu sorgulanıyorsa ve slip yok ise hata dönüyoruz.
-			if ( ((Station & (int)FPTR_S_SLIP) != 0) && __GetPropertyBool((int)PIDXFptr_SlpEmpty))
+			if ( ((Station & FPTR_S_SLIP) != 0) && __GetPropertyBool(PIDXFptr_SlpEmpty))
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_SLP_EMPTY, OPOSResources.SOPOS_EFPTR_SLP_EMPTY);
 
             if (Failed(InvokeOPOSMethod("BeginFixedOutput_", new object[] {Station, DocumentType})))
                 return _LastReturnValue;
 
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_FIXED_OUTPUT, false);
 
             return OPOS_SUCCESS;
 		}
@@ -666,70 +666,70 @@ namespace DalraTro
         public virtual int BeginInsertion(int Timeout)
         {
             // Only the slip-present capability is checked; the result is returned directly.
-            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
+            return __RequirementCheck( true, true, true, PIDXFptr_CapSlpPresent);
         }
 
         public virtual int EndInsertion()
         {
-            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
+            return __RequirementCheck( true, true, true, PIDXFptr_CapSlpPresent);
         }
 
         public virtual int BeginRemoval(int Timeout)
         {
-            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
+            return __RequirementCheck( true, true, true, PIDXFptr_CapSlpPresent);
         }
 
         public virtual int EndRemoval()
         {
-            return __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpPresent);
+            return __RequirementCheck( true, true, true, PIDXFptr_CapSlpPresent);
         }
 
 		public int BeginItemList(int VatID)
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapItemList)))
+            if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapItemList)))
                 return _LastReturnValue;
 
             // The second check uses the single-argument overload with `CapHasVatTable`.
-            if (Failed( __RequirementCheck( (int)PIDXFptr_CapHasVatTable)))
+            if (Failed( __RequirementCheck( PIDXFptr_CapHasVatTable)))
                 return _LastReturnValue;
 
             if (Failed(InvokeOPOSMethod("BeginItemList_", new object[] {VatID})))
                 return _LastReturnValue;
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_ITEM_LIST, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_ITEM_LIST, false);
             return OPOS_SUCCESS;
 		}
 
 		public int BeginNonFiscal()
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapNonFiscalMode)))
+            if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapNonFiscalMode)))
                 return _LastReturnValue;
 
 			// Non-fiscal mode can start only from the monitor state.
-			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+			if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int)FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
             if (Failed(InvokeOPOSMethod("BeginNonFiscal_", new object[] {})))
                 return _LastReturnValue;
 
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_NONFISCAL, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_NONFISCAL, false);
 
 			return OPOS_SUCCESS;
 		}
 
 		public int BeginTraining()
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapTrainingMode)))
+            if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapTrainingMode)))
                 return _LastReturnValue;
 
 			// Training starts only from the monitor state and sets only `TrainingModeActive`;
 			// `PrinterState` is not changed.
-			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+			if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
             if (Failed(InvokeOPOSMethod("BeginTraining_", new object[] {})))
                 return _LastReturnValue;
 
-			__SetProperty((int) PIDXFptr_TrainingModeActive, true, false);
+			__SetProperty(PIDXFptr_TrainingModeActive, true, false);
             return OPOS_SUCCESS;
 		}
 
@@ -742,10 +742,10 @@ namespace DalraTro
             if (Failed(prn.Flush()))
                 return _LastReturnValue;
 
-            if ( Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpFiscalDocument)))
+            if ( Failed( __RequirementCheck( true, true, true, PIDXFptr_CapSlpFiscalDocument)))
                 return _LastReturnValue;
 
-            if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_FIXED_OUTPUT)
+            if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_FIXED_OUTPUT)
                 return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
 
             if (Failed(InvokeOPOSMethod("PrintFiscalDocumentLine_", new object[] {DocumentLine})))
@@ -760,13 +760,13 @@ namespace DalraTro
             if (Failed(prn.Flush()))
                 return _LastReturnValue;
 
-            if ( Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapSlpFiscalDocument)))
+            if ( Failed( __RequirementCheck( true, true, true, PIDXFptr_CapSlpFiscalDocument)))
                 return _LastReturnValue;
 
             if (Failed(InvokeOPOSMethod("EndFiscalDocument_", new object[] {})))
                 return _LastReturnValue;
 
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
             return SetResultCode(OPOS_SUCCESS);
         }
 
@@ -810,7 +810,7 @@ namespace DalraTro
                     return _LastReturnValue;
 
                 // A receipt, paid or voided, can close only from `FISCAL_RECEIPT_ENDING`.
-                if (__GetPropertyInt((int) PIDXFptr_PrinterState)
+                if (__GetPropertyInt(PIDXFptr_PrinterState)
                     != PrinterStates.FPTR_PS_FISCAL_RECEIPT_ENDING)
                     return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
             }
@@ -849,8 +849,8 @@ namespace DalraTro
             {
                 // Short-circuit evaluation invokes the additional trailer only when the capability
                 // is set and the text is non-empty.
-                if (__GetPropertyBool((int)PIDXFptr_CapAdditionalTrailer)
-                    && __GetPropertyStr((int)PIDXFptr_AdditionalTrailer) != ""
+                if (__GetPropertyBool(PIDXFptr_CapAdditionalTrailer)
+                    && __GetPropertyStr(PIDXFptr_AdditionalTrailer) != ""
                     && Failed(InvokeOPOSMethod("PrintAdditionalTrailerLines", new object[] { })))
                     return _LastReturnValue;
             }
@@ -894,7 +894,7 @@ namespace DalraTro
             _HeaderPrinted = false;
             // Only after every step succeeded are the header flag cleared and the state returned
             // to monitor.
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
 
             WriteTrace("EndFiscalReceipt complete.");
 
@@ -914,23 +914,23 @@ namespace DalraTro
             if (Failed(prn.Flush()))
                 return _LastReturnValue;
 
-            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapFixedOutput)))
+            if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapFixedOutput)))
                 return _LastReturnValue;
 
             if (Failed(InvokeOPOSMethod("EndFixedOutput_", new object[] {})))
                 return _LastReturnValue;
 
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
 
             return OPOS_SUCCESS;
 		}
 
 		public virtual int PrintFixedOutput(int DocumentType, int LineNumber, string Data)
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapFixedOutput)))
+            if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapFixedOutput)))
                 return _LastReturnValue;
 
-			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_FIXED_OUTPUT)
+			if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_FIXED_OUTPUT)
 				return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
 
             if (Failed(InvokeOPOSMethod("PrintFixedOutput_", new object[] {DocumentType, LineNumber, Data})))
@@ -941,23 +941,23 @@ namespace DalraTro
 
 		public virtual int EndItemList()
 		{
-            if (Failed( __RequirementCheck( true, true, true, (int)PIDXFptr_CapItemList)))
+            if (Failed( __RequirementCheck( true, true, true, PIDXFptr_CapItemList)))
                 return _LastReturnValue;
-            if ( Failed( __RequirementCheck( (int)PIDXFptr_CapHasVatTable)))
+            if ( Failed( __RequirementCheck( PIDXFptr_CapHasVatTable)))
                 return _LastReturnValue;
 			// Ending requires the item-list state.
-			if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_ITEM_LIST)
+			if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_ITEM_LIST)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
             if (Failed(InvokeOPOSMethod("EndItemList_", new object[] {})))
                 return _LastReturnValue;
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
             return OPOS_SUCCESS;
 		}
 
 		public int EndNonFiscal()
 		{
-            if (Failed(__RequirementCheck(true, true, true, (int)PIDXFptr_CapNonFiscalMode)))
+            if (Failed(__RequirementCheck(true, true, true, PIDXFptr_CapNonFiscalMode)))
                 return _LastReturnValue;
 
             // No printer-state check runs before the end call, unlike `BeginNonFiscal`.
@@ -965,24 +965,24 @@ namespace DalraTro
                 return _LastReturnValue;
 
 
-            __SetProperty((int)PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
+            __SetProperty(PIDXFptr_PrinterState, (int)PrinterStates.FPTR_PS_MONITOR, false);
 			
             return OPOS_SUCCESS;
 		}
 
 		public virtual int EndTraining()
 		{
-            if (Failed(__RequirementCheck(true, true, true, (int)PIDXFptr_CapTrainingMode)))
+            if (Failed(__RequirementCheck(true, true, true, PIDXFptr_CapTrainingMode)))
                 return _LastReturnValue;
 			
             // Ending training requires the active flag; success clears it.
-            if ( __GetPropertyBool((int)PIDXFptr_TrainingModeActive) == false)
+            if ( __GetPropertyBool(PIDXFptr_TrainingModeActive) == false)
 				return SetResultCodeWithMsg(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE, "");
 
 			if (Failed(InvokeOPOSMethod("EndTraining_", new object[] {})))
 				return _LastReturnValue;
 
-			__SetProperty((int)PIDXFptr_TrainingModeActive, false, false);
+			__SetProperty(PIDXFptr_TrainingModeActive, false, false);
 
             return OPOS_SUCCESS;
 		}
@@ -994,13 +994,13 @@ namespace DalraTro
             if (Failed(prn.Flush() ))
                 return _LastReturnValue;
 
-            if ( Failed(__RequirementCheck(true, true, true, (int)PIDXFptr_CapDuplicateReceipt)))
+            if ( Failed(__RequirementCheck(true, true, true, PIDXFptr_CapDuplicateReceipt)))
                 return _LastReturnValue;
 
-            if ( __GetPropertyBool((int)PIDXFptr_DuplicateReceipt) == false )
+            if ( __GetPropertyBool(PIDXFptr_DuplicateReceipt) == false )
                 return SetResultCodeWithMsg( OPOS_E_ILLEGAL, 0, "DuplicateReceipt değeri false olduğundan fiş kaydedilmemiş.");
 
-            if (__GetPropertyInt((int) PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
+            if (__GetPropertyInt(PIDXFptr_PrinterState) != (int) PrinterStates.FPTR_PS_MONITOR)
                 return SetResultCode(OPOS_E_EXTENDED, (int) FptrErrorCodeExtended.OPOS_EFPTR_WRONG_STATE);
 
 			return OPOS_SUCCESS;

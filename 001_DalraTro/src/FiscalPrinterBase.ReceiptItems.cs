@@ -160,7 +160,7 @@ namespace DalraTro
                     if (int.TryParse(token.AsString, out IntVal))
                     {
                         if (IsNewRec)
-                            return SetResultCodeWithMsg((int)OPOSConstantsError.OPOS_E_EXTENDED, (int)OPOS_EFPTR_BAD_ITEM_DESCRIPTION, OPOSResources.SOPOS_EFPTR_BAD_ITEM_DESCRIPTION_NEWREC);
+                            return SetResultCodeWithMsg((int)OPOSConstantsError.OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION, OPOSResources.SOPOS_EFPTR_BAD_ITEM_DESCRIPTION_NEWREC);
                         TargetItem = AktifEvrak.Items.Find(x => x.OutputID == IntVal);
                     }
                     else

@@ -1,7 +1,7 @@
 /*
  * Models the documents a fiscal printer driver works with. A TEvrak receipt owns its TEvrakSatir
  * lines in Items and its TEvrakOdeme payments in Payments. Each of these, and the receipt itself,
- * takes a fresh OutputID from the device's property 5 counter when it is built with an owner or
+ * takes a fresh OutputID from the device's OutputID counter when it is built with an owner or
  * device. Line amounts are signed by void and discount kind, and then added up either backward
  * through Prev or through the Matrah chain. Object links between lines are ignored by
  * XmlSerializer, so Update_ref_Fields turns them into OutputID numbers and FindItem maps a number
@@ -483,11 +483,11 @@ namespace DalraTro
 				_Owner = AOwner;
 				if (_Owner != null)
 				{
-					// Reads the device's property 5 counter, adds one and stores it back.
+					// Reads the device's OutputID counter, adds one and stores it back.
 					// TEvrak.Init uses the same counter, so documents and their elements draw from
 					// one shared sequence.
-					_outputID = _Owner.DeviceObj.__GetPropertyInt(5) + 1;
-					_Owner.DeviceObj.__SetProperty(5, _outputID, false);
+					_outputID = _Owner.DeviceObj.__GetPropertyInt(PIDX_OutputID) + 1;
+					_Owner.DeviceObj.__SetProperty(PIDX_OutputID, _outputID, false);
 				}
 			}
 		}
@@ -1023,8 +1023,8 @@ namespace DalraTro
 					Container.Add(this);
 				if (_DeviceObj != null)
 				{
-					_outputID = _DeviceObj.__GetPropertyInt(5) + 1;
-					_DeviceObj.__SetProperty(5, _outputID, false);
+					_outputID = _DeviceObj.__GetPropertyInt(PIDX_OutputID) + 1;
+					_DeviceObj.__SetProperty(PIDX_OutputID, _outputID, false);
 
 					PaymentType nPaymentType = _DeviceObj.DeviceSettings.PaymentTypes.Find(x => x.Type == 'n');
 					EvrakDovizi = nPaymentType.DefaultCash(TransactionType == 0 ? FiscalTransactionType.FPTR_TT_SALE : TransactionType);
