@@ -4,7 +4,6 @@
  */
 using System;
 using System.Runtime.InteropServices;
-using Newtonsoft.Json;
 using DalraTro;
 
 namespace Common
