@@ -13,7 +13,6 @@ using CaltaFen;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using Newtonsoft.Json;
 
 namespace BrireTix
 {
@@ -68,12 +67,12 @@ namespace BrireTix
             base.CreateRegistry(rk, ModelName, Version);
             // Written after the base call, so it replaces any value of the same name that the base
             // may have stored.
-            rk.SetValue("ConnTypeMask", 11);
+            rk.SetValue("ConnTypeMask", (int)(ConnectionTypes.ctCOM | ConnectionTypes.ctTCPIP | ConnectionTypes.ctConfigFile));
         }
 
         public override int Platforms()
         {
-            return 3;
+            return (int)(OPOSOSPlatforms.Win32 | OPOSOSPlatforms.Win64);
         }
 
         public override void RegistryChanged(RegistryKey rk)
@@ -117,12 +116,12 @@ namespace BrireTix
             }
 
             /* LOG path */
-            object var = rk.GetValue("LogPath");
+            object logPath = rk.GetValue("LogPath");
             // Written only when the registry value exists; otherwise the LOG section keeps
             // whatever it already held.
-            if (var != null)
+            if (logPath != null)
             {
-                iniFile.WriteString("LOG", "LogPath", (string)var);
+                iniFile.WriteString("LOG", "LogPath", (string)logPath);
             }
         }
 
@@ -134,7 +133,7 @@ namespace BrireTix
                 return _LastReturnValue;
             }
 
-            string modelName = __GetPropertyStr(1000003).Trim();
+            string modelName = __GetPropertyStr(PIDX_DeviceName).Trim();
             // The string is trimmed first, so surrounding spaces do not stop a match; for any
             // other model the flags keep the values the base loader left.
             if (modelName == "IWE280" || modelName == "IWE281" || modelName == "IDE280" || modelName == "IDE281")
