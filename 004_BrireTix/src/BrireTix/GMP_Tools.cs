@@ -45,33 +45,33 @@ namespace BrireTix
         public static byte[] GetBytesFromString(string str)
         {
             // One extra byte holds the terminating zero, so "ab" yields three bytes.
-            byte[] array = new byte[str.Length + 1];
-            int num = 0;
+            byte[] bytes = new byte[str.Length + 1];
+            int pos = 0;
             foreach (char c in str)
             {
                 // Characters outside the table go through Convert.ToByte, which throws
                 // OverflowException for any code above 255.
-                if (c == 'Ğ') array[num] = 208;
-                else if (c == 'Ü') array[num] = 220;
-                else if (c == 'Ş') array[num] = 222;
-                else if (c == 'İ') array[num] = 221;
-                else if (c == 'Ö') array[num] = 214;
-                else if (c == 'Ç') array[num] = 199;
-                else if (c == 'I') array[num] = 73;
-                else if (c == 'ğ') array[num] = 240;
-                else if (c == 'ü') array[num] = 252;
-                else if (c == 'ş') array[num] = 254;
-                else if (c == 'i') array[num] = 105;
-                else if (c == 'ö') array[num] = 246;
-                else if (c == 'ç') array[num] = 231;
-                else if (c == 'ı') array[num] = 253;
-                else if (c == '€') array[num] = 128;
-                else array[num] = System.Convert.ToByte(c);
-                num++;
+                if (c == 'Ğ') bytes[pos] = 208;
+                else if (c == 'Ü') bytes[pos] = 220;
+                else if (c == 'Ş') bytes[pos] = 222;
+                else if (c == 'İ') bytes[pos] = 221;
+                else if (c == 'Ö') bytes[pos] = 214;
+                else if (c == 'Ç') bytes[pos] = 199;
+                else if (c == 'I') bytes[pos] = 73;
+                else if (c == 'ğ') bytes[pos] = 240;
+                else if (c == 'ü') bytes[pos] = 252;
+                else if (c == 'ş') bytes[pos] = 254;
+                else if (c == 'i') bytes[pos] = 105;
+                else if (c == 'ö') bytes[pos] = 246;
+                else if (c == 'ç') bytes[pos] = 231;
+                else if (c == 'ı') bytes[pos] = 253;
+                else if (c == '€') bytes[pos] = 128;
+                else bytes[pos] = System.Convert.ToByte(c);
+                pos++;
             }
             // An empty string yields the single byte 0.
-            array[num] = 0;
-            return array;
+            bytes[pos] = 0;
+            return bytes;
         }
 
         public static string GetStringFromBytes(byte[] byt)

@@ -7,15 +7,22 @@
  * requirement flags. The explicit IOPOSSOSettings members pass the registry calls that take a
  * physical name to the base class.
  */
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using CaltaFen;
+using DalraTro;
+using Microsoft.Win32;
+
 namespace BrireTix
 {
-    [global::System.Runtime.InteropServices.GuidAttribute("CACFD3E8-113B-449A-8AC4-197533B91C94")]
-    [global::System.Runtime.InteropServices.ProgIdAttribute("BrireTix.IXE280.11")]
-    [global::System.Runtime.InteropServices.ComDefaultInterfaceAttribute(typeof(global::CaltaFen.IOPOSFiscalPrinterSO_1_14))]
-    [global::System.Runtime.InteropServices.ClassInterface(global::System.Runtime.InteropServices.ClassInterfaceType.None)]
-    [global::DalraTro.CommonBase.VersionIndependentProgID("BrireTix.IXE280")]
-    [global::System.Runtime.InteropServices.ComVisibleAttribute(true)]
-    public class IXE280 : global::BrireTix.IngenicoBasic, global::CaltaFen.IOPOSSOSettings
+    [Guid("CACFD3E8-113B-449A-8AC4-197533B91C94")]
+    [ProgId("BrireTix.IXE280.11")]
+    [ComDefaultInterface(typeof(IOPOSFiscalPrinterSO_1_14))]
+    [ClassInterface(ClassInterfaceType.None)]
+    [CommonBase.VersionIndependentProgID("BrireTix.IXE280")]
+    [ComVisible(true)]
+    public class IXE280 : IngenicoBasic, IOPOSSOSettings
     {
         /// <summary>
         /// Callers step Index up from 1. Indexes 1 to 4 each give the same device name and Version
@@ -66,20 +73,20 @@ namespace BrireTix
             return false;
         }
 
-        public override void CreateRegistry(global::Microsoft.Win32.RegistryKey rk, string ModelName, int Version)
+        public override void CreateRegistry(RegistryKey rk, string ModelName, int Version)
         {
             // The base values are written first, so ConnTypeMask is added after them and replaces
             // any ConnTypeMask the base wrote.
             base.CreateRegistry(rk, ModelName, Version);
-            rk.SetValue("ConnTypeMask", 8);
+            rk.SetValue("ConnTypeMask", (int)ConnectionTypes.ctConfigFile);
         }
 
         public override int Platforms()
         {
-            return 3;
+            return (int)(OPOSOSPlatforms.Win32 | OPOSOSPlatforms.Win64);
         }
 
-        public override void RegistryChanged(global::Microsoft.Win32.RegistryKey rk)
+        public override void RegistryChanged(RegistryKey rk)
         {
             // The base handling runs before ReadCommProperties, so ConnectionData holds the key's
             // values when ConfigFile is tested below. A non-empty ConfigFile skips the whole copy
@@ -90,19 +97,19 @@ namespace BrireTix
             {
                 // Without GMP.XML beside the assembly, ConfigFile stays empty but
                 // WriteCommProperties still runs, so the same check repeats on the next change.
-                if (global::System.IO.File.Exists(global::System.IO.Path.Combine(global::System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location), "GMP.XML")))
+                if (File.Exists(Path.Combine(Path.GetDirectoryName(this.GetType().Assembly.Location), "GMP.XML")))
                 {
-                    string Path = this.GetPathPart(global::System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location), 3);
-                    ConnectionData.ConfigFile = global::System.IO.Path.Combine(global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.LocalApplicationData), Path);
+                    string userFolder = this.GetPathPart(Path.GetDirectoryName(this.GetType().Assembly.Location), 3);
+                    ConnectionData.ConfigFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), userFolder);
                     // The folder is created before the file name is appended. CreateDirectory does
                     // nothing if the folder already exists.
-                    global::System.IO.Directory.CreateDirectory(ConnectionData.ConfigFile);
-                    ConnectionData.ConfigFile = global::System.IO.Path.Combine(ConnectionData.ConfigFile, "GMP.XML");
+                    Directory.CreateDirectory(ConnectionData.ConfigFile);
+                    ConnectionData.ConfigFile = Path.Combine(ConnectionData.ConfigFile, "GMP.XML");
                     // An existing per-user copy is never overwritten, so local edits survive
                     // repeated registry changes.
-                    if (!global::System.IO.File.Exists(ConnectionData.ConfigFile))
+                    if (!File.Exists(ConnectionData.ConfigFile))
                     {
-                        global::System.IO.File.Copy(global::System.IO.Path.Combine(global::System.IO.Path.GetDirectoryName(this.GetType().Assembly.Location), "GMP.XML"), ConnectionData.ConfigFile);
+                        File.Copy(Path.Combine(Path.GetDirectoryName(this.GetType().Assembly.Location), "GMP.XML"), ConnectionData.ConfigFile);
                     }
 
                 }
@@ -124,8 +131,8 @@ namespace BrireTix
             }
 
             // Trim lets model strings padded with spaces still match the four names below.
-            string mn = this.__GetPropertyStr(1000003).Trim();
-            if (mn == "IWE280" || mn == "IWE281" || mn == "IDE280" || mn == "IDE281")
+            string modelName = this.__GetPropertyStr(PIDX_DeviceName).Trim();
+            if (modelName == "IWE280" || modelName == "IWE281" || modelName == "IDE280" || modelName == "IDE281")
             {
                 DeviceSettings.DeviceInfo.CapEscPos = true;
                 DeviceSettings.DeviceInfo.CapForeignCurrency = true;
@@ -141,24 +148,24 @@ namespace BrireTix
                 DeviceSettings.DeviceInfo.ReqSelectCashier = true;
             }
 
-            return this.SetResultCode(0, 0);
+            return this.SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
         /// Explicit implementations keep these string-keyed overloads off the class's public
         /// surface and forward each one straight to the base.
         /// </summary>
-        void global::CaltaFen.IOPOSSOSettings.CreateRegistry(string PhysicalName, string ModelName, int Version)
+        void IOPOSSOSettings.CreateRegistry(string PhysicalName, string ModelName, int Version)
         {
             base.CreateRegistry(PhysicalName, ModelName, Version);
         }
 
-        void global::CaltaFen.IOPOSSOSettings.RegistryChanged(string PhysicalName)
+        void IOPOSSOSettings.RegistryChanged(string PhysicalName)
         {
             base.RegistryChanged(PhysicalName);
         }
 
-        void global::CaltaFen.IOPOSSOSettings.RemoveRegistry(string PhysicalName)
+        void IOPOSSOSettings.RemoveRegistry(string PhysicalName)
         {
             base.RemoveRegistry(PhysicalName);
         }
