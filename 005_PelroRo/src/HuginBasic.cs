@@ -28,7 +28,7 @@ using System.Xml.Serialization;
 namespace PelroRo
 {
     /// <summary>
-    /// Property 16020 carries the receipt phase that void, end and flush decide on: 1 idle, 2
+    /// Property PrinterState carries the receipt phase that void, end and flush decide on: 1 idle, 2
     /// items, 3 payment, 4 ready to close. The printer, connection and print helper are static, so
     /// every instance in the process shares them.
     /// </summary>
@@ -166,33 +166,33 @@ namespace PelroRo
 
         /// <summary>
         /// Maps the status in a reply to the receipt phase. Idle returns 0. Selling or subtotal
-        /// sets 16020 to 2, and payment sets it to 3. The login status asks the user what to do.
+        /// sets PrinterState to 2, and payment sets it to 3. The login status asks the user what to do.
         /// Any other status returns the last stored result unchanged.
         /// </summary>
         public int StateCheck(CPResponse response)
         {
-            int userChoice = 12;
+            int userChoice = OPOS_ER_CLEAR;
             switch (response.EnumStatusCode)
             {
                 case FP300Service.StatusCode.ST_IDLE:
                     return 0;
                 case FP300Service.StatusCode.ST_SELLING:
                 case FP300Service.StatusCode.ST_SUBTOTAL:
-                    SetPropertyNumber(16020, 2);
+                    SetPropertyNumber(PIDXFptr_PrinterState, FPTR_PS_FISCAL_RECEIPT);
                     break;
                 case FP300Service.StatusCode.ST_PAYMENT:
-                    SetPropertyNumber(16020, 3);
+                    SetPropertyNumber(PIDXFptr_PrinterState, FPTR_PS_FISCAL_RECEIPT_TOTAL);
                     break;
                 case FP300Service.StatusCode.ST_LOGIN:
-                    userChoice = 12;
+                    userChoice = OPOS_ER_CLEAR;
                     // Choice 11 makes the caller rerun the command. Choices 12 and 13 abort with
                     // the printer's status message. Any other choice reports 114/303.
-                    this.SOError(114, 303, 2, ref userChoice);
-                    if (userChoice == 11)
+                    this.SOError(OPOS_E_EXTENDED, OPOS_EFPTR_CASHIER_REQUIRED, OPOS_EL_INPUT, ref userChoice);
+                    if (userChoice == OPOS_ER_RETRY)
                         throw new OPOSExceptionRetry();
-                    if (userChoice == 12 || userChoice == 13)
+                    if (userChoice == OPOS_ER_CLEAR || userChoice == OPOS_ER_CONTINUE)
                         throw new OPOSException(response.StatusMessage);
-                    return this.SetResultCodeWithMsg(114, 303, response.StatusMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_CASHIER_REQUIRED, response.StatusMessage);
             }
             return _LastReturnValue;
         }
@@ -205,7 +205,7 @@ namespace PelroRo
         /// </summary>
         public int HandleError(CPResponse response)
         {
-            int userChoice = 12;
+            int userChoice = OPOS_ER_CLEAR;
             switch (response.EnumErrorCode)
             {
                 case FP300Service.ErrorCode.ERR_SUCCESS:
@@ -237,102 +237,102 @@ namespace PelroRo
                                 PrintHuginVoidInTotal("BU EVRAK İPTAL EDİLMİŞTİR.");
                                 throw new OPOSExceptionRetry();
                             case FP300Service.StatusCode.ST_LOGIN:
-                                this.SOError(114, 303, 1, ref userChoice);
-                                if (userChoice == 11)
+                                this.SOError(OPOS_E_EXTENDED, OPOS_EFPTR_CASHIER_REQUIRED, OPOS_EL_OUTPUT, ref userChoice);
+                                if (userChoice == OPOS_ER_RETRY)
                                     throw new OPOSExceptionRetry();
-                                if (userChoice == 12 || userChoice == 13)
-                                    return this.SetResultCodeWithMsg(111, 0, OPOSResources.SOPOS_EFPTR_CASHIER_REQUIRED + ". Kullanıcı hatayı bıraktı.");
-                                return this.SetResultCodeWithMsg(114, 303, OPOSResources.SOPOS_EFPTR_CASHIER_REQUIRED);
+                                if (userChoice == OPOS_ER_CLEAR || userChoice == OPOS_ER_CONTINUE)
+                                    return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, OPOSResources.SOPOS_EFPTR_CASHIER_REQUIRED + ". Kullanıcı hatayı bıraktı.");
+                                return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_CASHIER_REQUIRED, OPOSResources.SOPOS_EFPTR_CASHIER_REQUIRED);
                         }
                     }
                     // Outside the cleanup cases the result is 114/207, and StateCheck then brings
-                    // 16020 in line with the reported status.
-                    _LastReturnValue = this.SetResultCodeWithMsg(114, 207, response.ErrorMessage);
+                    // PrinterState in line with the reported status.
+                    _LastReturnValue = this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE, response.ErrorMessage);
                     StateCheck(response);
                     return _LastReturnValue;
                 case FP300Service.ErrorCode.ERR_CLEAR_REQUIRED:
                     // The printer message is kept in _ErrorText so the "user left the error" text
                     // can include it.
                     this._ErrorText = response.ErrorMessage;
-                    this.SOError(111, 0, 1, ref userChoice);
-                    if (userChoice == 11)
+                    this.SOError(OPOS_E_FAILURE, 0, OPOS_EL_OUTPUT, ref userChoice);
+                    if (userChoice == OPOS_ER_RETRY)
                     {
                         ClearError();
                         throw new OPOSExceptionRetry();
                     }
-                    if (userChoice == 12 || userChoice == 13)
-                        return this.SetResultCodeWithMsg(111, 0, this._ErrorText + ". Kullanıcı hatayı bıraktı.");
+                    if (userChoice == OPOS_ER_CLEAR || userChoice == OPOS_ER_CONTINUE)
+                        return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, this._ErrorText + ". Kullanıcı hatayı bıraktı.");
                     break;
                 case FP300Service.ErrorCode.ERR_NO_PAPER:
-                    userChoice = 12;
-                    // Property 16033 equal to 2 reports extended code 204. Any other value reports
+                    userChoice = OPOS_ER_CLEAR;
+                    // Property FiscalReceiptStation equal to 2 reports extended code 204. Any other value reports
                     // 203.
-                    switch (__GetPropertyInt(16033))
+                    switch (__GetPropertyInt(PIDXFptr_FiscalReceiptStation))
                     {
-                        case 2:
-                            this.SOError(114, 204, 1, ref userChoice);
+                        case FPTR_RS_SLIP:
+                            this.SOError(OPOS_E_EXTENDED, OPOS_EFPTR_SLP_EMPTY, OPOS_EL_OUTPUT, ref userChoice);
                             break;
                         default:
-                            this.SOError(114, 203, 1, ref userChoice);
+                            this.SOError(OPOS_E_EXTENDED, OPOS_EFPTR_REC_EMPTY, OPOS_EL_OUTPUT, ref userChoice);
                             break;
                     }
                     // Choice 11 clears the printer error and retries. Choices 12 and 13 abort with
                     // an exception.
-                    if (userChoice == 11)
+                    if (userChoice == OPOS_ER_RETRY)
                     {
                         ClearError();
                         throw new OPOSExceptionRetry();
                     }
-                    if (userChoice == 12 || userChoice == 13)
+                    if (userChoice == OPOS_ER_CLEAR || userChoice == OPOS_ER_CONTINUE)
                         throw new OPOSException();
                     break;
                 case FP300Service.ErrorCode.ERR_INVALID_SALE:
-                    return this.SetResultCodeWithMsg(114, 0, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, 0, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_PLU_NOT_DEFINED:
-                    return this.SetResultCode(114, 215);
+                    return this.SetResultCode(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION);
                 case FP300Service.ErrorCode.ERR_CREDIT_NOT_DEFINED:
-                    return this.SetResultCodeWithMsg(114, 314, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_CURRENCY_NOT_DEFINED:
-                    return this.SetResultCodeWithMsg(114, 314, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_CASHIER_AUTH:
                     this._ErrorText = response.ErrorMessage;
-                    this.SOError(114, 303, 1, ref userChoice);
-                    if (userChoice == 11)
+                    this.SOError(OPOS_E_EXTENDED, OPOS_EFPTR_CASHIER_REQUIRED, OPOS_EL_OUTPUT, ref userChoice);
+                    if (userChoice == OPOS_ER_RETRY)
                     {
                         ClearError();
                         throw new OPOSExceptionRetry();
                     }
-                    if (userChoice == 12 || userChoice == 13)
-                        return this.SetResultCodeWithMsg(111, 0, this._ErrorText + ". Kullanıcı hatayı bıraktı.");
+                    if (userChoice == OPOS_ER_CLEAR || userChoice == OPOS_ER_CONTINUE)
+                        return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, this._ErrorText + ". Kullanıcı hatayı bıraktı.");
                     break;
                 case FP300Service.ErrorCode.ERR_NOT_ENOUGH_MONEY:
-                    return this.SetResultCodeWithMsg(114, 0, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, 0, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_VATRATE:
-                    return this.SetResultCodeWithMsg(114, 217, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_VAT, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_DEPTNO:
-                    return this.SetResultCodeWithMsg(114, 217, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_VAT, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_PLUNO:
-                    return this.SetResultCodeWithMsg(114, 215, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_NAME:
-                    return this.SetResultCodeWithMsg(114, 215, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_BARCODE:
-                    return this.SetResultCodeWithMsg(114, 215, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_DESCRIPTION, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_OPTION:
-                    return this.SetResultCodeWithMsg(114, 313, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_INVALID_PARAMETER, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_QUANTITY:
-                    return this.SetResultCodeWithMsg(114, 213, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_QUANTITY, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_INVALID_AMOUNT:
-                    return this.SetResultCodeWithMsg(114, 214, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_AMOUNT, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_BLK_COVER_OPEN:
-                    return this.SetResultCodeWithMsg(114, 201, response.ErrorMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_COVER_OPEN, response.ErrorMessage);
                 case FP300Service.ErrorCode.ERR_BLK_Z_REQUIRED:
                     // The printer error is cleared before asking the user, so a Z report can run
                     // on choice 13. Choice 12 aborts and 11 retries. Even after a successful Z
                     // report the result stays 114/224.
                     CPResponse clearResponse = new CPResponse(printer.ClearError());
                     HandleError(clearResponse);
-                    userChoice = 12;
-                    this.SOError(114, 224, 2, ref userChoice);
+                    userChoice = OPOS_ER_CLEAR;
+                    this.SOError(OPOS_E_EXTENDED, OPOS_EFPTR_DAY_END_REQUIRED, OPOS_EL_INPUT, ref userChoice);
                     switch (userChoice)
                     {
                         case 12:
@@ -345,38 +345,38 @@ namespace PelroRo
                             ClearError();
                             throw new OPOSExceptionRetry();
                     }
-                    return this.SetResultCodeWithMsg(114, 224, response.StatusMessage);
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_DAY_END_REQUIRED, response.StatusMessage);
             }
 
             // Errors without their own case, and cases that break out of the switch, end as 111
             // with the printer message.
             this._ErrorText = response.ErrorMessage;
-            return this.SetResultCodeWithMsg(111, 0, this._ErrorText);
+            return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, this._ErrorText);
         }
 
         /// <summary>
         /// Flushes the async buffer with one PrintJSONDocumentDeptOnly call, chosen by the current
-        /// phase in 16020. It then moves 16020 to the phase implied by what was buffered. Returns 0
+        /// phase in PrinterState. It then moves PrinterState to the phase implied by what was buffered. Returns 0
         /// at once when async mode is off or no buffer exists.
         /// </summary>
         protected override int SendAsyncBuffer()
         {
             if (!__GetPropertyBool(PIDX_ASYNC))
-                return SetResultCode(0, 0);
+                return SetResultCode(OPOS_SUCCESS, 0);
 
             if (AsyncBuffer == null)
-                return SetResultCode(0, 0);
+                return SetResultCode(OPOS_SUCCESS, 0);
 
             // The next phase is worked out before sending: items give 2, payments 3, footer notes
             // or a close request 4, with the last match winning. Example: items and payments
             // buffered together give 3.
-            int nextState = __GetPropertyInt(16020);
+            int nextState = __GetPropertyInt(PIDXFptr_PrinterState);
             if (AsyncBuffer.FiscalItems.Count != 0)
-                nextState = 2;
+                nextState = FPTR_PS_FISCAL_RECEIPT;
             if (AsyncBuffer.Payments.Count != 0)
-                nextState = 3;
+                nextState = FPTR_PS_FISCAL_RECEIPT_TOTAL;
             if (AsyncBuffer.FooterNotes.Count != 0 || AsyncBuffer.EndOfReceiptInfo.CloseReceiptFlag)
-                nextState = 4;
+                nextState = FPTR_PS_FISCAL_RECEIPT_ENDING;
 
             CPResponse response = null;
             // The loop repeats only when HandleError throws OPOSExceptionRetry. Every other path
@@ -385,15 +385,15 @@ namespace PelroRo
             {
                 try
                 {
-                    switch (__GetPropertyInt(16020))
+                    switch (__GetPropertyInt(PIDXFptr_PrinterState))
                     {
-                        case 1:
+                        case FPTR_PS_MONITOR:
                             // Phase 1 sends nothing. Buffered items while the active receipt
                             // already has a number are reported as 114/207.
                             if (AsyncBuffer.FiscalItems.Count != 0 && AktifEvrak.FiscalID.ReceiptNo != 0)
-                                return this.SetResultCodeWithMsg(114, 207, "Evrak başlatılmamış.");
+                                return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE, "Evrak başlatılmamış.");
                             break;
-                        case 2:
+                        case FPTR_PS_FISCAL_RECEIPT:
                             if (AsyncBuffer.FiscalItems.Count != 0)
                             {
                                 // The whole buffer is serialized to JSON. Items and adjustments
@@ -416,7 +416,7 @@ namespace PelroRo
                                     return HandleError(response);
                             }
                             break;
-                        case 3:
+                        case FPTR_PS_FISCAL_RECEIPT_TOTAL:
                             if (AsyncBuffer.Payments.Count != 0)
                             {
                                 // Once the payment send and the status check succeed, items,
@@ -439,7 +439,7 @@ namespace PelroRo
                                     return HandleError(response);
                             }
                             break;
-                        case 4:
+                        case FPTR_PS_FISCAL_RECEIPT_ENDING:
                             // In the closing phase the close flag is forced on, so this send also
                             // ends the receipt.
                             AsyncBuffer.EndOfReceiptInfo.CloseReceiptFlag = true;
@@ -457,12 +457,12 @@ namespace PelroRo
                             int.TryParse(response.GetNextParam(), out AktifEvrak.FiscalID.ReceiptNo);
                             DateTime.TryParse(response.GetNextParam() + " " + response.GetNextParam(), out AktifEvrak.EvrakTarihi);
                             // The buffer is emptied and its close flag reset for the next receipt.
-                            // This path returns before 16020 is updated below.
+                            // This path returns before PrinterState is updated below.
                             AsyncBuffer.FiscalItems.Clear();
                             AsyncBuffer.Adjustments.Clear();
                             AsyncBuffer.Payments.Clear();
                             AsyncBuffer.EndOfReceiptInfo.CloseReceiptFlag = false;
-                            return SetResultCode(0, 0);
+                            return SetResultCode(OPOS_SUCCESS, 0);
                     }
                 }
                 catch (OPOSExceptionRetry)
@@ -474,8 +474,8 @@ namespace PelroRo
 
             // Reached only from phases 1 to 3. The phase moves to the value worked out before
             // sending.
-            __SetProperty(16020, nextState, false);
-            return SetResultCode(0, 0);
+            __SetProperty(PIDXFptr_PrinterState, nextState, false);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
@@ -495,16 +495,16 @@ namespace PelroRo
         {
             base.ResetParameters(Level);
 
-            if (Level == CommonBase.ResetLevels.RL_CREATE)
+            if (Level == ResetLevels.RL_CREATE)
             {
                 // These capability defaults run only at Create, and LoadPOSInfo assigns the same
                 // values again after loading.
-                __SetProperty(16528, true, false);
-                __SetProperty(16529, false, false);
-                __SetProperty(16509, true, false);
-                __SetProperty(16520, true, false);
-                __SetProperty(16524, true, false);
-                __SetProperty(504, false, false);
+                __SetProperty(PIDXFptr_CapSetPOSID, true, false);
+                __SetProperty(PIDXFptr_CapSetStoreFiscalID, false, false);
+                __SetProperty(PIDXFptr_CapHasVatTable, true, false);
+                __SetProperty(PIDXFptr_CapPredefinedPaymentLines, true, false);
+                __SetProperty(PIDXFptr_CapRecPresent, true, false);
+                __SetProperty(PIDX_CapCompareFirmwareVersion, false, false);
                 DeviceSettings.DeviceInfo.CapEscPos = true;
                 DeviceSettings.DeviceInfo.CapForeignCurrency = false;
                 DeviceSettings.DeviceInfo.CapMultiBankCardPayment = true;
@@ -512,34 +512,34 @@ namespace PelroRo
                 DeviceSettings.DeviceInfo.ReqSelectCashier = false;
             }
 
-            if (Level == CommonBase.ResetLevels.RL_CREATE || Level == CommonBase.ResetLevels.RL_OPENDEVICE1)
+            if (Level == ResetLevels.RL_CREATE || Level == ResetLevels.RL_OPENDEVICE1)
             {
-                __SetProperty(9, 1, false);
-                __SetProperty(8, 1014001, false);
-                __SetProperty(1000004, "OPOS Fiscal Printer driver for Hugin by Dorlaria (2016)", false);
-                __SetProperty(16544, true, false);
-                __SetProperty(16501, true, false);
-                __SetProperty(16502, true, false);
-                __SetProperty(16503, true, false);
-                __SetProperty(16549, true, false);
-                __SetProperty(16035, 24, false);
-                __SetProperty(16016, int.MaxValue, false);
-                __SetProperty(16540, !__GetPropertyBool(PIDX_ASYNC), false);
+                __SetProperty(PIDX_State, OPOS_S_CLOSED, false);
+                __SetProperty(PIDX_ServiceObjectVersion, 1014001, false);
+                __SetProperty(PIDX_ServiceObjectDescription, "OPOS Fiscal Printer driver for Hugin by Dorlaria (2016)", false);
+                __SetProperty(PIDXFptr_CapAdditionalHeader, true, false);
+                __SetProperty(PIDXFptr_CapAdditionalLines, true, false);
+                __SetProperty(PIDXFptr_CapAmountAdjustment, true, false);
+                __SetProperty(PIDXFptr_CapAmountNotPaid, true, false);
+                __SetProperty(PIDXFptr_CapFiscalReceiptType, true, false);
+                __SetProperty(PIDXFptr_MessageType, FPTR_MT_FREE_TEXT, false);
+                __SetProperty(PIDXFptr_MessageLength, int.MaxValue, false);
+                __SetProperty(PIDXFptr_CapSubtotal, !__GetPropertyBool(PIDX_ASYNC), false);
             }
 
-            if (Level == CommonBase.ResetLevels.RL_CREATE || Level == CommonBase.ResetLevels.RL_OPENDEVICE1 || Level == CommonBase.ResetLevels.RL_CLAIMDEVICE)
+            if (Level == ResetLevels.RL_CREATE || Level == ResetLevels.RL_OPENDEVICE1 || Level == ResetLevels.RL_CLAIMDEVICE)
             {
-                // The digit count 3 stored in 16021 is also what PrintRecItem_ and
+                // The digit count 3 stored in QuantityDecimalPlaces is also what PrintRecItem_ and
                 // PrintRecItemVoid_ round quantities to.
-                __SetProperty(16021, 3, false);
-                __SetProperty(16001, 2, false);
-                __SetProperty(16030, 10, false);
+                __SetProperty(PIDXFptr_QuantityDecimalPlaces, 3, false);
+                __SetProperty(PIDXFptr_AmountDecimalPlaces, 2, false);
+                __SetProperty(PIDXFptr_ActualCurrency, FPTR_AC_TRL, false);
                 // The tax count comes from the TaxTypes loaded so far, so it is 0 until
                 // LoadTaxInfos has filled them.
-                __SetProperty(16019, DeviceSettings.TaxTypes.Count, false);
+                __SetProperty(PIDXFptr_NumVatRates, DeviceSettings.TaxTypes.Count, false);
             }
 
-            if (Level == CommonBase.ResetLevels.RL_CREATE || Level == CommonBase.ResetLevels.RL_OPENDEVICE1 || Level == CommonBase.ResetLevels.RL_CLAIMDEVICE)
+            if (Level == ResetLevels.RL_CREATE || Level == ResetLevels.RL_OPENDEVICE1 || Level == ResetLevels.RL_CLAIMDEVICE)
             {
                 _SubtotalPrinted = false;
             }
@@ -574,7 +574,7 @@ namespace PelroRo
                     cashierNo = DeviceSettings.Cashiers.IndexOf(cashier);
             }
             else if (!int.TryParse(Name, out cashierNo))
-                return this.SetResultCodeWithMsg(114, 303, "");
+                return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_CASHIER_REQUIRED, "");
 
             try
             {
@@ -622,7 +622,7 @@ namespace PelroRo
             {
                 // Any exception inside the block, including a retry request from HandleError, ends
                 // the sign-in as 114/303 with its message.
-                return this.SetResultCodeWithMsg(114, 303, ex.Message);
+                return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_CASHIER_REQUIRED, ex.Message);
             }
 
             WriteTrace("Login complete : {0}", Name);
@@ -630,8 +630,8 @@ namespace PelroRo
         }
 
         /// <summary>
-        /// Reads the printer status once and maps it to 16020: idle 1, selling or subtotal 2,
-        /// payment 3, service required 8, non-fiscal 9. Other statuses leave 16020 as it was. The
+        /// Reads the printer status once and maps it to PrinterState: idle 1, selling or subtotal 2,
+        /// payment 3, service required 8, non-fiscal 9. Other statuses leave PrinterState as it was. The
         /// base load then continues.
         /// </summary>
         protected override int CheckPOSInfo(ref int _LoadState)
@@ -640,22 +640,22 @@ namespace PelroRo
             switch (response.EnumStatusCode)
             {
                 case FP300Service.StatusCode.ST_IDLE:
-                    __SetProperty(16020, 1, true);
+                    __SetProperty(PIDXFptr_PrinterState, FPTR_PS_MONITOR, true);
                     break;
                 case FP300Service.StatusCode.ST_SELLING:
-                    __SetProperty(16020, 2, true);
+                    __SetProperty(PIDXFptr_PrinterState, FPTR_PS_FISCAL_RECEIPT, true);
                     break;
                 case FP300Service.StatusCode.ST_SUBTOTAL:
-                    __SetProperty(16020, 2, true);
+                    __SetProperty(PIDXFptr_PrinterState, FPTR_PS_FISCAL_RECEIPT, true);
                     break;
                 case FP300Service.StatusCode.ST_PAYMENT:
-                    __SetProperty(16020, 3, true);
+                    __SetProperty(PIDXFptr_PrinterState, FPTR_PS_FISCAL_RECEIPT_TOTAL, true);
                     break;
                 case FP300Service.StatusCode.ST_SRV_REQUIRED:
-                    __SetProperty(16020, 8, true);
+                    __SetProperty(PIDXFptr_PrinterState, FPTR_PS_LOCKED, true);
                     break;
                 case FP300Service.StatusCode.ST_NONFISCAL:
-                    __SetProperty(16020, 9, true);
+                    __SetProperty(PIDXFptr_PrinterState, FPTR_PS_NONFISCAL, true);
                     break;
             }
             return base.CheckPOSInfo(ref _LoadState);
@@ -726,7 +726,7 @@ namespace PelroRo
             }
             catch
             {
-                return this.SetResultCodeWithMsg(111, 0, string.Format("Error code : {0}", errorCode));
+                return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, string.Format("Error code : {0}", errorCode));
             }
             return 0;
         }
@@ -849,7 +849,7 @@ namespace PelroRo
 
                     response = new CPResponse(printer.PrintDocumentHeader());
                     if (response.ErrorCode != 0)
-                        return this.SetResultCodeWithMsg(114, 322, response.GetNextParam());
+                        return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_INVALID_DOCUMENT_TYPE, response.GetNextParam());
 
                     // The receipt number in the reply becomes both the active receipt's number and
                     // the cached FisNo.
@@ -888,17 +888,17 @@ namespace PelroRo
                                         // number. They pass type 1, 2 or 3 to the header together
                                         // with the document ID and date.
                                         if (taxId == "")
-                                            return this.SetResultCodeWithMsg(114, 302, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
+                                            return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_INVALID_TAX_ID, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
                                         response = new CPResponse(printer.PrintDocumentHeader(1, taxId, AktifEvrak.EvrakID.ToString(), AktifEvrak.EvrakTarihi));
                                         break;
                                     case FiscalDocumentType.FPTR_DOC_E_INVOICE:
                                         if (taxId == "")
-                                            return this.SetResultCodeWithMsg(114, 302, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
+                                            return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_INVALID_TAX_ID, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
                                         response = new CPResponse(printer.PrintDocumentHeader(2, taxId, AktifEvrak.EvrakID.ToString(), AktifEvrak.EvrakTarihi));
                                         break;
                                     case FiscalDocumentType.FPTR_DOC_E_ARCHIVE_INVOICE:
                                         if (taxId == "")
-                                            return this.SetResultCodeWithMsg(114, 302, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
+                                            return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_INVALID_TAX_ID, OPOSResources.SOPOS_EFPTR_INVALID_TAX_ID);
                                         response = new CPResponse(printer.PrintDocumentHeader(3, taxId, AktifEvrak.EvrakID.ToString(), AktifEvrak.EvrakTarihi));
                                         break;
                                     case FiscalDocumentType.FPTR_DOC_FOOD:
@@ -915,11 +915,11 @@ namespace PelroRo
                             if (response.ErrorCode == 0)
                                 AktifEvrak.EvrakID.Parse(response.GetNextParam());
                             else
-                                return this.SetResultCodeWithMsg(114, 313, response.GetNextParam());
+                                return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_INVALID_PARAMETER, response.GetNextParam());
                         }
                         catch (Exception ex)
                         {
-                            return this.SetResultCodeWithMsg(111, 0, ex.Message);
+                            return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, ex.Message);
                         }
                         break;
                     }
@@ -928,17 +928,17 @@ namespace PelroRo
         }
 
         /// <summary>
-        /// Always reports the idle phase, 16020 = 1, without asking the printer.
+        /// Always reports the idle phase, PrinterState = 1, without asking the printer.
         /// </summary>
         protected override int CheckFiscalPrinterStates()
         {
-            __SetProperty(16020, 1, false);
+            __SetProperty(PIDXFptr_PrinterState, FPTR_PS_MONITOR, false);
             return 0;
         }
 
         /// <summary>
         /// In async mode a fresh buffer replaces any earlier one, so its unsent content is dropped.
-        /// The header prints only when requested and property 16510 is false.
+        /// The header prints only when requested and property CapIndependentHeader is false.
         /// </summary>
         public override int BeginFiscalReceipt_(bool PrintHeader)
         {
@@ -946,10 +946,10 @@ namespace PelroRo
                 AsyncBuffer = new JSONDocument();
             _AsyncDocumentSent = false;
 
-            if (PrintHeader && !__GetPropertyBool(16510) && Failed(PrintRecHeader()))
+            if (PrintHeader && !__GetPropertyBool(PIDXFptr_CapIndependentHeader) && Failed(PrintRecHeader()))
                 return _LastReturnValue;
 
-            return SetResultCode(0, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
@@ -971,7 +971,7 @@ namespace PelroRo
         {
             int itemId = 0;
             int UnitType = 0;
-            int quantityDecimals = PlaceValueOfNumberOfDigits(__GetPropertyInt(16021));
+            int quantityDecimals = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
             int VatGroup = VatInfo;
             decimal quantity = 1, amount = Price;
 
@@ -1012,24 +1012,24 @@ namespace PelroRo
                     // divisor of 1000, Quantity 2000 gives 2 and 2500 is rejected.
                     if(Quantity % quantityDecimals != 0)
                     {
-                        return this.SetResultCodeWithMsg(114, 213, "");
+                        return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_QUANTITY, "");
                     }
                     quantity = (decimal)Math.Round((decimal)Quantity / quantityDecimals);
                         break;
                 case 2:
                     // Gram quantities that are exact multiples become whole numbers, and the rest
-                    // are rounded to the 16021 digit count. KG and unknown units always round.
+                    // are rounded to the QuantityDecimalPlaces digit count. KG and unknown units always round.
                     // With divisor 1000 and 3 digits, 2500 gives 2.5.
                     if (Quantity % quantityDecimals == 0)
                         quantity = (uint)Math.Round((double)Convert.ToDouble(Quantity) / (double)quantityDecimals);
                     else
-                        quantity = Math.Round((decimal)Quantity / quantityDecimals , __GetPropertyInt(16021));
+                        quantity = Math.Round((decimal)Quantity / quantityDecimals , __GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
                     break;
                 case 3:
-                    quantity = Math.Round((decimal)Quantity / quantityDecimals , __GetPropertyInt(16021));
+                    quantity = Math.Round((decimal)Quantity / quantityDecimals , __GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
                     break;
                 default:
-                    quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(16021));
+                    quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
                     break;
             }
 
@@ -1057,15 +1057,15 @@ namespace PelroRo
                         Status = (UnitName == "KG" || UnitName == "GR") ? 1 : 0
                     };
 
-                    // While 16553 is set, the two note properties become the item's note lines,
+                    // While CapPostPreLine is set, the two note properties become the item's note lines,
                     // and empty ones are skipped.
-                    if (__GetPropertyBool(16553))
+                    if (__GetPropertyBool(PIDXFptr_CapPostPreLine))
                     {
-                        if (!String.IsNullOrEmpty(__GetPropertyStr(1016008)))
-                            item.NoteLine1 = __GetPropertyStr(1016008);
+                        if (!String.IsNullOrEmpty(__GetPropertyStr(PIDXFptr_PreLine)))
+                            item.NoteLine1 = __GetPropertyStr(PIDXFptr_PreLine);
 
-                        if (!String.IsNullOrEmpty(__GetPropertyStr(1016007)))
-                            item.NoteLine2 = __GetPropertyStr(1016007);
+                        if (!String.IsNullOrEmpty(__GetPropertyStr(PIDXFptr_PostLine)))
+                            item.NoteLine2 = __GetPropertyStr(PIDXFptr_PostLine);
                     }
 
                     if (!String.IsNullOrEmpty(AktifSatir.barcode))
@@ -1075,7 +1075,7 @@ namespace PelroRo
 
                     AsyncBuffer.FiscalItems.Add(item);
 
-                    return SetResultCode(0, 0);
+                    return SetResultCode(OPOS_SUCCESS, 0);
                 }
 
                 // Direct department sale. The unit name is appended to the printed name, and the
@@ -1135,13 +1135,13 @@ namespace PelroRo
                         Status = itemStatus
                     };
 
-                    if (__GetPropertyBool(16553))
+                    if (__GetPropertyBool(PIDXFptr_CapPostPreLine))
                     {
-                        if (!String.IsNullOrEmpty(__GetPropertyStr(1016008)))
-                            item.NoteLine1 = __GetPropertyStr(1016008);
+                        if (!String.IsNullOrEmpty(__GetPropertyStr(PIDXFptr_PreLine)))
+                            item.NoteLine1 = __GetPropertyStr(PIDXFptr_PreLine);
 
-                        if (!String.IsNullOrEmpty(__GetPropertyStr(1016007)))
-                            item.NoteLine2 = __GetPropertyStr(1016007);
+                        if (!String.IsNullOrEmpty(__GetPropertyStr(PIDXFptr_PostLine)))
+                            item.NoteLine2 = __GetPropertyStr(PIDXFptr_PostLine);
                     }
 
                         if (!String.IsNullOrEmpty(AktifSatir.barcode))
@@ -1151,7 +1151,7 @@ namespace PelroRo
 
                     AsyncBuffer.FiscalItems.Add(item);
 
-                    return SetResultCode(0, 0);
+                    return SetResultCode(OPOS_SUCCESS, 0);
                 }
 
                 response = new CPResponse(Printer.PrintItem(itemId, quantity, amount, "", "", VatGroup, itemStatus));
@@ -1178,7 +1178,7 @@ namespace PelroRo
         {
             int itemId = 0;
             int UnitType = 0;
-            int quantityDecimals = PlaceValueOfNumberOfDigits(__GetPropertyInt(16021));
+            int quantityDecimals = PlaceValueOfNumberOfDigits(__GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
             decimal quantity = 1;
 
             if (!Int32.TryParse(Description, out itemId))
@@ -1207,7 +1207,7 @@ namespace PelroRo
                 case 1:
                     if (Quantity % quantityDecimals != 0)
                     {
-                        return this.SetResultCodeWithMsg(114, 213, "");
+                        return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_ITEM_QUANTITY, "");
                     }
                     quantity = Math.Round((decimal)Quantity / quantityDecimals);
                     break;
@@ -1215,13 +1215,13 @@ namespace PelroRo
                     if (Quantity % quantityDecimals == 0)
                         quantity = (uint)Math.Round(Convert.ToDouble(Quantity) / quantityDecimals);
                     else
-                        quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(16021));
+                        quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
                     break;
                 case 3:
-                    quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(16021));
+                    quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
                     break;
                 default:
-                    quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(16021));
+                    quantity = Math.Round((decimal)Quantity / quantityDecimals, __GetPropertyInt(PIDXFptr_QuantityDecimalPlaces));
                     break;
             }
 
@@ -1253,7 +1253,7 @@ namespace PelroRo
                         AsyncBuffer.FiscalItems.Remove(item);
                     }
                 }
-                return SetResultCode(0, 0);
+                return SetResultCode(OPOS_SUCCESS, 0);
             }
 
             // Department voids use VatInfo and the same description-plus-unit name used when the
@@ -1341,7 +1341,7 @@ namespace PelroRo
                         return this.SetResultCodeWithMsg(114, OPOS_EFPTR_BAD_ITEM_AMOUNT, "");
                     break;
                 default:
-                    return SetResultCode(106, 0);
+                    return SetResultCode(OPOS_E_ILLEGAL, 0);
             }
 
             // A void takes a discount that is still in the buffer out of it; otherwise the printer
@@ -1359,7 +1359,7 @@ namespace PelroRo
                     AsyncBuffer.Adjustments.Add(discount);
                 else
                     AsyncBuffer.FiscalItems.Last().Adj = AdjustmentType == 2 ? null : discount;
-                return SetResultCode(0, 0);
+                return SetResultCode(OPOS_SUCCESS, 0);
             }
 
             if (Subtotal)
@@ -1375,7 +1375,7 @@ namespace PelroRo
         {
             CPResponse response;
             if (AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_CASH_IN || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_CASH_OUT)
-                return SetResultCode(0, 0);
+                return SetResultCode(OPOS_SUCCESS, 0);
 
             switch (AktifOdeme.Type.Type)
             {
@@ -1405,7 +1405,7 @@ namespace PelroRo
                     {
                         response = new CPResponse(Printer.GetEFTAuthorisation(AktifOdeme.ActualAmount, AktifOdeme.Installment, ""));
                         if (response.ErrorCode != 0)
-                            return this.SetResultCodeWithMsg(114, 314, response.ErrorMessage);
+                            return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, response.ErrorMessage);
 
                         // From the reply, field 2 is the provision ID, field 7 the issuer BKM ID
                         // used to pick the bank card entry, and fields 9 and 10 the batch and
@@ -1430,16 +1430,16 @@ namespace PelroRo
                         // fields are read and discarded. A refusal reports 114/314.
                         response = new CPResponse(Printer.GetEFTCardInfo(AktifOdeme.ActualAmount));
                         if (response.ErrorCode != 0)
-                            return this.SetResultCodeWithMsg(114, 314, response.ErrorMessage);
+                            return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_BAD_PAYMENT_DESCRIPTION, response.ErrorMessage);
                         response.GetNextParam();
                         response.GetNextParam();
                         response.GetNextParam();
                         response.GetNextParam();
                     }
-                    return SetResultCode(0, 0);
+                    return SetResultCode(OPOS_SUCCESS, 0);
 
                 default:
-                    return SetResultCode(106, 0);
+                    return SetResultCode(OPOS_E_ILLEGAL, 0);
             }
         }
 
@@ -1453,16 +1453,16 @@ namespace PelroRo
             decimal remaining = 0;
             if (AktifEvrak == null)
             {
-                int userChoice = 13;
+                int userChoice = OPOS_ER_CONTINUE;
                 this._ErrorText = "Evrak bağlantısı kopmuş. Evrağı yazıcı üzerinden iptal etmeniz gerekmekte. ( yazıcıyı yeniden başlatın )";
-                this.SOError(114, 0, 1, ref userChoice);
-                if (userChoice == 11)
+                this.SOError(OPOS_E_EXTENDED, 0, OPOS_EL_OUTPUT, ref userChoice);
+                if (userChoice == OPOS_ER_RETRY)
                     return 0;
                 return 111;
             }
 
             // Example: a subtotal of 50 with 20 paid pays 30 in cash. When nothing is left to pay,
-            // 16020 moves to 4 so the receipt can be ended.
+            // PrinterState moves to 4 so the receipt can be ended.
             remaining = AktifEvrak.SubTotal() - AktifEvrak.PaymentTotal();
             if (remaining > 0)
             {
@@ -1473,7 +1473,7 @@ namespace PelroRo
                 return PrintRecMessage(Description);
             }
 
-            __SetProperty(16020, 4, false);
+            __SetProperty(PIDXFptr_PrinterState, FPTR_PS_FISCAL_RECEIPT_ENDING, false);
             return 0;
         }
 
@@ -1482,9 +1482,9 @@ namespace PelroRo
             // Phase 2 voids on the printer, and phase 3 uses the cash pay-off. Other phases, and an
             // async receipt that never reached the printer, return success without any printer
             // action.
-            switch (__GetPropertyInt(16020))
+            switch (__GetPropertyInt(PIDXFptr_PrinterState))
             {
-                case 2:
+                case FPTR_PS_FISCAL_RECEIPT:
                     if (__GetPropertyBool(PIDX_ASYNC) && !_AsyncDocumentSent)
                         break;
                     CPResponse response = new CPResponse(Printer.VoidReceipt());
@@ -1494,14 +1494,14 @@ namespace PelroRo
                         return _LastReturnValue;
                     }
                     break;
-                case 3:
+                case FPTR_PS_FISCAL_RECEIPT_TOTAL:
                     if (Failed(PrintHuginVoidInTotal(Description)))
                         return _LastReturnValue;
                     break;
             }
 
             WriteTrace("PrintRecVoid_ ok");
-            return SetResultCode(0, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
@@ -1512,15 +1512,15 @@ namespace PelroRo
             CPResponse response = new CPResponse(Printer.PrintZReport());
             if (Failed(HandleError(response)))
                 return _LastReturnValue;
-            return SetResultCode(0, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         public override int PrintRecCash_(decimal Amount)
         {
-            // Requires property 16549, which is set true at Create and Open. CashIn and CashOut
+            // Requires property CapFiscalReceiptType, which is set true at Create and Open. CashIn and CashOut
             // documents move Amount. Other receipt types report 106 with the type's name.
-            if (!__GetPropertyBool(16549))
-                return this.SetResultCodeWithMsg(106, 0, OPOSResources.SOPOS_E_ILLEGAL, "FiscalReceiptType");
+            if (!__GetPropertyBool(PIDXFptr_CapFiscalReceiptType))
+                return this.SetResultCodeWithMsg(OPOS_E_ILLEGAL, 0, OPOSResources.SOPOS_E_ILLEGAL, "FiscalReceiptType");
 
             CPResponse response = null;
             switch (AktifEvrak.ReceiptType)
@@ -1532,7 +1532,7 @@ namespace PelroRo
                     response = new CPResponse(Printer.CashOut(Amount));
                     break;
                 default:
-                    return this.SetResultCodeWithMsg(106, 0, OPOSResources.SOPOS_E_ILLEGAL_RECEIPT_TYPE, AktifEvrak.ReceiptType.GetType().GetEnumName(AktifEvrak.ReceiptType));
+                    return this.SetResultCodeWithMsg(OPOS_E_ILLEGAL, 0, OPOSResources.SOPOS_E_ILLEGAL_RECEIPT_TYPE, AktifEvrak.ReceiptType.GetType().GetEnumName(AktifEvrak.ReceiptType));
             }
             return HandleError(response);
         }
@@ -1548,11 +1548,11 @@ namespace PelroRo
                 || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_SIMPLE_INVOICE
                 || AktifEvrak.ReceiptType == FiscalReceiptType.FPTR_RT_REFUND)
             {
-                if (__GetPropertyInt(16020) != 4)
-                    return this.SetResultCodeWithMsg(114, 207, "");
+                if (__GetPropertyInt(PIDXFptr_PrinterState) != FPTR_PS_FISCAL_RECEIPT_ENDING)
+                    return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_WRONG_STATE, "");
 
                 if (AktifEvrak != null && AktifEvrak.TransactionType == FiscalTransactionType.FPTR_TT_COLLECTION)
-                    return SetResultCode(0, 0);
+                    return SetResultCode(OPOS_SUCCESS, 0);
 
                 // Passes false here, while ResetPrinter_ passes true when both a void and a normal
                 // end have failed.
@@ -1561,7 +1561,7 @@ namespace PelroRo
                     return HandleError(response);
                 return 0;
             }
-            return SetResultCode(0, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
@@ -1604,7 +1604,7 @@ namespace PelroRo
                 AsyncBuffer.EndOfReceiptInfo.CloseReceiptFlag = true;
 
             WriteTrace("PrintRecTotalComplete ok");
-            return SetResultCode(0, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
@@ -1616,24 +1616,24 @@ namespace PelroRo
         {
             if (Connection == null)
             {
-                if (ConnectionData.Type == CommonBase.ConnectionTypes.ctCOM && (ConnectionData.ComPort == "" || ConnectionData.BaudRate == 0)
-                    || ConnectionData.Type == CommonBase.ConnectionTypes.ctTCPIP && (ConnectionData.IP == "" || ConnectionData.TCPPort == 0))
-                    return SetResultCode(403, 0);
+                if (ConnectionData.Type == ConnectionTypes.ctCOM && (ConnectionData.ComPort == "" || ConnectionData.BaudRate == 0)
+                    || ConnectionData.Type == ConnectionTypes.ctTCPIP && (ConnectionData.IP == "" || ConnectionData.TCPPort == 0))
+                    return SetResultCode(OPOS_ORS_CONFIG, 0);
 
                 switch (ConnectionData.Type)
                 {
-                    case CommonBase.ConnectionTypes.ctUnknown:
-                        return SetResultCode(402, 0);
-                    case CommonBase.ConnectionTypes.ctCOM:
+                    case ConnectionTypes.ctUnknown:
+                        return SetResultCode(OPOS_ORS_NOTSUPPORTED, 0);
+                    case ConnectionTypes.ctCOM:
                         conn = new SerialConnection(ConnectionData.ComPort, ConnectionData.BaudRate);
                         break;
-                    case CommonBase.ConnectionTypes.ctTCPIP:
+                    case ConnectionTypes.ctTCPIP:
                         conn = new TCPConnection(ConnectionData.IP, ConnectionData.TCPPort);
                         break;
-                    case CommonBase.ConnectionTypes.ctUSB:
-                        return SetResultCode(402, 0);
+                    case ConnectionTypes.ctUSB:
+                        return SetResultCode(OPOS_ORS_NOTSUPPORTED, 0);
                     default:
-                        return this.SetResultCodeWithMsg(304, 0, "Invalid Connection Type");
+                        return this.SetResultCodeWithMsg(OPOS_OR_CREATE, 0, "Invalid Connection Type");
                 }
             }
 
@@ -1647,12 +1647,12 @@ namespace PelroRo
                 }
                 catch (Exception ex)
                 {
-                    return this.SetResultCodeWithMsg(306, 0, ex.Message);
+                    return this.SetResultCodeWithMsg(OPOS_OR_FAILEDOPEN, 0, ex.Message);
                 }
             }
 
             if (!Connection.IsOpen)
-                return SetResultCode(401, 0);
+                return SetResultCode(OPOS_ORS_NOPORT, 0);
 
             return 0;
         }
@@ -1676,15 +1676,15 @@ namespace PelroRo
             if (Failed(base.LoadPOSInfo(ref _LoadState)))
                 return _LastReturnValue;
 
-            __SetProperty(1000004, "OPOS Fiscal Printer driver for Hugin by Dorlaria (2016)", false);
-            __SetProperty(16021, 3, false);
-            __SetProperty(16001, 2, false);
-            __SetProperty(16528, true, false);
-            __SetProperty(16529, false, false);
-            __SetProperty(16509, true, false);
-            __SetProperty(16520, true, false);
-            __SetProperty(16524, true, false);
-            __SetProperty(504, false, false);
+            __SetProperty(PIDX_ServiceObjectDescription, "OPOS Fiscal Printer driver for Hugin by Dorlaria (2016)", false);
+            __SetProperty(PIDXFptr_QuantityDecimalPlaces, 3, false);
+            __SetProperty(PIDXFptr_AmountDecimalPlaces, 2, false);
+            __SetProperty(PIDXFptr_CapSetPOSID, true, false);
+            __SetProperty(PIDXFptr_CapSetStoreFiscalID, false, false);
+            __SetProperty(PIDXFptr_CapHasVatTable, true, false);
+            __SetProperty(PIDXFptr_CapPredefinedPaymentLines, true, false);
+            __SetProperty(PIDXFptr_CapRecPresent, true, false);
+            __SetProperty(PIDX_CapCompareFirmwareVersion, false, false);
             DeviceSettings.DeviceInfo.CapEscPos = true;
             DeviceSettings.DeviceInfo.CapForeignCurrency = false;
             DeviceSettings.DeviceInfo.CapMultiBankCardPayment = true;
@@ -1729,12 +1729,12 @@ namespace PelroRo
             if (!printer.Connect(conn.ToObject(), deviceInfo))
             {
                 WriteTrace(printer.GetLastResponse());
-                return this.SetResultCodeWithMsg(450, 107, "Eşleme yapılamadı");
+                return this.SetResultCodeWithMsg(OPOS_ORS_SPECIFIC, 107, "Eşleme yapılamadı");
             }
 
             // CPResponse.Bridge is static, so the last instance to load is the one stored there.
             CPResponse.Bridge = this;
-            return SetResultCode(0, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         /// <summary>
@@ -1765,7 +1765,7 @@ namespace PelroRo
                 {
                     // A timeout aborts the whole load as 112. OPOS exceptions pass through
                     // untouched, and any other exception becomes 111.
-                    return this.SetResultCodeWithMsg(112, 0, "TIMEOUT HATASI");
+                    return this.SetResultCodeWithMsg(OPOS_E_TIMEOUT, 0, "TIMEOUT HATASI");
                 }
                 catch (OPOSException)
                 {
@@ -1773,7 +1773,7 @@ namespace PelroRo
                 }
                 catch (Exception ex)
                 {
-                    return this.SetResultCodeWithMsg(111, 0, ex.Message);
+                    return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, ex.Message);
                 }
             }
 
@@ -1781,7 +1781,7 @@ namespace PelroRo
             if (DeviceSettings.TaxTypes.Count == 0)
             {
                 WriteTrace("Cihaz üzerinde vergi tanımlamaları yapılmamış.");
-                return this.SetResultCodeWithMsg(114, 208, OPOSResources.SOPOS_EFPTR_TECHNICAL_ASSISTANCE);
+                return this.SetResultCodeWithMsg(OPOS_E_EXTENDED, OPOS_EFPTR_TECHNICAL_ASSISTANCE, OPOSResources.SOPOS_EFPTR_TECHNICAL_ASSISTANCE);
             }
             return 0;
         }
@@ -1810,7 +1810,7 @@ namespace PelroRo
                 }
                 catch (Exception ex)
                 {
-                    return this.SetResultCodeWithMsg(111, 0, ex.Message);
+                    return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, ex.Message);
                 }
             }
             return 0;
@@ -1922,26 +1922,26 @@ namespace PelroRo
                 }
                 catch (Exception ex)
                 {
-                    return this.SetResultCodeWithMsg(111, 0, ex.Message);
+                    return this.SetResultCodeWithMsg(OPOS_E_FAILURE, 0, ex.Message);
                 }
             }
-            return SetResultCode(0, 0);
+            return SetResultCode(OPOS_SUCCESS, 0);
         }
 
         protected override void __PropertyChanged(int Pidx, object OldValue, object NewValue)
         {
-            // When 16002 changes to 0, the async buffer is flushed. Property 16540 is set true
-            // exactly when 16002 is 0.
-            if (Pidx == 16002)
+            // When AsyncMode changes to 0, the async buffer is flushed. Property CapSubtotal is set true
+            // exactly when AsyncMode is 0.
+            if (Pidx == PIDXFptr_AsyncMode)
             {
                 if (OldValue != NewValue && (int)NewValue == 0)
                 {
                     // SendAsyncBuffer sends only in async mode, so the old value stands meanwhile.
-                    __SetProperty(16002, (int)OldValue, true);
+                    __SetProperty(PIDXFptr_AsyncMode, (int)OldValue, true);
                     SendAsyncBuffer();
-                    __SetProperty(16002, (int)NewValue, true);
+                    __SetProperty(PIDXFptr_AsyncMode, (int)NewValue, true);
                 }
-                __SetProperty(16540, (int)NewValue == 0, true);
+                __SetProperty(PIDXFptr_CapSubtotal, (int)NewValue == 0, true);
             }
             base.__PropertyChanged(Pidx, OldValue, NewValue);
         }
