@@ -2,12 +2,8 @@
  * Buffers text lines and sends them to the owner's printer as remark lines in one call.
  */
 using System.Collections.Generic;
-using System.Linq;
 using Hugin.POS.CompactPrinter.FP300;
-using HuginPOSFP300Lib;
-using System.Management;
 using DalraTro;
-using MikrOPOSSO.Common;
 namespace PelroRo
 {
     public class HuginPrintHelper : EscPOSPrnString

@@ -37,16 +37,6 @@ namespace Hugin.Common
 	}
 }
 
-namespace HuginPOSFP300Lib
-{
-	internal static class NamespaceMarker { }
-}
-
-namespace MikrOPOSSO.Common
-{
-	internal static class NamespaceMarker { }
-}
-
 namespace Hugin.POS.CompactPrinter.FP300
 {
 	public interface ICompactPrinter
