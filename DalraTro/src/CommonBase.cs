@@ -182,7 +182,7 @@ namespace DalraTro
 		/// Slots for the common string properties PIDX_STRING+1 to PIDX_STRING+4; the slot is the
 		/// index minus PIDX_STRING minus 1.
 		/// </summary>
-		private string[] CommonStrigValues = new string[4];
+		private string[] CommonStringValues = new string[4];
 
 		/// <summary>
 		/// Numeric slots for the device class's own properties, counted from PIDX_BASE+1.
@@ -195,7 +195,7 @@ namespace DalraTro
 		/// <summary>
 		/// String slots for the device class, counted from PIDX_STRING+PIDX_BASE+1.
 		/// </summary>
-		private string[] StrigValues = new string[150];
+		private string[] StringValues = new string[150];
 		/// <summary>
 		/// PIDX_BASE is virtual and C# dispatches virtual calls from a base constructor to the
 		/// override. The switch below therefore already sees the derived class's base index, even
@@ -229,11 +229,11 @@ namespace DalraTro
 			PrgCulture.NumberFormat.NumberDecimalDigits = 6;
 
 			// String slots start as "" so that reads return an empty string rather than null.
-			for (int i = 0; i < CommonStrigValues.Length; i++)
-				CommonStrigValues[i] = "";
+			for (int i = 0; i < CommonStringValues.Length; i++)
+				CommonStringValues[i] = "";
 
-			for (int i = 0; i < StrigValues.Length; i++)
-				StrigValues[i] = "";
+			for (int i = 0; i < StringValues.Length; i++)
+				StringValues[i] = "";
 
 			// All traits are cleared here, and only the switch below turns any of them on.
 			bOpened = false;

@@ -930,8 +930,8 @@ namespace DalraTro
             {
                 Int32 Sidx = Pidx - PIDX_STRING;
                 // TrueDevice Vs. Common
-                if (Sidx > PIDX_BASE) return StrigValues[Sidx - PIDX_BASE - 1];
-                return CommonStrigValues[Sidx - 1];
+                if (Sidx > PIDX_BASE) return StringValues[Sidx - PIDX_BASE - 1];
+                return CommonStringValues[Sidx - 1];
             }
             if (IsNumericPidx(Pidx))
             {
@@ -1003,7 +1003,7 @@ namespace DalraTro
 
         /// <summary>
         /// Same flow for strings. PIDX_DeviceName (1000003) gives a string index of 3, which lands
-        /// in CommonStrigValues[2] whenever PIDX_BASE is above 3.
+        /// in CommonStringValues[2] whenever PIDX_BASE is above 3.
         /// </summary>
         protected void __SetProperty(Int32 Pidx, string value, bool immediately = false)
         {
@@ -1012,9 +1012,9 @@ namespace DalraTro
             __PropertyPrevValue = __GetProperty(Pidx);
             Int32 Sidx = Pidx - PIDX_STRING;
             if (Sidx > PIDX_BASE)
-                StrigValues[Sidx - PIDX_BASE - 1] = value;
+                StringValues[Sidx - PIDX_BASE - 1] = value;
             else
-                CommonStrigValues[Sidx - 1] = value;
+                CommonStringValues[Sidx - 1] = value;
             if (__PropertyPrevValue == null || __PropertyPrevValue.Equals(value) != true)
             {
                 if (immediately == false)

@@ -391,7 +391,7 @@ namespace DalraTro
                         int Position,
                         int Length,
                         int Direction,
-                        int Widht,
+                        int Width,
                         int Style,
                         int Color)
         {

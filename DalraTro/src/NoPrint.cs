@@ -333,7 +333,7 @@ namespace DalraTro
 			return false;
 		}
 
-		public bool PrintRuledLine(int Position, int Length, int Direction, int Widht, int Style, int Color)
+		public bool PrintRuledLine(int Position, int Length, int Direction, int Width, int Style, int Color)
 		{
 			return false;
 		}
