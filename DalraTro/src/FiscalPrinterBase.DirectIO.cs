@@ -146,52 +146,52 @@ namespace DalraTro
                 case FPTR_IO_CAPABILITIES:
                     switch (pData)
                     {
-                        case 16100:
+                        case FPTR_CAP_MIKROSTD:
                             pString = "MIKROFISCALv1.0";
                             break;
-                        case 16101:
+                        case FPTR_CAP_ESCPOS:
                             pString = DeviceSettings.DeviceInfo.CapEscPos.ToString();
                             break;
-                        case 16102:
+                        case FPTR_CAP_MULTIBANKPAYMENT:
                             pString = DeviceSettings.DeviceInfo.CapMultiBankCardPayment.ToString();
                             break;
-                        case 16103:
+                        case FPTR_CAP_FOREIGNCURRENCY:
                             pString = DeviceSettings.DeviceInfo.CapForeignCurrency.ToString();
                             break;
 
-                        case 16104:
+                        case FPTR_CAP_OVERRIDE_CURRENCYRATE:
                             pString = DeviceSettings.DeviceInfo.CapOverrideCurrencyRate.ToString();
                             break;
-                        case 16105:
+                        case FPTR_CAP_CASHIERLIST:
                             pString = DeviceSettings.DeviceInfo.CapCashierList.ToString();
                             break;
-                        case 16106:
+                        case FPTR_CAP_CASHIERPASS:
                             pString = DeviceSettings.DeviceInfo.CapCashierPasswords.ToString();
                             break;
 
-                        case 16107:
+                        case FPTR_CAP_RELOAD:
                             pString = DeviceSettings.DeviceInfo.CapReload.ToString();
                             break;
 
-                        // Sub-code 16110 is accepted but leaves pString as the caller passed it.
-                        case 16110:
+                        // Sub-code FPTR_CAP_INVOICE_OPTIONS is accepted but leaves pString as the caller passed it.
+                        case FPTR_CAP_INVOICE_OPTIONS:
                             break;
-                        case 16112:
+                        case FPTR_CAP_BANKAPP_SELECT_BONUS_ON_POS:
                             pString = DeviceSettings.DeviceInfo.CapBankAppBonusOnPos.ToString();
                             break;
-                        case 16111:
+                        case FPTR_CAP_BANKAPP_SELECT_ON_POS:
                             pString = DeviceSettings.DeviceInfo.CapBankAppSelectOnPos.ToString();
                             break;
-                        case 16115:
+                        case FPTR_CAP_BANKAPPLIST:
                             pString = DeviceSettings.DeviceInfo.CapBankAppList.ToString();
                             break;
-                        case 16116:
+                        case FPTR_CAP_UNITTYPE:
                             pString = DeviceSettings.DeviceInfo.CapUnitType.ToString();
                             break;
-                        case 16109:
+                        case FPTR_CAP_DOCUMENT_TYPES:
                             pString = DeviceSettings.DeviceInfo.CapDocumentTypes.ToString();
                             break;
-                        case 16114:
+                        case FPTR_CAP_BANKCARD_INFO:
                             pString = DeviceSettings.DeviceInfo.CapBankCardInfo.ToString();
                             break;
 
@@ -202,10 +202,10 @@ namespace DalraTro
                 case FPTR_IO_REQUIRES:
                     switch (pData)
                     {
-                        case 1: //FPTR_GD_SELECTBANKAPP
+                        case FPTR_REQ_SELECT_BANKAPP:
                             pString = DeviceSettings.DeviceInfo.ReqSelectBankApp.ToString();
                             break;
-                        case 2://FPTR_GD_SELECTCASHER
+                        case FPTR_REQ_SELECT_CASHIER:
                             pString = DeviceSettings.DeviceInfo.ReqSelectCashier.ToString();
                             break;
                         default:
@@ -216,7 +216,7 @@ namespace DalraTro
                 // number of rows marked Available. A smaller index returns that row as
                 // Code,Name,CurrencySymbol,SaleRate,BuyRate, with the rates at six decimals (a
                 // rate of 32.5 becomes "32.500000").
-                case 309:
+                case FPTR_IO_CURRENCYTYPES:
                     PaymentType pType = GetPaymentType('n', "");
                     if (pData == -1)
                     {
@@ -242,7 +242,7 @@ namespace DalraTro
                 // Unit types: pData == -1 returns the count. An index returns
                 // "UnitName,Description", or only UnitName when Description is empty. An index
                 // past the end returns OPOS_E_ILLEGAL.
-                case 308:
+                case FPTR_IO_UNITNAMES:
                     if (pData == -1)
                     {
                         pData = DeviceSettings.UnitTypes.Count();
@@ -270,7 +270,7 @@ namespace DalraTro
                 // Sub-code 1 serializes the payment types and sub-code 2 serializes the active
                 // receipt. GetReceiptInfo relies on sub-code 2 to let a transform file rewrite a
                 // receipt before printing.
-                case 207:          //export datari XML formatted
+                case OPOS_IO_XMLDATA:          //export datari XML formatted
                     switch (pData)
                     {
                         case 1:
@@ -297,7 +297,7 @@ namespace DalraTro
                     break;
                 // Schema counterpart of 207, using the same sub-codes; no transform is applied
                 // here.
-                case 208:          //export datari xsd formatted
+                case OPOS_IO_XMLSCHEMA:          //export datari xsd formatted
                     switch (pData)
                     {
                         case 1:
@@ -314,7 +314,7 @@ namespace DalraTro
 
                 // Returns the named values of a code-list enum as XML so that callers can build
                 // matching pick lists; sub-code 3 is not used.
-                case 209:
+                case OPOS_IO_XMLENUMVALUES:
                     {
                         switch (pData)
                         {
@@ -354,7 +354,7 @@ namespace DalraTro
                 // Cashier list. The first request loads it from the device once. A LoadCashierList
                 // that is not implemented counts as loaded with whatever Cashiers already holds,
                 // and any other exception returns OPOS_E_ILLEGAL.
-                case 303:       //Kasiyerler
+                case FPTR_IO_CASHIERNAMES:       //Kasiyerler
                     if (!DeviceSettings.DeviceInfo.CapCashierList)
                         return SetResultCodeWithMsg(OPOS_E_ILLEGAL, 0, OPOSResources.SOPOS_EX_NOTCAPABILITY, "CashierList");
                     if (!CashiersLoaded)
@@ -397,7 +397,7 @@ namespace DalraTro
 
                 // Same "ID,Name,Permissions" format as 303, or an empty string when nobody is
                 // logged in.
-                case 305:            // Aktif Kasiyer bilgisi
+                case FPTR_IO_CURRENT_CASHIER:            // Aktif Kasiyer bilgisi
                     if (DeviceSettings.FiscalInfo.ActiveCashier != null)
                     {
                         pString =
@@ -408,7 +408,7 @@ namespace DalraTro
                         pString = "";
                     }
                     return OPOS_SUCCESS;
-                case 330:
+                case FPTR_IO_VOUCHERID:
                     if (AktifEvrak != null)
                     {
                         pString = AktifEvrak.FaturaUUID;
@@ -421,7 +421,7 @@ namespace DalraTro
                 // Joins the UUID of every non-null document in Evraklar. Because the join starts
                 // from the empty string, the result has a leading comma: two documents A and B
                 // give ",A,B".
-                case 331:
+                case FPTR_IO_VOUCHERIDLIST:
                     pString = "";
                     for (int i = 0; i < Evraklar.Count; i++)
                     {
@@ -432,7 +432,7 @@ namespace DalraTro
                     }
                     return OPOS_SUCCESS;
 
-                case 333:
+                case FPTR_IO_READBANKCARD:
                     // pData is cast to CardReaderType and the reading itself is left to the
                     // derived ReadBankCardInfo.
                     return ReadBankCardInfo((CardReaderType)pData, ref pString);
@@ -455,7 +455,7 @@ namespace DalraTro
 
             switch (DataItem)
             {
-                case 9:
+                case FPTR_GD_PRINTER_ID:
                     Data = DeviceSettings.DeviceInfo.FiscalPrinterID;
                     return OPOS_SUCCESS;
 
@@ -463,7 +463,7 @@ namespace DalraTro
                 // name. It only works when the device both supports predefined payment lines and
                 // has a non-empty list; for example, OptArgs 'n' returns the TypeName of the
                 // payment type whose Type is 'n'.
-                case 26:
+                case FPTR_GD_TENDER:
                     if (__GetPropertyBool(PIDXFptr_CapPredefinedPaymentLines) && __GetPropertyStr(PIDXFptr_PredefinedPaymentLines) != "")
                     {
                         char _Type = (char)OptArgs;
@@ -489,7 +489,7 @@ namespace DalraTro
                     {
                         return SetResultCodeWithMsg(OPOS_E_ILLEGAL, 0, "Tamamlanmamış fiş yok");
                     }
-                case 28:
+                case FPTR_GD_DESCRIPTION_LENGTH:
                     return OPOS_E_ILLEGAL;
                 default:
                     return SetResultCodeWithMsg(OPOS_E_ILLEGAL, 0, "GetData({0},{1},'{2}') parametrelerinden biri(leri) henüz hazırlanmamış.",DataItem,OptArgs,Data);

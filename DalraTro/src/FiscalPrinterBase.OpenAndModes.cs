@@ -88,7 +88,7 @@ namespace DalraTro
             }
 
             // Success here lets stage 6 of `OpenService` advance to loading fiscal infos.
-            return SetResultCode(0);
+            return SetResultCode(OPOS_SUCCESS);
         }
 
        /// <summary>
