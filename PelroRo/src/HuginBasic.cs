@@ -335,13 +335,13 @@ namespace PelroRo
                     this.SOError(OPOS_E_EXTENDED, OPOS_EFPTR_DAY_END_REQUIRED, OPOS_EL_INPUT, ref userChoice);
                     switch (userChoice)
                     {
-                        case 12:
+                        case OPOS_ER_CLEAR:
                             throw new OPOSException();
-                        case 13:
+                        case OPOS_ER_CONTINUE:
                             if (Failed(PrintZReport_()))
                                 return _LastReturnValue;
                             break;
-                        case 11:
+                        case OPOS_ER_RETRY:
                             ClearError();
                             throw new OPOSExceptionRetry();
                     }
@@ -809,23 +809,23 @@ namespace PelroRo
         {
             switch (DataItem)
             {
-                case 7:
+                case FPTR_GD_Z_REPORT:
                     // The refresh result is ignored, so if it fails the number stored earlier is
                     // returned.
                     GetLastDocumentInfo();
                     Data = DeviceSettings.FiscalInfo.ZNo.ToString();
                     return 0;
-                case 20:
+                case FPTR_GD_FISCAL_REC:
                     GetLastDocumentInfo();
                     Data = DeviceSettings.FiscalInfo.FisNo.ToString();
                     return 0;
-                case 10:
+                case FPTR_GD_FIRMWARE:
                     Data = Printer.GetECRVersion();
                     return 0;
-                case 9:
+                case FPTR_GD_PRINTER_ID:
                     Data = DeviceSettings.DeviceInfo.FiscalPrinterID;
                     return 0;
-                case 302:
+                case FPTR_IO_ELECTRONIC_JOURNAL_NO:
                     GetLastDocumentInfo();
                     Data = DeviceSettings.FiscalInfo.EkuNo.ToString();
                     return 0;
