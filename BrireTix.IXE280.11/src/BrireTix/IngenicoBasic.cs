@@ -140,19 +140,19 @@ namespace BrireTix
         }
 
         /// <summary>
-        /// Item 9 is the fiscal ID the terminal reports, item 20 its receipt counter.
+        /// FPTR_GD_PRINTER_ID is the fiscal ID the terminal reports, FPTR_GD_FISCAL_REC its receipt counter.
         /// </summary>
         public override int GetData(int DataItem, ref int OptArgs, ref string Data)
         {
             switch (DataItem)
             {
-                case 9:
+                case FPTR_GD_PRINTER_ID:
                     byte[] model, fiscalId;
                     if (Failed(TerminalError(terminal.GetInfo(out model, out fiscalId))))
                         return _LastReturnValue;
                     Data = GMP_Tools.GetStringFromBytes(fiscalId);
                     return OPOS_SUCCESS;
-                case 20:
+                case FPTR_GD_FISCAL_REC:
                     int zNo, receiptNo;
                     if (Failed(TerminalError(terminal.GetCounters(out zNo, out receiptNo))))
                         return _LastReturnValue;
